@@ -177,7 +177,7 @@ public class Teleporter : MonoBehaviour {
 		// check if sending out
 		bool playerInTrigger = player != null && timeSinceLastPlayerInTrigger < TimeSinceLastPlayerInTriggerToHide;
 		// Teleports only when the player is Idle and pushes up harder than 0.8.
-		if (playerInTrigger && player.State == LogicPlayer.PlayerState.Idle) {
+		if (playerInTrigger && player.State == LogicPlayer.PlayerState.Normal) {
 		
 			if (player.Inputs.Movement.y > MinMovYInputToTeleport) {
 				TeleportPlayer(player);
