@@ -1,0 +1,13 @@
+// Stand-in for NGUI: UILabel, a widget holding the text it shows.
+using UnityEngine;
+
+public class UILabel : UIWidget
+{
+	protected string mText = "";
+
+	public string text
+	{
+		get { return mText; }
+		set { mText = value; }
+	}
+}
