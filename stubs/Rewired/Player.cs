@@ -1,0 +1,218 @@
+// Stand-in for Rewired: Player, reading actions from the fixed keyboard layout and its assigned joysticks.
+using System.Collections.Generic;
+
+namespace Rewired
+{
+	/// <summary>
+	/// Every player reads the keyboard (DefaultKeyboardLayout) plus the joysticks assigned to it.
+	/// Map enabling is recorded only and does not filter input: the game asks for the same
+	/// action names whichever map is on.
+	/// </summary>
+	public class Player
+	{
+		private readonly int mId;
+		private readonly string mName;
+		private readonly bool mIsSystem;
+		private readonly ControllerHelper mControllers;
+
+		internal Player(int id, string name, bool isSystem)
+		{
+			mId = id;
+			mName = name;
+			mIsSystem = isSystem;
+			mControllers = new ControllerHelper(this);
+		}
+
+		public int id
+		{
+			get { return mId; }
+		}
+
+		public string name
+		{
+			get { return mName; }
+		}
+
+		public ControllerHelper controllers
+		{
+			get { return mControllers; }
+		}
+
+		internal bool isSystem
+		{
+			get { return mIsSystem; }
+		}
+
+		/// <summary>
+		/// Whether any of the player's devices holds the action's button; a level query with no
+		/// per-call side effects. Unknown actions read false.
+		/// </summary>
+		public bool GetButton(string actionName)
+		{
+			if (DefaultKeyboardLayout.GetButton(actionName))
+			{
+				return true;
+			}
+			foreach (Joystick joystick in mControllers.joystickList)
+			{
+				if (joystick.GetActionButton(actionName))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The contribution of largest magnitude among the keyboard and the player's joysticks;
+		/// unknown actions read 0.
+		/// </summary>
+		public float GetAxis(string actionName)
+		{
+			float value = DefaultKeyboardLayout.GetAxis(actionName);
+			foreach (Joystick joystick in mControllers.joystickList)
+			{
+				float joystickValue = joystick.GetActionAxis(actionName);
+				if (System.Math.Abs(joystickValue) > System.Math.Abs(value))
+				{
+					value = joystickValue;
+				}
+			}
+			return value;
+		}
+
+		/// <summary>
+		/// The devices driving the action now: the keyboard first when a key of the action is
+		/// held, then each assigned joystick whose button or axis for it is active.
+		/// </summary>
+		public IList<InputActionSourceData> GetCurrentInputSources(string actionName)
+		{
+			List<InputActionSourceData> sources = new List<InputActionSourceData>();
+			if (DefaultKeyboardLayout.IsActionActive(actionName))
+			{
+				sources.Add(new InputActionSourceData(ReInput.controllers.keyboard));
+			}
+			foreach (Joystick joystick in mControllers.joystickList)
+			{
+				if (joystick.IsActionActive(actionName))
+				{
+					sources.Add(new InputActionSourceData(joystick));
+				}
+			}
+			return sources;
+		}
+
+		public class ControllerHelper
+		{
+			private readonly Player mPlayer;
+			private readonly List<Joystick> mJoysticks = new List<Joystick>();
+			private readonly MapHelper mMaps = new MapHelper();
+
+			internal ControllerHelper(Player player)
+			{
+				mPlayer = player;
+			}
+
+			public bool hasMouse { get; set; }
+
+			public bool excludeFromControllerAutoAssignment { get; set; }
+
+			public MapHelper maps
+			{
+				get { return mMaps; }
+			}
+
+			/// <summary>
+			/// The joysticks assigned to this player.
+			/// </summary>
+			public IList<Joystick> Joysticks
+			{
+				get { return mJoysticks.AsReadOnly(); }
+			}
+
+			internal List<Joystick> joystickList
+			{
+				get { return mJoysticks; }
+			}
+
+			/// <summary>
+			/// Assigns a joystick (the keyboard always belongs to every player, so adding it changes
+			/// nothing). removeFromOtherPlayers takes it from the other players except the system
+			/// player, which shares every controller it was given.
+			/// </summary>
+			public void AddController(Controller controller, bool removeFromOtherPlayers)
+			{
+				Joystick joystick = controller as Joystick;
+				if (joystick == null)
+				{
+					return;
+				}
+				if (removeFromOtherPlayers && !mPlayer.isSystem)
+				{
+					foreach (Player other in ReInput.players.allPlayers)
+					{
+						if (other != mPlayer && !other.isSystem)
+						{
+							other.controllers.mJoysticks.Remove(joystick);
+						}
+					}
+				}
+				if (!mJoysticks.Contains(joystick))
+				{
+					mJoysticks.Add(joystick);
+				}
+			}
+
+			/// <summary>
+			/// Assigns the connected joystick with that id; nothing when none has it.
+			/// </summary>
+			public void AddController<T>(int controllerId, bool removeFromOtherPlayers) where T : Controller
+			{
+				if (typeof(T).IsAssignableFrom(typeof(Joystick)))
+				{
+					AddController(ReInput.controllers.GetJoystick(controllerId), removeFromOtherPlayers);
+				}
+			}
+
+			/// <summary>
+			/// Unassigns every joystick; the keyboard stays.
+			/// </summary>
+			public void ClearAllControllers()
+			{
+				mJoysticks.Clear();
+			}
+
+			/// <summary>
+			/// Records which map categories are loaded and enabled per controller type.
+			/// </summary>
+			public class MapHelper
+			{
+				private readonly Dictionary<string, bool> mEnabled = new Dictionary<string, bool>();
+
+				public void LoadMap(ControllerType controllerType, int controllerId, string categoryName, string layoutName, bool startEnabled)
+				{
+					mEnabled[MapKey(controllerType, categoryName)] = startEnabled;
+				}
+
+				public void SetMapsEnabled(bool state, ControllerType controllerType, string categoryName)
+				{
+					mEnabled[MapKey(controllerType, categoryName)] = state;
+				}
+
+				/// <summary>
+				/// Stand-in only: the last state loaded or set for the category; false if never.
+				/// </summary>
+				public bool IsMapEnabled(ControllerType controllerType, string categoryName)
+				{
+					bool state;
+					return mEnabled.TryGetValue(MapKey(controllerType, categoryName), out state) && state;
+				}
+
+				private static string MapKey(ControllerType controllerType, string categoryName)
+				{
+					return controllerType + "/" + categoryName;
+				}
+			}
+		}
+	}
+}
