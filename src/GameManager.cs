@@ -168,7 +168,7 @@ public class GameManager : MonoBehaviour {
 	    if (setupInfo.gameType == GameType.StoryMode)
 		{
 			setupInfo.userInfo.storyModeInfo.UpdateLastPlayedLevel(levelName);
-			UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType);
+			UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType, null);
 		}		
 
 		GenericUserManager gum = GenericUserManager.Instance;
@@ -197,7 +197,7 @@ public class GameManager : MonoBehaviour {
 
 		//Save progress
 		GameSetupInfo setupInfo = GameSetupInfo.Instance;
-		UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType);
+		UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType, null);
 
 		setupInfo.LoadMenus();
 	}
@@ -264,7 +264,7 @@ public class GameManager : MonoBehaviour {
 		// Progress is saved with the next level before loading it, so quitting during the load
 		// resumes there.
 		setupInfo.userInfo.storyModeInfo.UpdateLastPlayedLevel(nextLevel);
-		UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType);
+		UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType, null);
 
 		// The next level always starts with at least one life.
 		setupInfo.initialLives = Mathf.Max(1, health.LivesLeft);

@@ -226,7 +226,7 @@ public class InitialScreen : BaseScreen
             UserInfo.Save(user, GameSetupInfo.Instance.DefaultInputType, true, OnFinishedSavingUser);
         }
 
-        MusicManager musicManager = ObjectTracker.GetObject<MusicManager>();
+        MusicManager musicManager = MusicManager.Instance;
         if(musicManager != null)
         {
             musicManager.Volume = user.optionsInfo.MusicVolume;
