@@ -1,8 +1,9 @@
 namespace Porting
 {
 	/// <summary>
-	/// Owns the achievement list of one user. The list is built once, when the manager is created;
-	/// InitAchievements marks as unlocked every achievement the given stats have already earned.
+	/// Owns the achievement list of one user. The list is built once, when the manager is created,
+	/// so a brand-new profile has it too; InitAchievements marks as unlocked every achievement the
+	/// given stats have already earned.
 	/// </summary>
 	public abstract class BaseAchievementsManager
 	{
@@ -33,11 +34,6 @@ namespace Porting
 		/// </summary>
 		public void InitAchievements(BaseUserStats stats)
 		{
-			if (achievements == null)
-			{
-				CreateAchievements();
-			}
-
 			for (int i = 0; i < achievements.Length; ++i)
 			{
 				BaseAchievement achievement = achievements[i];
