@@ -1,0 +1,213 @@
+// Stand-in for the Unity engine: Animator (current state, time in state, per-state lengths and stored parameters; poses nothing), AnimatorStateInfo, AnimatorClipInfo and AnimationClip.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AnimationClip : Object
+	{
+		internal AnimationClip(string name, float length)
+		{
+			this.name = name;
+			this.length = length;
+		}
+
+		/// <summary>Seconds.</summary>
+		public float length { get; private set; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		readonly string stateName;
+
+		internal AnimatorStateInfo(string stateName, float length, float normalizedTime)
+		{
+			this.stateName = stateName;
+			this.length = length;
+			this.normalizedTime = normalizedTime;
+		}
+
+		/// <summary>Seconds of one pass of the state.</summary>
+		public float length { get; }
+
+		/// <summary>Time in the state over its length: 1 after one pass, and it keeps growing after that.</summary>
+		public float normalizedTime { get; }
+
+		public bool IsName(string name)
+		{
+			return stateName != null && stateName == name;
+		}
+	}
+
+	public struct AnimatorClipInfo
+	{
+		internal AnimatorClipInfo(AnimationClip clip)
+		{
+			this.clip = clip;
+		}
+
+		public AnimationClip clip { get; }
+		public float weight { get { return 1.0f; } }
+	}
+
+	/// <summary>
+	/// One layer of named states. A state's length is what the scene builder gave SetStateLength (1 s otherwise), and its
+	/// clip has the state's name. The default state is the first one given to SetStateLength; the animator is in it
+	/// until the first Play and again after being disabled (as Unity resets an animator on disable).
+	/// Enabled animators on active objects advance by scaled time × speed once per frame after Update
+	/// (LoopHooks.StepMedia); Update(deltaTime) advances any animator by hand.
+	/// </summary>
+	public sealed class Animator : Behaviour
+	{
+		[NonSerialized]
+		static readonly List<Animator> live = new List<Animator>();
+
+		// Builder data; SetStateLength replaces the arrays rather than writing into them, so a copy made by
+		// Instantiate never changes its original's lengths.
+		string[] stateNames = new string[0];
+		float[] stateLengths = new float[0];
+
+		// Play state (null: the default state) and parameters; not carried over by Instantiate.
+		[NonSerialized]
+		string currentState;
+		[NonSerialized]
+		float timeInState;
+		[NonSerialized]
+		Dictionary<string, bool> bools;
+		[NonSerialized]
+		Dictionary<string, float> floats;
+
+		public float speed { get; set; } = 1.0f;
+
+		/// <summary>Stand-in only: the length in seconds of a state's clip (the first state given is the default state).</summary>
+		public void SetStateLength(string state, float seconds)
+		{
+			int index = Array.IndexOf(stateNames, state);
+			string[] names = (string[])stateNames.Clone();
+			float[] lengths = (float[])stateLengths.Clone();
+			if (index < 0)
+			{
+				index = names.Length;
+				Array.Resize(ref names, index + 1);
+				Array.Resize(ref lengths, index + 1);
+				names[index] = state;
+			}
+			lengths[index] = seconds;
+			stateNames = names;
+			stateLengths = lengths;
+		}
+
+		/// <summary>
+		/// Enters the state. Without a normalizedTime, a state already playing goes on where it is (as in Unity) and
+		/// any other starts from its beginning; with one, the state starts at that fraction of its length.
+		/// </summary>
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			if (float.IsNegativeInfinity(normalizedTime))
+			{
+				if (stateName == CurrentState)
+				{
+					return;
+				}
+				normalizedTime = 0.0f;
+			}
+			currentState = stateName;
+			timeInState = normalizedTime * StateLength(stateName);
+		}
+
+		/// <summary>Advances the current state by deltaTime × speed, whether or not the animator is enabled.</summary>
+		public void Update(float deltaTime)
+		{
+			if (CurrentState != null)
+			{
+				timeInState += deltaTime * speed;
+			}
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			string state = CurrentState;
+			if (state == null)
+			{
+				return new AnimatorStateInfo(null, 0.0f, 0.0f);
+			}
+			float length = StateLength(state);
+			return new AnimatorStateInfo(state, length, length > 0.0f ? timeInState / length : 1.0f);
+		}
+
+		/// <summary>One clip named as the current state, or none before any state exists.</summary>
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			string state = CurrentState;
+			if (state == null)
+			{
+				return new AnimatorClipInfo[0];
+			}
+			return new AnimatorClipInfo[] { new AnimatorClipInfo(new AnimationClip(state, StateLength(state))) };
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			if (bools == null)
+			{
+				bools = new Dictionary<string, bool>();
+			}
+			bools[name] = value;
+		}
+
+		/// <summary>The value last set, false if none was.</summary>
+		public bool GetBool(string name)
+		{
+			bool value;
+			return bools != null && bools.TryGetValue(name, out value) && value;
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			if (floats == null)
+			{
+				floats = new Dictionary<string, float>();
+			}
+			floats[name] = value;
+		}
+
+		/// <summary>The value last set, 0 if none was.</summary>
+		public float GetFloat(string name)
+		{
+			float value;
+			return floats != null && floats.TryGetValue(name, out value) ? value : 0.0f;
+		}
+
+		string CurrentState
+		{
+			get { return currentState ?? (stateNames.Length > 0 ? stateNames[0] : null); }
+		}
+
+		float StateLength(string state)
+		{
+			int index = Array.IndexOf(stateNames, state);
+			return index >= 0 ? stateLengths[index] : 1.0f;
+		}
+
+		void OnEnable()
+		{
+			live.Add(this);
+		}
+
+		void OnDisable()
+		{
+			live.Remove(this);
+			currentState = null;
+			timeInState = 0.0f;
+		}
+
+		/// <summary>Called once a frame by LoopHooks.StepMedia with the scaled frame time.</summary>
+		internal static void StepAll(float dt)
+		{
+			for (int i = live.Count - 1; i >= 0; --i)
+			{
+				live[i].Update(dt);
+			}
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine: Gizmos, the editor's debug drawing (colour held, nothing drawn).
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+
+		public static void DrawLine(Vector3 from, Vector3 to)
+		{
+		}
+
+		public static void DrawWireCube(Vector3 center, Vector3 size)
+		{
+		}
+	}
+}
