@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of game being played.
+/// </summary>
+public enum GameType
+{
+	StoryMode,
+	PlayLevel
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called when a speech balloon finishes.
+/// </summary>
+public delegate void SpeechFinishedDelegate();
