@@ -1,9 +1,10 @@
-// Stand-in for NGUI: EventDelegate, one entry of a widget's callback list (a delegate, or a target and method name).
+// Stand-in for NGUI: EventDelegate, one entry of a widget's callback list (a delegate, or a target and method name; a clone keeps a target inside the cloned hierarchy remapped).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
 	/// <summary>
@@ -13,6 +14,10 @@ public class EventDelegate
 	public string methodName;
 
 	private Action mCallback;
+
+	public EventDelegate()
+	{
+	}
 
 	public EventDelegate(Action call)
 	{
@@ -36,7 +41,7 @@ public class EventDelegate
 		{
 			return false;
 		}
-		// Private methods of base classes are included, as NGUI's inspector offers them too.
+		// Private methods of base classes are included too.
 		for (Type type = target.GetType(); type != null; type = type.BaseType)
 		{
 			MethodInfo method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
