@@ -31,6 +31,20 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by game code inside messages, coroutines or builders since the last Reset (each also logged).</summary>
 		public static IReadOnlyList<Exception> Exceptions { get { return exceptions; } }
 
+		/// <summary>The root GameObjects of the loaded scenes (DontDestroyOnLoad ones included, prefabs not), active or not.</summary>
+		public static GameObject[] RootObjects()
+		{
+			List<GameObject> roots = new List<GameObject>();
+			foreach (GameObject go in PlayerLoop.AllGameObjects())
+			{
+				if (!go.destroyed && !go.isPrefab && go.transform.parent == null)
+				{
+					roots.Add(go);
+				}
+			}
+			return roots.ToArray();
+		}
+
 		/// <summary>The builder creates the scene's GameObjects in code; it runs on every load of that name.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
