@@ -146,8 +146,8 @@ namespace UnityEngine
 			double oy = origin.y;
 			double len = Math.Sqrt((double)direction.x * direction.x + (double)direction.y * direction.y);
 			bool moving = len > 1e-9 && distance > 0f;
-			double dx = moving ? direction.x / len : 0.0;
-			double dy = moving ? direction.y / len : 0.0;
+			double dx = len > 1e-9 ? direction.x / len : 0.0;
+			double dy = len > 1e-9 ? direction.y / len : 0.0;
 			if (double.IsNaN(ox) || double.IsNaN(oy) || double.IsNaN(dx) || double.IsNaN(dy) || double.IsNaN(distance))
 			{
 				return;

@@ -10,8 +10,8 @@
 // Unity would also require a Rigidbody2D on one side, but the game's player and balls move by their
 // transforms without one, so no rigidbody is required here (pairs on the same GameObject or the
 // same Rigidbody2D are skipped; z and layers are ignored, as the game filters planes itself).
-// A pair whose collider is disabled, deactivated or destroyed gets Exit at the next step, sent
-// only to the side that is still live. 2D collision messages (OnCollisionStay2D) are never sent:
+// A pair whose collider is disabled or deactivated gets Exit at the next step, sent only to the
+// side that is still live; a destroyed collider ends its pairs silently (as in Unity 5). 2D collision messages (OnCollisionStay2D) are never sent:
 // Unity sends them only when a dynamic Rigidbody2D is involved, and the 2D game has none.
 using System;
 using System.Collections.Generic;
@@ -47,6 +47,7 @@ namespace UnityEngine
 			public List<ContactPoint> points = new List<ContactPoint>();
 			public Vector3 bodyVelocity;
 			public int stamp;
+			public bool isNew;
 		}
 
 		struct Contact
@@ -174,13 +175,14 @@ namespace UnityEngine
 			return sum.SignedDistance(a.cx, a.cy) <= Physics2D.TouchTolerance;
 		}
 
+		/// <summary>To each live side; never with a destroyed collider as the argument (Unity 5 sent no Exit on destruction).</summary>
 		static void Send2D(TriggerPair p, string message)
 		{
-			if (p.a.IsLive)
+			if (p.a.IsLive && !p.b.destroyed)
 			{
 				p.a.gameObject.SendMessageToAll(message, p.b);
 			}
-			if (p.b.IsLive)
+			if (p.b.IsLive && !p.a.destroyed)
 			{
 				p.b.gameObject.SendMessageToAll(message, p.a);
 			}
@@ -231,8 +233,8 @@ namespace UnityEngine
 			}
 			foreach (ContactPair p in current)
 			{
-				Send3D(p, p.stamp == -stamp ? "OnCollisionEnter" : "OnCollisionStay");
-				p.stamp = stamp;
+				Send3D(p, p.isNew ? "OnCollisionEnter" : "OnCollisionStay");
+				p.isNew = false;
 			}
 		}
 
@@ -332,14 +334,10 @@ namespace UnityEngine
 					ContactPair pair;
 					if (!contactPairs.TryGetValue((mine, other), out pair))
 					{
-						pair = new ContactPair { body = rb, bodyBox = mine, other = other };
+						pair = new ContactPair { body = rb, bodyBox = mine, other = other, isNew = true };
 						contactPairs.Add((mine, other), pair);
-						pair.stamp = -stamp;
 					}
-					else
-					{
-						pair.stamp = stamp;
-					}
+					pair.stamp = stamp;
 					pair.bodyVelocity = velocityBefore;
 					pair.points.Clear();
 					foreach (Contact k in found)
