@@ -122,11 +122,11 @@ public class AccumParticleSystemsManager : MonoBehaviour
         int maxParticles = particles[index].Length;
 
         int remainingParticles = maxParticles - numExistingParticles;
-        int particlesToAdd = Mathf.Min(remainingParticles, numToAdd);
-        if (particlesToAdd > 0)
+        int nParticlesToAdd = Mathf.Min(remainingParticles, numToAdd);
+        if (nParticlesToAdd > 0)
         {
             particleSystems[index].GetParticles(particles[index]);
-            for (int n = 0; n < particlesToAdd; ++n)
+            for (int n = 0; n < nParticlesToAdd; ++n)
             {
                 int doneParticles = numExistingParticles + n;
                 particles[index][doneParticles] = this.particlesToAdd[index][n];
@@ -135,7 +135,7 @@ public class AccumParticleSystemsManager : MonoBehaviour
             // Get rid of all the particles that were already added
             this.particlesToAdd[index].Clear();
 
-            int newNumParticles = numExistingParticles + particlesToAdd;
+            int newNumParticles = numExistingParticles + nParticlesToAdd;
             particleSystems[index].SetParticles(particles[index], newNumParticles);
         }
     }
