@@ -23,7 +23,7 @@ namespace UnityEngine
 			{
 				// Assets: a shallow copy of the fields.
 				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				CopyFields(original, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), true);
+				CopyFields(original, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -49,7 +49,7 @@ namespace UnityEngine
 				{
 					if (pair.Key is Component && !(pair.Key is Transform))
 					{
-						CopyFields(pair.Key, pair.Value, map, IsStub(pair.Key.GetType()));
+						CopyFields(pair.Key, pair.Value, map);
 					}
 				}
 			}
@@ -148,10 +148,22 @@ namespace UnityEngine
 			{
 				return Serializable(t.GetGenericArguments()[0]);
 			}
-			return t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t);
+			return IsPlainSerializable(t);
 		}
 
-		static void CopyFields(object source, object target, Dictionary<object, object> map, bool stub, int depth = 0)
+		/// <summary>A [Serializable] class of the game or a stand-in (not a system type, not a delegate).</summary>
+		static bool IsPlainSerializable(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !IsSystem(t);
+		}
+
+		static bool IsSystem(Type t)
+		{
+			string asm = t.Assembly.GetName().Name;
+			return t.Assembly == typeof(object).Assembly || asm == "System" || asm.StartsWith("System.", StringComparison.Ordinal);
+		}
+
+		static void CopyFields(object source, object target, Dictionary<object, object> map, int depth = 0)
 		{
 			foreach (FieldInfo f in Fields(source.GetType()))
 			{
@@ -200,10 +212,22 @@ namespace UnityEngine
 				}
 				return dst;
 			}
-			if (t.IsSerializable && !t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			if (IsSystem(t))
+			{
+				// Other collections held by stand-in types: a shallow copy when the type can copy itself.
+				try
+				{
+					return Activator.CreateInstance(t, value);
+				}
+				catch (Exception)
+				{
+					return value;
+				}
+			}
+			if (IsPlainSerializable(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				object copy = Activator.CreateInstance(t, true);
-				CopyFields(value, copy, map, IsStub(t), depth + 1);
+				CopyFields(value, copy, map, depth + 1);
 				return copy;
 			}
 			// Other references (plain non-serializable objects held by stand-in types) stay shared.

@@ -243,7 +243,7 @@ namespace UnityEngine
 
 		static bool Runs(Component c)
 		{
-			return !c.destroyed && c.startDone && c.enableDone && !c.destroyPending;
+			return !c.destroyed && c.startDone && c.enableDone;
 		}
 
 		static void Broadcast(string message)
