@@ -4,16 +4,20 @@ using UnityEngine;
 namespace Vehicle
 {
 /// <summary>
-/// Engine with a flat torque up to the rev limiter. Its rpm follows the drive wheels through the
+/// Engine whose torque peaks at peakTorqueRpm and falls linearly towards idle and the rev limiter,
+/// where it is cut. Its rpm follows the drive wheels through the
 /// gearbox (never below idle); declutched (only revving allowed, neutral, or no drive wheel on the
 /// ground) it revs freely with the throttle.
 /// </summary>
 [Serializable]
 public class Engine
 {
-	public float maxTorque = 300.0f;		// Nm at full throttle
+	public float maxTorque = 300.0f;		// Nm at full throttle and peakTorqueRpm
 	public float idleRpm = 1000.0f;
+	public float peakTorqueRpm = 4000.0f;
 	public float maxRpm = 7000.0f;			// rev limiter: no torque at or above it
+	public float torqueFractionAtIdle = 0.7f;
+	public float torqueFractionAtMaxRpm = 0.7f;
 	public float freeRevRate = 6000.0f;		// rpm per second when declutched
 
 	public float rpm;
@@ -100,10 +104,25 @@ public class Engine
 		float torque = 0.0f;
 		if (!car.AllowOnlyRevEngine && brakeTorqueApplied == 0.0f && rpm < maxRpm && numDriveWheels > 0)
 		{
-			torque = maxTorque * DriveInput * car.gearbox.CurrentRatio / numDriveWheels;
+			torque = EngineTorque(rpm) * DriveInput * car.gearbox.CurrentRatio / numDriveWheels;
 		}
 		lastTorqueOnDriveWheels = torque;
 		return torque;
+	}
+
+	// Full-throttle torque at the given rpm.
+	public float EngineTorque(float atRpm)
+	{
+		float fraction;
+		if (atRpm < peakTorqueRpm)
+		{
+			fraction = Mathf.Lerp(torqueFractionAtIdle, 1.0f, (atRpm - idleRpm) / (peakTorqueRpm - idleRpm));
+		}
+		else
+		{
+			fraction = Mathf.Lerp(1.0f, torqueFractionAtMaxRpm, (atRpm - peakTorqueRpm) / (maxRpm - peakTorqueRpm));
+		}
+		return maxTorque * fraction;
 	}
 
 	public void DebugRender()
