@@ -1,0 +1,4 @@
+namespace Vehicle
+{
+	public delegate void BoostCarDelegate(Car car);
+}
