@@ -154,7 +154,7 @@ namespace UnityEngine
 		/// <summary>A [Serializable] class of the game or a stand-in (not a system type, not a delegate).</summary>
 		static bool IsPlainSerializable(Type t)
 		{
-			return t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !IsSystem(t);
+			return t.IsClass && !t.IsAbstract && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t) && !IsSystem(t);
 		}
 
 		static bool IsSystem(Type t)
