@@ -263,8 +263,9 @@ public class CharacterController2D : MonoBehaviour
 		Land(dt, impact);
 	}
 
-	// Climbs between the ladder's Bottom and Top, without collisions. Leaving either end on the way
-	// out, a jump, or leaving the ladder's trigger puts the character back to Normal.
+	// Climbs between the ladder's Bottom and Top, without collisions. Climbing out of the bottom, or
+	// out of the top onto ground, a jump, a sideways push or leaving the ladder's trigger puts the
+	// character back to Normal.
 	private void UpdateLadder(float dt)
 	{
 		if (overLadder == null)
@@ -279,6 +280,13 @@ public class CharacterController2D : MonoBehaviour
 			velocity = new Vector2(moveInput.x * maxSpeed, jumpSpeed * gravityMultiplier);
 			if (JumpStarted != null)
 				JumpStarted(this);
+			UpdateNormal(dt);
+			return;
+		}
+
+		if (Mathf.Abs(moveInput.x) > 0.5f && Mathf.Abs(moveInput.x) > Mathf.Abs(moveInput.y))
+		{
+			state = CharState.Normal;
 			UpdateNormal(dt);
 			return;
 		}
@@ -301,7 +309,7 @@ public class CharacterController2D : MonoBehaviour
 		pos.y = y;
 		transform.position = pos;
 
-		if ((y >= top && climb > 0.0f) || (y <= bottom && climb < 0.0f))
+		if ((y >= top && climb > 0.0f && GroundBelow()) || (y <= bottom && climb < 0.0f))
 			state = CharState.Normal;
 	}
 
@@ -385,6 +393,14 @@ public class CharacterController2D : MonoBehaviour
 		}
 		blocker = null;
 		return dist;
+	}
+
+	private bool GroundBelow()
+	{
+		Collider2D ground;
+		Vector2 size = BoxSize - new Vector2(2.0f * skinWidth, 2.0f * skinWidth);
+		Cast(BoxCenter, size, new Vector2(0.0f, -gravityMultiplier), groundSnapDistance, out ground);
+		return ground != null;
 	}
 
 	private void Touch(Collider2D col)
