@@ -109,6 +109,9 @@ public class GameObjectPool
 
 	// Creates an inactive copy under the container and hands it this pool. The prefab is made
 	// inactive while it is copied, so the copy gets no Awake/OnEnable before it is first popped.
+	// A copy that still comes out active (a prefab that reports itself inactive but copies as
+	// active) is deactivated at once: it has had Awake/OnEnable, then gets OnDisable, and Start
+	// waits until it is popped.
 	private GameObject CreateInstance()
 	{
 		bool prefabWasActive = prefab.activeSelf;
@@ -128,6 +131,11 @@ public class GameObjectPool
 			{
 				prefab.SetActive(true);
 			}
+		}
+
+		if (obj.activeSelf)
+		{
+			obj.SetActive(false);
 		}
 
 		if (container == null)
