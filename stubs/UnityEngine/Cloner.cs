@@ -66,7 +66,7 @@ namespace UnityEngine
 			map[source] = go;
 			map[source.transform] = go.transform;
 			go.layer = source.layer;
-			bool active = source.isPrefab ? source.prefabActive : source.activeSelf;
+			bool active = source.activeSelf;
 			if (!active)
 			{
 				go.SetActive(false);

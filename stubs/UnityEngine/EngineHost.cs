@@ -88,7 +88,8 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Makes a builder-made object a prefab: out of the scene (no messages, not found by FindObjectOfType, kept across
-		/// scene loads), and inactive. Instantiate gives a clone whose active flag is the one the root had before this call.
+		/// scene loads), and inactive. Instantiate gives a clone whose active flag is the one the root had before this call;
+		/// SetActive on the prefab afterwards changes that flag (as on a Unity prefab asset).
 		/// </summary>
 		public static GameObject MakePrefab(GameObject go)
 		{
@@ -102,8 +103,8 @@ namespace UnityEngine
 
 		static void MarkPrefab(GameObject go)
 		{
-			go.isPrefab = true;
 			go.prefabActive = go.activeSelf;
+			go.isPrefab = true;
 			foreach (Transform child in go.transform.children)
 			{
 				MarkPrefab(child.gameObject);

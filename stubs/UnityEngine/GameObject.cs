@@ -37,7 +37,8 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool activeSelf { get { return active; } }
+		/// <summary>For a prefab, the flag its clones get (the prefab itself stays out of the scene).</summary>
+		public bool activeSelf { get { return isPrefab ? prefabActive : active; } }
 
 		public bool activeInHierarchy
 		{
@@ -54,6 +55,15 @@ namespace UnityEngine
 
 		public void SetActive(bool value)
 		{
+			if (isPrefab)
+			{
+				prefabActive = value;
+				if (ownTransform.parent != null)
+				{
+					active = value;
+				}
+				return;
+			}
 			if (active == value)
 			{
 				return;
