@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -73,6 +74,7 @@ public static class Program
 			string[] scenesBefore = EngineHost.LoadedSceneNames;
 			EngineHost.Frame();
 			roots = ReportDestroyedRoots(roots, scenesBefore);
+			ReportScreenChange();
 			if (frame % StatusEvery == 0)
 			{
 				Console.WriteLine(StatusLine());
@@ -104,14 +106,58 @@ public static class Program
 		return now;
 	}
 
-	/// <summary>Loaded scenes and the texts of the active labels.</summary>
+	static string lastScreen;
+
+	/// <summary>Prints the menu screen shown (none: the menu hub) when it changes; nothing outside the menu.</summary>
+	static void ReportScreenChange()
+	{
+		string screen = ScreenName();
+		if (screen != null && screen != lastScreen)
+		{
+			Console.WriteLine("[frame " + EngineHost.FrameCount + "] screen: " + screen);
+		}
+		lastScreen = screen;
+	}
+
+	/// <summary>The menu screen shown ("none" for the menu hub), or null when there is no menu.</summary>
+	public static string ScreenName()
+	{
+		MenuManager menu = ObjectTracker.GetObject<MenuManager>();
+		// EventsSystem is found in MenuManager.Init, so it tells a started menu from one just built.
+		if (menu == null || menu.EventsSystem == null)
+		{
+			return null;
+		}
+		return menu.CurrScreenType == ScreenType.Invalid ? "none" : menu.CurrScreenType.ToString();
+	}
+
+	/// <summary>Loaded scenes, menu screen, player position and state, and the visible labels' texts and sliders' values.</summary>
 	public static string StatusLine()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.Append("[frame ").Append(EngineHost.FrameCount).Append("] status: scenes=").Append(string.Join(",", EngineHost.LoadedSceneNames));
+		string screen = ScreenName();
+		if (screen != null)
+		{
+			sb.Append(" screen=").Append(screen);
+		}
+		LogicPlayer player = UnityEngine.Object.FindObjectOfType<LogicPlayer>();
+		if (player != null)
+		{
+			Vector3 pos = player.transform.position;
+			sb.Append(" player=(").Append(pos.x.ToString("0.0", CultureInfo.InvariantCulture)).Append(',')
+				.Append(pos.y.ToString("0.0", CultureInfo.InvariantCulture)).Append(") ").Append(player.Initialized ? player.State.ToString() : "-");
+		}
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
-			sb.Append(" | ").Append(label.name).Append(": \"").Append(label.text).Append('"');
+			if (label.alpha > 0 && !string.IsNullOrEmpty(label.text))
+			{
+				sb.Append(" | ").Append(label.name).Append(": \"").Append(label.text).Append('"');
+			}
+		}
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+		{
+			sb.Append(" | ").Append(slider.name).Append(": ").Append(slider.value.ToString("0.00", CultureInfo.InvariantCulture));
 		}
 		return sb.ToString();
 	}
