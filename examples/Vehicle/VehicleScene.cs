@@ -3,8 +3,8 @@ using Vehicle;
 
 /// <summary>
 /// Builds what the scene and the car prefab would hold: a flat ground box, the skid marks and
-/// wheels renderer, and a rear-wheel-drive car with its body box, centre of mass and four wheels
-/// (each with a mesh whose bounds give the wheel radius).
+/// wheels renderer, and a rear-wheel-drive car with its body box, centre of mass, blob shadow and
+/// four wheels (each with a mesh whose bounds give the wheel radius).
 /// </summary>
 public static class VehicleScene
 {
@@ -47,6 +47,11 @@ public static class VehicleScene
 
 		car.frontWheels = new Transform[] { MakeWheel(carObject, "Wheel FL", -0.8f, 1.3f), MakeWheel(carObject, "Wheel FR", 0.8f, 1.3f) };
 		car.rearWheels = new Transform[] { MakeWheel(carObject, "Wheel RL", -0.8f, -1.3f), MakeWheel(carObject, "Wheel RR", 0.8f, -1.3f) };
+
+		GameObject shadow = new GameObject("Shadow");
+		shadow.transform.parent = carObject.transform;
+		shadow.AddComponent<MeshRenderer>();
+		shadow.AddComponent<FakeCarShadow>();
 
 		car.SetupInputs(InputType.AI);
 		return car;

@@ -12,8 +12,8 @@ namespace Vehicle
 /// </summary>
 public class WheelSim : MonoBehaviour
 {
-	// The curves' values are tenths of a friction coefficient: the default forward peak of 10 grips
-	// with once the wheel's load.
+	// The curves' values are tenths of a friction coefficient: the default forward peak of 10 holds
+	// a force equal to the wheel's load.
 	public const float FrictionValueToCoefficient = 0.1f;
 	// Slip angles and ratios use at least this speed, so they stay finite near standstill.
 	public const float MinSpeedForSlip = 1.0f;
@@ -98,10 +98,6 @@ public class WheelSim : MonoBehaviour
 		float rayStart = radius - suspensionSpring.upperPos;
 		float rayLength = 2.0f * radius - suspensionSpring.upperPos + suspensionSpring.lowerPos;
 		isGrounded = Physics.Raycast(transform.position + rayStart * up, -up, out hit, rayLength);
-		if (!isGrounded)
-		{
-			hit = new RaycastHit();
-		}
 
 		suspension.Update(dt, hit);
 
