@@ -7,5 +7,6 @@ public static class Scenes
 	public static void RegisterAll()
 	{
 		BootScenes.Register();
+		CutsceneScene.Register();
 	}
 }

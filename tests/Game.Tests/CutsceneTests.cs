@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class CutsceneTests
+{
+	// J11: starting level 1-1 plays its cutscene: fade in, the player walks to the mark, says the line from the
+	// localization table while the camera moves, turns round; then the fade to black loads the level through the
+	// loading screen. A held plays it three times as fast.
+	[Fact]
+	public void CutscenePlaysTheTalkAndLoadsTheLevel()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameSetupInfo setup = GameSetupInfo.Instance;
+			setup.levelName = "1-1";
+			setup.LoadNextLevel();
+			EngineHost.Frame();
+			Assert.Equal("c_1-1", EngineHost.CurrentSceneName);
+
+			CutsceneManager cutscene = ObjectTracker.GetObject<CutsceneManager>();
+			LogicPlayer player = cutscene.characters[0];
+			Transform camera = cutscene.cutsceneCamera.transform;
+			string said = null;
+			float xWhenTalking = float.NaN;
+			bool wasInCutscene = false;
+			float facing = 0.0f;
+			float fade = -1.0f;
+			Vector3 cameraPos = Vector3.zero;
+			float fastest = 0.0f;
+			Assert.True(game.RunUntil(() =>
+			{
+				if (game.Loads.Contains("loading"))
+				{
+					return true;
+				}
+				wasInCutscene |= player.State == LogicPlayer.PlayerState.InCutscene;
+				facing = player.transform.localScale.x;
+				cameraPos = camera.position;
+				fade = cutscene.fadeSprite.color.a;
+				fastest = Mathf.Max(fastest, Time.timeScale);
+				// A held speeds the cutscene up once the picture is in.
+				Input.SetKey(KeyCode.LeftControl, !cutscene.fadeSprite.gameObject.activeSelf);
+				SpeechWidget widget = Object.FindObjectOfType<SpeechWidget>();
+				if (widget != null && widget.textLabel.text.Length > (said ?? "").Length)
+				{
+					said = widget.textLabel.text;
+					xWhenTalking = player.transform.position.x;
+				}
+				return false;
+			}, 400));
+
+			Assert.True(wasInCutscene);
+			Assert.Equal("Here we go again. Time to pop some balls!", said);
+			Assert.InRange(xWhenTalking, CutsceneScene.WalkTarget.x - 2.0f, CutsceneScene.WalkTarget.x + 2.0f);
+			Assert.True(facing > 0.0f);
+			Assert.Equal(CutsceneScene.CameraTarget, cameraPos);
+			Assert.InRange(fade, 0.9f, 1.0f);
+			Assert.Equal(3.0f, fastest);
+			Assert.Equal("1-1", setup.levelToLoad);
+			Assert.Empty(EngineHost.Exceptions);
+			Assert.Empty(game.Errors);
+		}
+	}
+}
