@@ -28,7 +28,7 @@ public static class ObjectTracker
 		}
 	}
 
-	/// <summary>The object registered as T, or null; for engine objects that never registered, the first live one in the scenes.</summary>
+	/// <summary>The object registered as T, or null.</summary>
 	public static T GetObject<T>() where T : class
 	{
 		object current;
@@ -40,10 +40,6 @@ public static class ObjectTracker
 				return (T)current;
 			}
 			objects.Remove(typeof(T));
-		}
-		if (typeof(UnityEngine.Object).IsAssignableFrom(typeof(T)))
-		{
-			return UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
 		}
 		return null;
 	}
