@@ -148,6 +148,7 @@ public static class Program
 			sb.Append(" player=(").Append(pos.x.ToString("0.0", CultureInfo.InvariantCulture)).Append(',')
 				.Append(pos.y.ToString("0.0", CultureInfo.InvariantCulture)).Append(") ").Append(player.Initialized ? player.State.ToString() : "-");
 		}
+		sb.Append(LevelScene.StatusText());
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
 			if (label.alpha > 0 && !string.IsNullOrEmpty(label.text))

@@ -7,6 +7,9 @@ public static class Scenes
 	public static void RegisterAll()
 	{
 		BootScenes.Register();
+		MenuScene.Register();
+		LoadingScene.Register();
 		CutsceneScene.Register();
+		LevelScene.Register();
 	}
 }
