@@ -9,7 +9,7 @@ using Xunit;
 public class PlayerControllerTests
 {
 	// Starts level 1-2 (no cutscene before it) as the game does and returns its player once the GameManager has spawned it.
-	static LogicPlayer StartLevel(GameScope game)
+	internal static LogicPlayer StartLevel(GameScope game)
 	{
 		LevelScene.Register();
 		GameSetupInfo.Instance.levelName = "1-2";
@@ -20,7 +20,7 @@ public class PlayerControllerTests
 	}
 
 	// Puts the player on the floor at x, standing still, as a respawn does.
-	static void PlaceOnFloor(LogicPlayer player, float x)
+	internal static void PlaceOnFloor(LogicPlayer player, float x)
 	{
 		player.transform.position = new Vector3(x, LevelScene.FloorY, 0.0f);
 		player.CharController.ResetState();
@@ -29,7 +29,7 @@ public class PlayerControllerTests
 	}
 
 	// Holds key for frames frames, then lets it go.
-	static void Press(KeyCode key, int frames)
+	internal static void Press(KeyCode key, int frames)
 	{
 		Input.SetKey(key, true);
 		EngineHost.Frames(frames);
