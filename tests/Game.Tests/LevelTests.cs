@@ -1,0 +1,367 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// One test for each level job (jobs.md §2, J12-J33) through the game's own classes in the host's level arena
+/// (LevelScene), started as the game starts a level: GameSetupInfo fields set, then the level scene loaded.
+/// </summary>
+public class LevelTests
+{
+	// ---- helpers ----
+
+	/// <summary>Starts the level as the game does and runs its first frame.</summary>
+	static GameManager StartLevel(string levelName)
+	{
+		GameSetupInfo setup = GameSetupInfo.Instance;
+		setup.levelName = levelName;
+		setup.gameType = GameType.StoryMode;
+		Assert.True(EngineHost.LoadFirstScene(levelName));
+		EngineHost.Frame();
+		GameManager gameMgr = ObjectTracker.GetObject<GameManager>();
+		Assert.True(gameMgr.Initialized);
+		return gameMgr;
+	}
+
+	/// <summary>Puts the player standing at x on the floor (or at y) and lets it settle.</summary>
+	static void Place(LogicPlayer player, float x, float y = LevelScene.FloorY)
+	{
+		player.transform.position = new Vector3(x, y, 0.0f);
+		EngineHost.Frames(2);
+	}
+
+	/// <summary>Presses a key for the given frames, then releases it and runs one more frame.</summary>
+	static void Tap(KeyCode key, int frames)
+	{
+		Input.SetKey(key, true);
+		EngineHost.Frames(frames);
+		Input.SetKey(key, false);
+		EngineHost.Frame();
+	}
+
+	static int ActiveHearts(HUD hud)
+	{
+		int count = 0;
+		foreach (UISprite heart in hud.healthImagesParent.GetComponentsInChildren<UISprite>(true))
+		{
+			if (heart.gameObject.activeSelf)
+			{
+				count++;
+			}
+		}
+		return count;
+	}
+
+	/// <summary>The profile as saved on disk.</summary>
+	static UserInfo LoadSavedProfile()
+	{
+		UserInfo saved = new UserInfo();
+		SaveResult result = SaveResult.ErrorReading;
+		UserInfo.Load(saved, InputType.Keyboard, (user, r) => result = r);
+		Assert.Equal(SaveResult.Ok, result);
+		return saved;
+	}
+
+	static void GiveMoney(int coins)
+	{
+		StoryModeInfo story = GameSetupInfo.Instance.userInfo.storyModeInfo;
+		for (int i = 0; i < coins; i++)
+		{
+			story.AcquireCoin();
+		}
+	}
+
+	static List<Ball> LiveBalls(HashSet<Ball> except)
+	{
+		List<Ball> balls = new List<Ball>();
+		foreach (Ball ball in ObjectTracker.GetObject<EnemiesManager>().ActiveBalls)
+		{
+			if (ball != null && ball.gameObject.activeInHierarchy && !except.Contains(ball))
+			{
+				balls.Add(ball);
+			}
+		}
+		return balls;
+	}
+
+	static void AssertClean(GameScope game)
+	{
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.Empty(game.Errors);
+	}
+
+	// ---- J12 ----
+
+	// Starting a level spawns "Player 1" at the spawn point, brings the HUD up with one heart a life and the
+	// money, and saves the story progress (the level played, its chapter unlocked).
+	[Fact]
+	public void StartingALevelSpawnsThePlayerShowsTheHudAndSavesProgress()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GiveMoney(7);
+			GameSetupInfo.Instance.initialLives = 2;
+			GameManager gameMgr = StartLevel("2-3");
+			LogicPlayer player = LevelScene.Player;
+
+			Assert.Equal("Player 1", player.name);
+			Assert.Equal(LevelScene.SpawnPoint.x, player.transform.position.x, 1);
+			Assert.Equal(LogicPlayer.PlayerState.Normal, player.State);
+			Assert.True(gameMgr.Hud.gameObject.activeInHierarchy);
+			Assert.Equal(2, gameMgr.HealthSystem.LivesLeft);
+			Assert.Equal(2, ActiveHearts(gameMgr.Hud));
+			Assert.Equal("x 7", gameMgr.Hud.moneyLabel.text);
+
+			StoryModeInfo saved = LoadSavedProfile().storyModeInfo;
+			Assert.Equal("2-3", saved.LastPlayedLevelName);
+			Assert.Equal(2, saved.UnlockedChapters);
+			Assert.Equal(7, saved.Money);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J17 + J28 ----
+
+	// J14's hook shot that splits the big ball is PlayerControllerTests' path; from there each pop (Ball.HitHook, what
+	// a hook's collision calls) takes every ball down a size, two for one, until none is left. Each ball destroyed
+	// counts in the user's stats, and the 100th unlocks the BallBuster achievement.
+	[Fact]
+	public void PoppingTheBigBallSplitsItDownToNothingAndCountsTheStats()
+	{
+		using (GameScope game = new GameScope())
+		{
+			UserInfo user = GameSetupInfo.Instance.userInfo;
+			user.Stats.ballsDestroyed[(int)BallType.Heavy, (int)BallSize.Big] = 90;
+			StartLevel("1-1");
+			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
+			Ball big = enemies.ActiveBalls.Find(b => b.size == BallSize.Big);
+			HashSet<Ball> others = new HashSet<Ball>(enemies.ActiveBalls);
+			others.Remove(big);
+			EngineHost.Frames(10);
+
+			BallSize[] sizes = { BallSize.Big, BallSize.Medium, BallSize.Small, BallSize.VerySmall };
+			int expected = 1;
+			foreach (BallSize size in sizes)
+			{
+				List<Ball> balls = LiveBalls(others);
+				Assert.Equal(expected, balls.Count);
+				Assert.All(balls, b => Assert.Equal(size, b.size));
+				Assert.All(balls, b => Assert.Equal(BallType.Yellow, b.type));
+				foreach (Ball ball in balls)
+				{
+					Assert.True(ball.HitHook(null));
+				}
+				EngineHost.Frames(10);
+				Assert.Equal(expected, user.Stats.ballsDestroyed[(int)BallType.Yellow, (int)size]);
+				expected *= 2;
+			}
+			Assert.Empty(LiveBalls(others));
+			Assert.Equal(105, user.Stats.TotalBallsDestroyed);
+			Assert.True(user.AchievementsMgr.Achievements[(int)SpheroidsAchievement.BallBuster].Unlocked);
+			Assert.False(user.AchievementsMgr.Achievements[(int)SpheroidsAchievement.BallAnihilation].Unlocked);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J18 ----
+
+	// Ball kinds: a shielded ball hit by a plain hook or dynamite only speeds up (no split, shield kept) until an
+	// electrified hook takes the shield off, and then it splits like the others; two joinable balls side by side
+	// glide together and become one ball a size bigger.
+	[Fact]
+	public void ShieldedBallsNeedAnElectrifiedHookAndJoinableBallsJoin()
+	{
+		using (GameScope game = new GameScope())
+		{
+			StartLevel("1-1");
+			EngineHost.Frames(20);
+			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
+			WeaponsMgr weapons = ObjectTracker.GetObject<WeaponsMgr>();
+			ShieldedBall shielded = (ShieldedBall)enemies.ActiveBalls.Find(b => b.type == BallType.Shielded);
+			int liveBalls = LiveBalls(new HashSet<Ball>()).Count;
+
+			Assert.True(shielded.HitHook(weapons.simpleHookPrefab.GetComponent<Hook>()));
+			Assert.True(shielded.HitHook(null));
+			EngineHost.Frames(5);
+			Assert.True(shielded.gameObject.activeInHierarchy);
+			Assert.True(shielded.ShieldOn);
+			Assert.True(shielded.shield.activeSelf);
+			Assert.Equal(liveBalls, LiveBalls(new HashSet<Ball>()).Count);
+
+			Hook electric = weapons.electricHookPrefab.GetComponent<Hook>();
+			Assert.True(shielded.HitHook(electric));
+			EngineHost.Frames(5);
+			Assert.False(shielded.ShieldOn);
+			Assert.False(shielded.shield.activeSelf);
+			Assert.True(shielded.gameObject.activeInHierarchy);
+			Assert.True(shielded.HitHook(null));
+			EngineHost.Frames(5);
+			Assert.False(shielded.gameObject.activeInHierarchy);
+			Assert.Equal(2, enemies.ActiveBalls.FindAll(b => b.type == BallType.Shielded && b.size == BallSize.Small && b.gameObject.activeInHierarchy).Count);
+
+			List<Ball> joinable = enemies.ActiveBalls.FindAll(b => b.type == BallType.Joinable);
+			Assert.Equal(2, joinable.Count);
+			Assert.All(joinable, b => Assert.Equal(BallSize.Small, b.size));
+			joinable[1].transform.position = joinable[0].transform.position + new Vector3(1.0f, 0.0f, 0.0f);
+			Assert.True(game.RunUntil(() => !joinable[0].gameObject.activeInHierarchy && !joinable[1].gameObject.activeInHierarchy, 60));
+			EngineHost.Frames(20);
+			List<Ball> joined = enemies.ActiveBalls.FindAll(b => b.type == BallType.Joinable && b.gameObject.activeInHierarchy);
+			Assert.Single(joined);
+			Assert.Equal(BallSize.Medium, joined[0].size);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J19 ----
+
+	// Power-ups: the hook breaks the crate, its shield power-up falls on the player and is taken (shield on, counted
+	// in the stats); an extra life adds a heart; a double hook lets two hooks fly at once.
+	[Fact]
+	public void PowerUpsFallOnThePlayerAndTakeEffect()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			HUD hud = gameMgr.Hud;
+			Place(player, LevelScene.DestructiblePlatformX);
+			Tap(KeyCode.LeftShift, 2);
+			Assert.True(game.RunUntil(() => player.ShieldActive, 120));
+			Assert.True(player.shield.gameObject.activeSelf);
+			Assert.Equal(1, GameSetupInfo.Instance.userInfo.Stats.powerUpsAcquired[(int)PowerUpType.Shield]);
+
+			PowerUpManager powerUps = ObjectTracker.GetObject<PowerUpManager>();
+			int lives = gameMgr.HealthSystem.LivesLeft;
+			powerUps.CreateNewPowerUp(PowerUpType.ExtraLife, player.transform.position + new Vector3(0.0f, 15.0f, 0.0f));
+			Assert.True(game.RunUntil(() => gameMgr.HealthSystem.LivesLeft == lives + 1, 60));
+			Assert.Equal(lives + 1, ActiveHearts(hud));
+
+			Assert.Equal(1, player.MaxHooksActive);
+			powerUps.CreateNewPowerUp(PowerUpType.DoubleHook, player.transform.position + new Vector3(0.0f, 15.0f, 0.0f));
+			Assert.True(game.RunUntil(() => player.MaxHooksActive == 2, 60));
+			Assert.Equal(WeaponType.DoubleHook, player.SelectedWeapon);
+			Place(player, LevelScene.SpawnPoint.x);
+			Tap(KeyCode.LeftShift, 2);
+			EngineHost.Frames(3);
+			Tap(KeyCode.LeftShift, 2);
+			Assert.Equal(2, Object.FindObjectsOfType<Hook>().Length);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J20 ----
+
+	// Walking over the coins collects them: money and the HUD count go up by one each.
+	[Fact]
+	public void WalkingOverCoinsRaisesTheMoneyAndHud()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			Input.SetKey(KeyCode.RightArrow, true);
+			EngineHost.Frames(30);
+			Input.SetKey(KeyCode.RightArrow, false);
+			EngineHost.Frames(45);
+
+			Assert.Equal(LevelScene.CoinXs.Length, GameSetupInfo.Instance.userInfo.storyModeInfo.Money);
+			Assert.Equal(LevelScene.CoinXs.Length, gameMgr.CoinsCollected);
+			Assert.Equal("x " + LevelScene.CoinXs.Length, gameMgr.Hud.moneyLabel.text);
+			Assert.Null(Object.FindObjectOfType<Coin>());
+			AssertClean(game);
+		}
+	}
+
+	// ---- J26 ----
+
+	// Start (Return) pauses (pause screen, time stopped); A resumes; Start then Y goes back to the menu through the
+	// loading screen, saving the profile.
+	[Fact]
+	public void PauseResumesAndGoesBackToTheMenuSavingTheProfile()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-2");
+			InGameUIScreen pause = gameMgr.UIManager.GetScreen(InGameUIScreenType.PauseScreen);
+			Tap(KeyCode.Return, 1);
+			EngineHost.Frame();
+			Assert.True(gameMgr.Paused);
+			Assert.True(pause.gameObject.activeInHierarchy);
+			Assert.Equal(0.0f, Time.timeScale);
+
+			Tap(KeyCode.LeftControl, 1);
+			EngineHost.Frame();
+			Assert.False(gameMgr.Paused);
+			Assert.False(pause.gameObject.activeInHierarchy);
+			Assert.Equal(1.0f, Time.timeScale);
+
+			GiveMoney(5);
+			Tap(KeyCode.Return, 1);
+			Assert.True(gameMgr.Paused);
+			Tap(KeyCode.LeftAlt, 1);
+			EngineHost.Frame();
+			Assert.Contains("loading", game.Loads);
+			Assert.Equal(GameConstants.MenusScene, GameSetupInfo.Instance.levelToLoad);
+			Assert.Equal(5, LoadSavedProfile().storyModeInfo.Money);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J27 ----
+
+	// Finishing a level (its only trigger in the code is the Ctrl+Shift+F3 cheat) saves the next level as the story
+	// progress and loads it (through its cutscene); the lives left carry over.
+	[Fact]
+	public void FinishingALevelSavesProgressAndLoadsTheNext()
+	{
+		using (GameScope game = new GameScope())
+		{
+			StartLevel("1-4");
+			Input.SetKey(KeyCode.LeftControl, true);
+			Input.SetKey(KeyCode.LeftShift, true);
+			Tap(KeyCode.F3, 1);
+			Input.SetKey(KeyCode.LeftControl, false);
+			Input.SetKey(KeyCode.LeftShift, false);
+			EngineHost.Frames(2);
+
+			GameSetupInfo setup = GameSetupInfo.Instance;
+			Assert.Equal("2-1", setup.levelName);
+			// 2-1 has a cutscene before it.
+			Assert.Contains("c_2-1", game.Loads);
+			StoryModeInfo saved = LoadSavedProfile().storyModeInfo;
+			Assert.Equal("2-1", saved.LastPlayedLevelName);
+			Assert.Equal(2, saved.UnlockedChapters);
+			Assert.Equal(3, setup.initialLives);
+			// J28: finishing the 4th level of chapter 1 counts in the stats and unlocks the chapter's achievement.
+			UserInfo user = setup.userInfo;
+			Assert.Equal(1, user.Stats.HighestChapterFinished);
+			Assert.True(user.AchievementsMgr.Achievements[(int)SpheroidsAchievement.ChapterOne].Unlocked);
+			Assert.False(user.AchievementsMgr.Achievements[(int)SpheroidsAchievement.ChapterTwo].Unlocked);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J33 ----
+
+	// Ctrl+Shift+F4 adds 1000 coins (money and HUD); Ctrl+Shift+F5 hides and shows the HUD.
+	[Fact]
+	public void CheatsAddCoinsAndToggleTheHud()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			Input.SetKey(KeyCode.LeftControl, true);
+			Input.SetKey(KeyCode.LeftShift, true);
+			Tap(KeyCode.F4, 1);
+			Assert.Equal(1000, GameSetupInfo.Instance.userInfo.storyModeInfo.Money);
+			Assert.Equal("x 1000", gameMgr.Hud.moneyLabel.text);
+
+			Tap(KeyCode.F5, 1);
+			Assert.False(gameMgr.Hud.gameObject.activeSelf);
+			Tap(KeyCode.F5, 1);
+			Assert.True(gameMgr.Hud.gameObject.activeSelf);
+			Input.SetKey(KeyCode.LeftControl, false);
+			Input.SetKey(KeyCode.LeftShift, false);
+			AssertClean(game);
+		}
+	}
+}
