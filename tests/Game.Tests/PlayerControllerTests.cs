@@ -8,10 +8,9 @@ using Xunit;
 /// </summary>
 public class PlayerControllerTests
 {
-	// Starts level 1-2 (no cutscene before it) as the game does and returns its player once the GameManager has spawned it.
+	// Starts level 1-2 (GameScope registers the scene builders) as the game does and returns its player once the GameManager has spawned it.
 	internal static LogicPlayer StartLevel(GameScope game)
 	{
-		LevelScene.Register();
 		GameSetupInfo.Instance.levelName = "1-2";
 		Assert.True(EngineHost.LoadFirstScene("1-2"));
 		Assert.True(game.RunUntil(() => LevelScene.Player != null, 10));
