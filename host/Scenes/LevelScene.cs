@@ -148,7 +148,7 @@ public static class LevelScene
 		}
 	}
 
-	/// <summary>The level part of the host's status line (lives, money, live balls by size, power-up); empty outside a level.</summary>
+	/// <summary>The level part of the host's status line (in-game screen, lives, money, live balls by size, power-up); empty outside a level.</summary>
 	public static string StatusText()
 	{
 		GameManager gameMgr = ObjectTracker.GetObject<GameManager>();
@@ -178,7 +178,16 @@ public static class LevelScene
 		{
 			powerUp += "+shield";
 		}
-		return " lives=" + gameMgr.HealthSystem.LivesLeft + "/" + gameMgr.HealthSystem.MaxLives
+		string screen = "none";
+		foreach (InGameUIScreenType type in System.Enum.GetValues(typeof(InGameUIScreenType)))
+		{
+			InGameUIScreen ui = gameMgr.UIManager.GetScreen(type);
+			if (ui != null && ui.gameObject.activeSelf)
+			{
+				screen = type.ToString();
+			}
+		}
+		return " ui=" + screen + " lives=" + gameMgr.HealthSystem.LivesLeft + "/" + gameMgr.HealthSystem.MaxLives
 			+ " money=" + GameSetupInfo.Instance.userInfo.storyModeInfo.Money
 			+ " balls=B" + bySize[0] + ",M" + bySize[1] + ",S" + bySize[2] + ",VS" + bySize[3]
 			+ " powerup=" + powerUp;
@@ -337,6 +346,7 @@ public static class LevelScene
 			item.priceLabel = Label("Price", item.transform, ShopPrices[i].ToString());
 			item.descriptionLabel = Label("Description", item.transform, ShopDescriptions[i]);
 			item.selectionSprite = Sprite("Selection", item.transform, "selection");
+			shop.items[i] = item;
 		}
 		shop.moneyLabel = Label("ShopMoney", shop.transform, "0");
 
