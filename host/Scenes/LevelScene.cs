@@ -1,6 +1,41 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>The pieces of the level LevelScene built last (LevelScene.Pieces), for tests to reach them directly.</summary>
+public sealed class LevelPieces
+{
+	public GameManager gameManager;
+	public Ball bigBall;
+	/// <summary>The balls of the other pens, in LevelScene.PenKinds order (Joinable: the first of its two Small balls).</summary>
+	public Ball[] penBalls;
+	public Coin[] coins;
+	public SignPost signPost;
+	public ShopMachine shopMachine;
+	public Ladder ladder;
+	public DestructiblePlatform destructiblePlatform;
+	public FixedMagnet fixedMagnet;
+	public MovingMagnet movingMagnet;
+	public Spikey spikey;
+	public MechanicDoor door;
+	public Button doorButton;
+	public Button platformButton;
+	public MovingPlatform buttonPlatform;
+	public MovingPlatform triggerPlatform;
+	public MovingPlatformTriggerConnection platformTrigger;
+	public ConveyorBelt conveyorBelt;
+	public Teleporter teleporterA;
+	public Teleporter teleporterB;
+	public Checkpoint checkpoint;
+	public DeathArea deathArea;
+	public MovingPlatform crusher;
+	public DisableBootsArea disableBootsArea;
+	public CameraPointOfInterest pointOfInterest;
+	public BallShowTrigger ballShowTrigger;
+	public Ball hiddenBall;
+	public Zone zone;
+	public Ball zoneBall;
+}
+
 /// <summary>
 /// The level scenes "x-y" (1-1 … 8-4, from AutogenListActiveScenes): one arena built in code for every
 /// level name. A floor (top at FloorY) runs from ArenaMinX to ArenaMaxX between two walls under a
@@ -9,7 +44,8 @@ using UnityEngine;
 /// raised pens whose floor and walls are on the "DontCollidePlayers" layer: balls bounce on them, the
 /// player walks under them and the hook passes through them, so a ball can be shot from below.
 /// Start a level as the game does (GameSetupInfo.Instance.levelName/gameType, then
-/// EngineHost.LoadFirstScene(name)); the player is LevelScene.Player once the first frame has run.
+/// EngineHost.LoadFirstScene(name)); the player is LevelScene.Player once the first frame has run, and
+/// LevelScene.Pieces holds the pieces built.
 /// </summary>
 public static class LevelScene
 {
@@ -110,6 +146,9 @@ public static class LevelScene
 	public const float MagnetHookSpeed = 100.0f;
 
 	static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+	/// <summary>The pieces of the level built last (set when a level scene is built).</summary>
+	public static LevelPieces Pieces { get; private set; }
 
 	/// <summary>The level names the code can load, in play order.</summary>
 	public static string[] Names
@@ -212,6 +251,7 @@ public static class LevelScene
 			setup.levelName = levelName;
 		}
 
+		Pieces = new LevelPieces();
 		// Managers first: their Awake registers them before the pieces' OnEnable/Start look them up.
 		BootScenes.Make<FadeEffect>("FadeEffect", null);
 		BootScenes.Make<SFXManager>("SFXManager", null).customRestrictions = new SFXManager.SoundTimeRestrictions[0];
@@ -232,6 +272,7 @@ public static class LevelScene
 		gameMgr.spawnPoint = spawn.transform;
 		gameMgr.playerPrefab = LevelPlayerPrefab();
 		gameMgr.nextLevel = NextLevel(levelName);
+		Pieces.gameManager = gameMgr;
 
 		BuildArena();
 		BuildBallPens();
@@ -642,7 +683,8 @@ public static class LevelScene
 	static void BuildBallPens()
 	{
 		Pen("BigBallPen", BigBallPenMinX, BigBallPenMaxX);
-		PlaceBall(BallType.Yellow, BallSize.Big, BigBallStart, PenFloorY);
+		Pieces.bigBall = PlaceBall(BallType.Yellow, BallSize.Big, BigBallStart, PenFloorY);
+		Pieces.penBalls = new Ball[PenKinds.Length];
 		for (int i = 0; i < PenKinds.Length; i++)
 		{
 			BallType type = PenKinds[i];
@@ -651,12 +693,12 @@ public static class LevelScene
 			float x = xMin + 0.5f * PenWidth;
 			if (type == BallType.Joinable)
 			{
-				PlaceBall(type, BallSize.Small, new Vector3(x - 6.0f, PenFloorY + 10.0f, 0.0f), PenFloorY);
+				Pieces.penBalls[i] = PlaceBall(type, BallSize.Small, new Vector3(x - 6.0f, PenFloorY + 10.0f, 0.0f), PenFloorY);
 				PlaceBall(type, BallSize.Small, new Vector3(x + 6.0f, PenFloorY + 10.0f, 0.0f), PenFloorY);
 			}
 			else
 			{
-				PlaceBall(type, BallSize.Medium, new Vector3(x, PenFloorY + 14.0f, 0.0f), PenFloorY);
+				Pieces.penBalls[i] = PlaceBall(type, BallSize.Medium, new Vector3(x, PenFloorY + 14.0f, 0.0f), PenFloorY);
 			}
 		}
 	}
@@ -665,6 +707,7 @@ public static class LevelScene
 
 	static void BuildPieces()
 	{
+		Pieces.coins = new Coin[CoinXs.Length];
 		for (int i = 0; i < CoinXs.Length; i++)
 		{
 			GameObject coin = new GameObject("Coin" + i);
@@ -674,12 +717,13 @@ public static class LevelScene
 			CircleCollider2D col = coin.AddComponent<CircleCollider2D>();
 			col.radius = 1.0f;
 			col.isTrigger = true;
-			coin.AddComponent<Coin>();
+			Pieces.coins[i] = coin.AddComponent<Coin>();
 		}
 
 		SignPost sign = FloorTrigger("SignPost", SignPostX, new Vector2(6.0f, 10.0f), "Triggers").gameObject.AddComponent<SignPost>();
 		sign.messageStr = SignPostMessage;
 		sign.buttonIcon = GamepadButtonType.B;
+		Pieces.signPost = sign;
 
 		ShopMachine shop = FloorTrigger("ShopMachine", ShopMachineX, new Vector2(6.0f, 10.0f), "Triggers").gameObject.AddComponent<ShopMachine>();
 		GameObject indicator = new GameObject("ShopSign");
@@ -687,14 +731,16 @@ public static class LevelScene
 		indicator.transform.localPosition = new Vector3(0.0f, 12.0f, 0.0f);
 		indicator.AddComponent<SpriteRenderer>().sprite = new Sprite();
 		shop.indicatorSign = indicator;
+		Pieces.shopMachine = shop;
 
-		FloorTrigger("Ladder", LadderX, new Vector2(2.0f, LadderTopY - FloorY), "Ladders").gameObject.AddComponent<Ladder>();
+		Pieces.ladder = FloorTrigger("Ladder", LadderX, new Vector2(2.0f, LadderTopY - FloorY), "Ladders").gameObject.AddComponent<Ladder>();
 		Block("Ledge", null, LadderX - 1.0f, LadderTopY - 1.0f, LedgeMaxX, LadderTopY, "Platforms");
 
 		GameObject crate = Object.Instantiate(Prefab("DestructiblePlatform", BuildDestructiblePlatformPrefab));
 		crate.name = "DestructiblePlatform";
 		crate.transform.position = new Vector3(DestructiblePlatformX, DestructiblePlatformTopY - 0.5f, 0.0f);
-		crate.GetComponent<DestructiblePlatform>().powerUpType = PowerUpType.Shield;
+		Pieces.destructiblePlatform = crate.GetComponent<DestructiblePlatform>();
+		Pieces.destructiblePlatform.powerUpType = PowerUpType.Shield;
 
 		BuildMagnets();
 		BuildSpikey();
@@ -733,8 +779,9 @@ public static class LevelScene
 
 	static void BuildMagnets()
 	{
-		Magnet("FixedMagnet", FixedMagnetPos, false);
+		Pieces.fixedMagnet = (FixedMagnet)Magnet("FixedMagnet", FixedMagnetPos, false);
 		MovingMagnet moving = (MovingMagnet)Magnet("MovingMagnet", MovingMagnetFrom, true);
+		Pieces.movingMagnet = moving;
 		Vector3[] points = { MovingMagnetTo, MovingMagnetFrom };
 		moving.waypoints = new MagnetWaypoint[points.Length];
 		for (int i = 0; i < points.Length; i++)
@@ -754,6 +801,7 @@ public static class LevelScene
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>();
 		Spikey spikey = go.AddComponent<Spikey>();
+		Pieces.spikey = spikey;
 		spikey.spikeyMat = new Material(Shader.Find("Sprites/Default"));
 		spikey.eyeRoot = new GameObject("EyeRoot").transform;
 		spikey.eyeRoot.SetParent(go.transform, false);
@@ -817,11 +865,13 @@ public static class LevelScene
 		mechanicDoor.doorVisuals = visuals.transform;
 		mechanicDoor.initialState = MechanicDoor.DoorState.Down;
 		mechanicDoor.upOffset = new Vector3(0.0f, DoorHeight, 0.0f);
-		HangingButton("DoorButton", DoorButtonX, mechanicDoor);
+		Pieces.door = mechanicDoor;
+		Pieces.doorButton = HangingButton("DoorButton", DoorButtonX, mechanicDoor);
 
 		MovingPlatform platform = Platform("ButtonPlatform", ButtonPlatformFrom, ButtonPlatformTo);
 		MovingPlatformButtonConnection connection = platform.gameObject.AddComponent<MovingPlatformButtonConnection>();
-		HangingButton("PlatformButton", PlatformButtonX, connection);
+		Pieces.buttonPlatform = platform;
+		Pieces.platformButton = HangingButton("PlatformButton", PlatformButtonX, connection);
 	}
 
 	static void BuildPlatforms()
@@ -830,9 +880,12 @@ public static class LevelScene
 		MovingPlatformTriggerConnection connection = FloorTrigger("PlatformTrigger", PlatformTriggerX, new Vector2(4.0f, 8.0f), "Triggers").gameObject.AddComponent<MovingPlatformTriggerConnection>();
 		connection.movingPlatform = platform;
 		connection.resetPointOnDeath = true;
+		Pieces.triggerPlatform = platform;
+		Pieces.platformTrigger = connection;
 
 		BoxCollider2D belt = Block("ConveyorBelt", null, ConveyorMinX, FloorY - 10.0f, ConveyorMaxX, FloorY, "Platforms");
-		belt.gameObject.AddComponent<ConveyorBelt>().velocity = ConveyorVelocity;
+		Pieces.conveyorBelt = belt.gameObject.AddComponent<ConveyorBelt>();
+		Pieces.conveyorBelt.velocity = ConveyorVelocity;
 	}
 
 	static Teleporter Teleporter(string name, float x)
@@ -858,16 +911,19 @@ public static class LevelScene
 		Teleporter b = Teleporter("TeleporterB", TeleporterBX);
 		a.otherEnd = b;
 		b.otherEnd = a;
+		Pieces.teleporterA = a;
+		Pieces.teleporterB = b;
 	}
 
 	static void BuildHazards()
 	{
-		FloorTrigger("Checkpoint", CheckpointX, new Vector2(4.0f, 8.0f), "Triggers").gameObject.AddComponent<Checkpoint>();
-		FloorTrigger("DeathArea", 0.5f * (DeathAreaMinX + DeathAreaMaxX), new Vector2(DeathAreaMaxX - DeathAreaMinX, 2.0f), "Triggers").gameObject.AddComponent<DeathArea>();
+		Pieces.checkpoint = FloorTrigger("Checkpoint", CheckpointX, new Vector2(4.0f, 8.0f), "Triggers").gameObject.AddComponent<Checkpoint>();
+		Pieces.deathArea = FloorTrigger("DeathArea", 0.5f * (DeathAreaMinX + DeathAreaMaxX), new Vector2(DeathAreaMaxX - DeathAreaMinX, 2.0f), "Triggers").gameObject.AddComponent<DeathArea>();
 
 		MovingPlatform crusher = Platform("Crusher", CrusherTop, CrusherBottom);
 		crusher.speed = 8.0f;
 		crusher.waitingTimeAtWaypoints = 1.0f;
+		Pieces.crusher = crusher;
 		SquashingZone top = Box("CrusherSquashZone", crusher.transform, CrusherTop + new Vector3(0.0f, -1.0f, 0.0f), new Vector2(7.0f, 1.0f), Vector2.zero, "Triggers", true).gameObject.AddComponent<SquashingZone>();
 		top.isTopZone = true;
 		FloorTrigger("FloorSquashZone", CrusherTop.x, new Vector2(7.0f, 1.0f), "Triggers").gameObject.AddComponent<SquashingZone>();
@@ -875,6 +931,7 @@ public static class LevelScene
 		DisableBootsArea boots = Box("DisableBootsArea", null, new Vector3(0.5f * (DisableBootsMinX + DisableBootsMaxX), 0.5f * (FloorY + CeilingY), 0.0f),
 			new Vector2(DisableBootsMaxX - DisableBootsMinX, CeilingY - FloorY), Vector2.zero, "Triggers", true).gameObject.AddComponent<DisableBootsArea>();
 		boots.bootsDisabledSound = AudioClip.Create("BootsDisabled", 0.3f);
+		Pieces.disableBootsArea = boots;
 
 		CameraPointOfInterest poi = Box("CameraPointOfInterest", null, new Vector3(PointOfInterestX, FloorY + 10.0f, 0.0f), new Vector2(20.0f, 20.0f), Vector2.zero, "Triggers", true)
 			.gameObject.AddComponent<CameraPointOfInterest>();
@@ -885,11 +942,14 @@ public static class LevelScene
 		poi.modifyFieldOfView = true;
 		poi.maxFoVDist = 5.0f;
 		poi.noFoVDist = 30.0f;
+		Pieces.pointOfInterest = poi;
 
 		BallShowTrigger show = FloorTrigger("BallShowTrigger", BallShowTriggerX, new Vector2(4.0f, 10.0f), "Triggers").gameObject.AddComponent<BallShowTrigger>();
 		Pen("ShowBallPen", ShowBallPenMinX, ShowBallPenMinX + PenWidth);
 		Ball hidden = PlaceBall(BallType.Yellow, BallSize.Medium, ShowBallStart, PenFloorY);
 		hidden.showTrigger = show;
+		Pieces.ballShowTrigger = show;
+		Pieces.hiddenBall = hidden;
 	}
 
 	static void BuildZone()
@@ -909,6 +969,7 @@ public static class LevelScene
 			zoneWall.wallCollider = col.gameObject;
 			zone.walls[i] = zoneWall;
 		}
-		PlaceBall(BallType.Yellow, BallSize.Small, ZoneBallStart, FloorY);
+		Pieces.zone = zone;
+		Pieces.zoneBall = PlaceBall(BallType.Yellow, BallSize.Small, ZoneBallStart, FloorY);
 	}
 }
