@@ -23,10 +23,11 @@ public class LevelTests
 		return gameMgr;
 	}
 
-	/// <summary>Puts the player standing at x on the floor (or at y) and lets it settle.</summary>
+	/// <summary>Puts the player standing at x on the floor (or at y), the camera on it as a respawn does, and lets it settle.</summary>
 	static void Place(LogicPlayer player, float x, float y = LevelScene.FloorY)
 	{
 		player.transform.position = new Vector3(x, y, 0.0f);
+		ObjectTracker.GetObject<GameManager>().GameCam.ResetToPlayer();
 		EngineHost.Frames(2);
 	}
 
@@ -82,6 +83,18 @@ public class LevelTests
 			}
 		}
 		return balls;
+	}
+
+	static T Named<T>(string name) where T : Component
+	{
+		foreach (T obj in Object.FindObjectsOfType<T>())
+		{
+			if (obj.name == name)
+			{
+				return obj;
+			}
+		}
+		return null;
 	}
 
 	static void AssertClean(GameScope game)
@@ -267,6 +280,232 @@ public class LevelTests
 			Assert.Equal(LevelScene.CoinXs.Length, gameMgr.CoinsCollected);
 			Assert.Equal("x " + LevelScene.CoinXs.Length, gameMgr.Hud.moneyLabel.text);
 			Assert.Null(Object.FindObjectOfType<Coin>());
+			AssertClean(game);
+		}
+	}
+
+	// ---- J21 (+ J28) ----
+
+	// The shop: Up at the machine opens it (game paused); A on an item the money doesn't cover is refused; with the
+	// money, A asks for confirmation and A buys it (money taken, upgrade on, HUD, profile saved, GoneShopping); an
+	// owned upgrade is refused; B goes back to the game.
+	[Fact]
+	public void ShopPurchaseIsMadeAndSavedAndRefusedWithoutMoney()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GiveMoney(30);
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			InGameUIManager ui = gameMgr.UIManager;
+			InGameUIScreen shop = ui.GetScreen(InGameUIScreenType.ShopScreen);
+			ConfirmSaleScreen confirm = (ConfirmSaleScreen)ui.GetScreen(InGameUIScreenType.ConfirmSaleScreen);
+			StoryModeInfo story = GameSetupInfo.Instance.userInfo.storyModeInfo;
+			Place(player, LevelScene.ShopMachineX);
+			Tap(KeyCode.UpArrow, 2);
+			Assert.True(gameMgr.Paused);
+			Assert.True(shop.gameObject.activeInHierarchy);
+			EngineHost.Frames(20);
+			EngineHost.Frames(1);
+			Assert.Equal(0.0f, Time.timeScale);
+
+			// Focus starts on item 1, the longer stop time (50 coins).
+			Tap(KeyCode.LeftControl, 2);
+			EngineHost.Frames(20);
+			Assert.Contains(game.Logs, l => l.Contains("Unable to do the purchase. Conditions not met"));
+			Assert.False(confirm.gameObject.activeInHierarchy);
+			Assert.Equal(30, story.Money);
+
+			GiveMoney(40);
+			Tap(KeyCode.LeftControl, 2);
+			EngineHost.Frames(20);
+			Assert.True(confirm.gameObject.activeInHierarchy);
+			Assert.Equal("Are you sure you want to purchase " + LevelScene.ShopDescriptions[1] + " for " + LevelScene.ShopPrices[1] + " coins?", confirm.textLabel.text);
+			Tap(KeyCode.LeftControl, 2);
+			EngineHost.Frames(20);
+			Assert.True(shop.gameObject.activeInHierarchy);
+			Assert.Equal(20, story.Money);
+			Assert.True(story.LongStopTimePowerUps);
+			Assert.Equal("x 20", gameMgr.Hud.moneyLabel.text);
+			StoryModeInfo saved = LoadSavedProfile().storyModeInfo;
+			Assert.Equal(20, saved.Money);
+			Assert.True(saved.LongStopTimePowerUps);
+			Assert.True(GameSetupInfo.Instance.userInfo.AchievementsMgr.Achievements[(int)SpheroidsAchievement.GoneShopping].Unlocked);
+
+			GiveMoney(50);
+			Tap(KeyCode.LeftControl, 2);
+			EngineHost.Frames(20);
+			Assert.False(confirm.gameObject.activeInHierarchy);
+			Assert.Equal(70, story.Money);
+
+			Tap(KeyCode.LeftShift, 2);
+			EngineHost.Frames(2);
+			Assert.False(gameMgr.Paused);
+			Assert.False(shop.gameObject.activeInHierarchy);
+			Assert.Equal(1.0f, Time.timeScale);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J22 ----
+
+	// A ball falling on the player knocks it down: a life (and a HUD heart) less, then Recovering, which the balls
+	// pass through. Falling in the death area kills it: it respawns at the spawn point with half the maximum lives.
+	[Fact]
+	public void ABallHitCostsALifeAndDeathRespawnsThePlayer()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			Health health = gameMgr.HealthSystem;
+			Assert.Equal(3, health.LivesLeft);
+			Place(player, 200.0f);
+			GameObject ballObj = ObjectTracker.GetObject<EnemiesManager>().PopBall(BallType.Yellow, BallSize.Small);
+			ballObj.transform.position = player.transform.position + new Vector3(0.0f, 12.0f, 0.0f);
+			ballObj.GetComponent<Ball>().bounceFloor = LevelScene.FloorY;
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Dying, 60));
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Recovering, 180));
+			Assert.Equal(2, health.LivesLeft);
+			Assert.Equal(2, ActiveHearts(gameMgr.Hud));
+			EngineHost.Frames(30);
+			Assert.Equal(LogicPlayer.PlayerState.Recovering, player.State);
+			Assert.Equal(2, health.LivesLeft);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Normal, 240));
+
+			Place(player, 0.5f * (LevelScene.DeathAreaMinX + LevelScene.DeathAreaMaxX));
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Dying, 10));
+			Assert.True(game.RunUntil(() => player.State != LogicPlayer.PlayerState.Dying, 120));
+			Assert.Equal(LevelScene.SpawnPoint.x, player.transform.position.x, 1);
+			Assert.Equal(3, health.LivesLeft);
+			Assert.Equal(3, ActiveHearts(gameMgr.Hud));
+			AssertClean(game);
+		}
+	}
+
+	// ---- J23 ----
+
+	// Hazards: touching Spikey knocks the player down (one life); the crusher closing on the squashing zone below
+	// kills it (respawn at the spawn point, lives back to half the maximum).
+	[Fact]
+	public void SpikeyKnocksThePlayerDownAndTheCrusherKillsIt()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			Health health = gameMgr.HealthSystem;
+			Place(player, LevelScene.SpikeyX - 6.0f);
+			Input.SetKey(KeyCode.RightArrow, true);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Dying, 60));
+			Input.SetKey(KeyCode.RightArrow, false);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Recovering, 180));
+			Assert.Equal(2, health.LivesLeft);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Normal, 240));
+
+			Place(player, LevelScene.CrusherTop.x);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Dying, 300));
+			Assert.True(game.RunUntil(() => player.State != LogicPlayer.PlayerState.Dying, 120));
+			Assert.Equal(LevelScene.SpawnPoint.x, player.transform.position.x, 1);
+			Assert.Equal(3, health.LivesLeft);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J24 ----
+
+	// Entering the zone locks it (walls up and solid, camera fixed on the zone); once its ball is popped to nothing
+	// it finishes: walls down, the camera goes back to the player.
+	[Fact]
+	public void ZoneLocksUntilItsBallsAreGone()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			Zone zone = Object.FindObjectOfType<Zone>();
+			Assert.Equal(Zone.ZoneState.Idle, zone.State);
+			Place(player, LevelScene.ZoneTriggerX);
+			EngineHost.Frames(5);
+			Assert.Equal(Zone.ZoneState.Active, zone.State);
+			Assert.All(zone.walls, w => Assert.Equal(ZoneWall.WallState.Active, w.State));
+			Assert.All(zone.walls, w => Assert.Equal(LayerMask.NameToLayer("Default"), w.wallCollider.layer));
+			Assert.True(game.RunUntil(() => gameMgr.GameCam.State == GameCamera.CameraState.Fixed, 180));
+
+			HashSet<Ball> outside = new HashSet<Ball>(ObjectTracker.GetObject<EnemiesManager>().ActiveBalls.FindAll(b => b.transform.position.x < LevelScene.ZoneMinX));
+			for (int round = 0; round < 2; round++)
+			{
+				foreach (Ball ball in LiveBalls(outside))
+				{
+					ball.HitHook(null);
+				}
+				// A zone finishes after 0.2 s with no balls.
+				EngineHost.Frames(20);
+				Assert.Equal(round == 0 ? Zone.ZoneState.Active : Zone.ZoneState.Finished, zone.State);
+			}
+			Assert.Empty(LiveBalls(outside));
+			Assert.All(zone.walls, w => Assert.Equal(ZoneWall.WallState.Inactive, w.State));
+			Assert.All(zone.walls, w => Assert.Equal(LayerMask.NameToLayer("DontCollidePlayers"), w.wallCollider.layer));
+			Assert.NotEqual(GameCamera.CameraState.Fixed, gameMgr.GameCam.State);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J25 ----
+
+	// A hook shot up at a button presses it: the door it drives slides up, and the other button starts its moving
+	// platform.
+	[Fact]
+	public void HookedButtonsOpenTheDoorAndStartThePlatform()
+	{
+		using (GameScope game = new GameScope())
+		{
+			StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			MechanicDoor door = Object.FindObjectOfType<MechanicDoor>();
+			Transform doorVisuals = door.doorVisuals;
+			float doorY = doorVisuals.position.y;
+			Place(player, LevelScene.DoorButtonX);
+			Tap(KeyCode.LeftShift, 2);
+			Assert.True(game.RunUntil(() => doorVisuals.position.y >= doorY + LevelScene.DoorHeight - 0.01f, 180));
+
+			MovingPlatform platform = Named<MovingPlatform>("ButtonPlatform");
+			EngineHost.Frames(30);
+			Assert.Equal(LevelScene.ButtonPlatformFrom, platform.transform.position);
+			Place(player, LevelScene.PlatformButtonX);
+			Tap(KeyCode.LeftShift, 2);
+			Assert.True(game.RunUntil(() => platform.transform.position.x > LevelScene.ButtonPlatformFrom.x + 2.0f, 120));
+			AssertClean(game);
+		}
+	}
+
+	// Stepping on the trigger starts its platform; the conveyor belt carries a standing player; pushing up in a
+	// teleporter takes the player to the other end, and the ball time comes back to normal.
+	[Fact]
+	public void TriggerPlatformConveyorAndTeleporterMoveThings()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			MovingPlatform platform = Named<MovingPlatform>("TriggerPlatform");
+			EngineHost.Frames(30);
+			Assert.Equal(LevelScene.TriggerPlatformFrom, platform.transform.position);
+			Place(player, LevelScene.PlatformTriggerX);
+			Assert.True(game.RunUntil(() => platform.transform.position.x > LevelScene.TriggerPlatformFrom.x + 2.0f, 120));
+
+			Place(player, LevelScene.ConveyorMinX + 4.0f);
+			float x0 = player.transform.position.x;
+			EngineHost.Frames(30);
+			Assert.InRange(player.transform.position.x - x0, 3.0f, 7.0f);
+
+			Place(player, LevelScene.TeleporterAX);
+			Input.SetKey(KeyCode.UpArrow, true);
+			Assert.True(game.RunUntil(() => gameMgr.BallTimeScale < 1.0f, 30));
+			Input.SetKey(KeyCode.UpArrow, false);
+			Assert.True(game.RunUntil(() => Mathf.Abs(player.transform.position.x - LevelScene.TeleporterBX) < 0.5f
+				&& player.State == LogicPlayer.PlayerState.Normal, 240));
+			Assert.Equal(1.0f, gameMgr.BallTimeScale);
 			AssertClean(game);
 		}
 	}
