@@ -70,7 +70,7 @@ public static class LevelScene
 	public const float BigBallPenMinX = 26.0f;
 	public const float BigBallPenMaxX = 56.0f;
 	public static readonly Vector3 BigBallStart = new Vector3(41.0f, 40.0f, 0.0f);
-	/// <summary>Pens of the other kinds, PenWidth wide each from KindPensMinX, in this order (Joinable holds two Small balls, the others one Medium).</summary>
+	/// <summary>Pens of the other kinds, PenWidth wide each from KindPensMinX, in this order (Joinable holds two Small balls, SingleHit its one-pop ball, the others one Medium).</summary>
 	public static readonly BallType[] PenKinds = { BallType.Heavy, BallType.Joinable, BallType.Armoured, BallType.Fast, BallType.Shielded, BallType.SingleHit };
 	public const float KindPensMinX = 70.0f;
 	public const float PenWidth = 30.0f;
@@ -473,6 +473,10 @@ public static class LevelScene
 	/// <summary>The ball prefab of a type and size (SingleHit has one, whatever the size).</summary>
 	public static GameObject BallPrefab(BallType type, BallSize size)
 	{
+		if (type == BallType.SingleHit)
+		{
+			size = BallSize.VerySmall;
+		}
 		return Prefab("Ball" + type + size, () => BuildBallPrefab(type, size));
 	}
 
@@ -520,6 +524,13 @@ public static class LevelScene
 
 		int s = (int)size;
 		float radius = BallRadius[s];
+		if (type == BallType.SingleHit)
+		{
+			// One pop and gone: it is VerySmall (no split) but as big as a Medium ball.
+			size = BallSize.VerySmall;
+			radius = BallRadius[(int)BallSize.Medium];
+			s = (int)BallSize.Medium;
+		}
 		ball.type = type;
 		ball.size = size;
 		ball.radius = radius;
@@ -673,9 +684,9 @@ public static class LevelScene
 	public static Ball PlaceBall(BallType type, BallSize size, Vector3 pos, float bounceFloor)
 	{
 		GameObject go = Object.Instantiate(BallPrefab(type, size));
-		go.name = type + "Ball" + size;
 		go.transform.position = pos;
 		Ball ball = go.GetComponent<Ball>();
+		go.name = type + "Ball" + ball.size;
 		ball.bounceFloor = bounceFloor;
 		return ball;
 	}
