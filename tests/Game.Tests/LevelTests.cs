@@ -579,6 +579,182 @@ public class LevelTests
 		}
 	}
 
+	// ---- J29 ----
+
+	// Music: the menu plays the menu theme; the cutscene before 2-1 pauses it; the level plays chapter 2's theme
+	// (the music manager carried over from the menu).
+	[Fact]
+	public void MusicGoesFromTheMenuThemeThroughTheCutsceneToTheChapterTheme()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameSetupInfo setup = GameSetupInfo.Instance;
+			setup.userInfo.RewiredPlayer = null;
+			Assert.True(EngineHost.LoadFirstScene(MenuScene.Name));
+			EngineHost.Frames(2);
+			MusicManager music = MusicManager.Instance;
+			AudioSource source = music.GetComponentInChildren<AudioSource>();
+			Assert.Equal("MenuTheme", source.clip.name);
+			Assert.True(source.isPlaying);
+
+			// As the play screen starts a level (MenuSceneController.StartPlaying).
+			setup.userInfo.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
+			setup.levelName = "2-1";
+			setup.gameType = GameType.StoryMode;
+			setup.LoadNextLevel();
+			EngineHost.Frames(2);
+			Assert.Equal("c_2-1", EngineHost.CurrentSceneName);
+			Assert.True(music.Paused);
+			Assert.False(source.isPlaying);
+			Assert.Same(music, MusicManager.Instance);
+
+			CutsceneManager cutscene = ObjectTracker.GetObject<CutsceneManager>();
+			Input.SetKey(KeyCode.LeftControl, true);
+			Assert.True(game.RunUntil(() => game.Loads.Contains("loading"), 400));
+			Input.SetKey(KeyCode.LeftControl, false);
+			Assert.True(game.RunUntil(() => LevelScene.Player != null, 60));
+			EngineHost.Frames(2);
+			Assert.Equal("Chapter2Theme", source.clip.name);
+			Assert.True(source.isPlaying);
+			Assert.False(music.Paused);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J30 ----
+
+	// Sound effects: each ball pop plays its pop sound through the SFX pool, pitched up 0.05 a pop; at most two of
+	// one clip start in a quarter second; a sound frees its pool item when its clip has played.
+	[Fact]
+	public void BallPopSoundsRiseInPitchAndAreThrottled()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
+			SFXManager sfx = ObjectTracker.GetObject<SFXManager>();
+			EngineHost.Frames(10);
+			Ball big = enemies.ActiveBalls.Find(b => b.size == BallSize.Big);
+			AudioClip bigPop = big.ballPopSound;
+			big.HitHook(null);
+			EngineHost.Frame();
+			List<AudioSource> playing = Playing(sfx, bigPop);
+			Assert.Single(playing);
+			Assert.Equal(1.0f, playing[0].pitch, 3);
+
+			EngineHost.Frames(20);
+			List<Ball> medium = enemies.ActiveBalls.FindAll(b => b.size == BallSize.Medium && b.type == BallType.Yellow
+				&& b.transform.position.x < LevelScene.BigBallPenMaxX + 5.0f && b.gameObject.activeInHierarchy);
+			Assert.Equal(2, medium.Count);
+			AudioClip mediumPop = medium[0].ballPopSound;
+			medium[0].HitHook(null);
+			medium[1].HitHook(null);
+			EngineHost.Frames(20);
+			List<Ball> small = enemies.ActiveBalls.FindAll(b => b.size == BallSize.Small && b.type == BallType.Yellow
+				&& b.transform.position.x < LevelScene.BigBallPenMaxX + 5.0f && b.gameObject.activeInHierarchy);
+			Assert.Equal(4, small.Count);
+			AudioClip smallPop = small[0].ballPopSound;
+			for (int i = 0; i < 3; i++)
+			{
+				small[i].HitHook(null);
+			}
+			EngineHost.Frame();
+			List<AudioSource> smallSounds = Playing(sfx, smallPop);
+			Assert.Equal(2, smallSounds.Count);
+			smallSounds.Sort((a, b) => a.pitch.CompareTo(b.pitch));
+			Assert.Equal(1.15f, smallSounds[0].pitch, 3);
+			Assert.Equal(1.2f, smallSounds[1].pitch, 3);
+			Assert.Equal(1.3f, gameMgr.BallPopPitch, 3);
+
+			EngineHost.Frames(30);
+			Assert.Empty(Playing(sfx, smallPop));
+			AssertClean(game);
+		}
+	}
+
+	static List<AudioSource> Playing(SFXManager sfx, AudioClip clip)
+	{
+		List<AudioSource> sources = new List<AudioSource>();
+		foreach (AudioSource source in sfx.GetComponentsInChildren<AudioSource>(true))
+		{
+			if (source.isPlaying && source.clip == clip)
+			{
+				sources.Add(source);
+			}
+		}
+		return sources;
+	}
+
+	// ---- J31 ----
+
+	// The camera follows the walking player, keeping it within its dead zone, and a point of interest pulls it and
+	// widens its field of view.
+	[Fact]
+	public void CameraFollowsThePlayerAndAPointOfInterestPullsIt()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			GameCamera cam = gameMgr.GameCam;
+			Place(player, 100.0f);
+			EngineHost.Frames(30);
+			float camX0 = cam.transform.position.x;
+			Input.SetKey(KeyCode.RightArrow, true);
+			EngineHost.Frames(60);
+			Input.SetKey(KeyCode.RightArrow, false);
+			EngineHost.Frames(30);
+			Assert.Equal(GameCamera.CameraState.FollowPlayer, cam.State);
+			Assert.True(player.transform.position.x > 120.0f);
+			Assert.True(cam.transform.position.x > camX0 + 15.0f);
+			Assert.InRange(cam.transform.position.x - player.transform.position.x, -cam.maxMovementOffset.x - 0.5f, cam.maxMovementOffset.x + 0.5f);
+
+			float fov = cam.Cam.fieldOfView;
+			Assert.Equal(cam.DefaultFieldOfView, fov);
+			Place(player, LevelScene.PointOfInterestX - 2.0f);
+			EngineHost.Frames(60);
+			Assert.True(cam.Cam.fieldOfView > fov + 1.0f);
+			AssertClean(game);
+		}
+	}
+
+	// ---- J32 ----
+
+	// Time bending: a ball pop slows the game for a moment; the stop-time power-up freezes the balls (HUD icon,
+	// desaturated picture) for its 3 s, then they move again.
+	[Fact]
+	public void BallPopsSlowTimeAndStopTimeFreezesTheBalls()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
+			EngineHost.Frames(10);
+			Ball big = enemies.ActiveBalls.Find(b => b.size == BallSize.Big);
+			big.HitHook(null);
+			EngineHost.Frame();
+			Assert.Equal(big.deathSlowDownTimeScale, Time.timeScale, 3);
+			Assert.True(game.RunUntil(() => Time.timeScale == 1.0f, 20));
+
+			Ball ball = enemies.ActiveBalls.Find(b => b.type == BallType.Heavy);
+			PowerUpManager powerUps = ObjectTracker.GetObject<PowerUpManager>();
+			powerUps.CreateNewPowerUp(PowerUpType.StopTime, player.transform.position + new Vector3(0.0f, 15.0f, 0.0f));
+			Assert.True(game.RunUntil(() => gameMgr.BallTimeScale == 0.0f, 60));
+			Assert.True(gameMgr.Hud.powerUpImages[(int)PowerUpType.StopTime].gameObject.activeSelf);
+			Assert.True(gameMgr.GameCam.DesaturationFX.enabled);
+			Vector3 frozen = ball.transform.position;
+			EngineHost.Frames(60);
+			Assert.Equal(frozen, ball.transform.position);
+			Assert.True(game.RunUntil(() => gameMgr.BallTimeScale == 1.0f, 150));
+			Assert.False(gameMgr.GameCam.DesaturationFX.enabled);
+			Assert.False(gameMgr.Hud.powerUpImages[(int)PowerUpType.StopTime].gameObject.activeSelf);
+			EngineHost.Frames(10);
+			Assert.NotEqual(frozen, ball.transform.position);
+			AssertClean(game);
+		}
+	}
+
 	// ---- J33 ----
 
 	// Ctrl+Shift+F4 adds 1000 coins (money and HUD); Ctrl+Shift+F5 hides and shows the HUD.
