@@ -133,6 +133,45 @@ public class LevelTests
 		}
 	}
 
+	// ---- J16 ----
+
+	// (Putting the boots on and walking on the ceiling is PlayerControllerTests' path.) The boots drain their energy,
+	// shown on the HUD bar; the boots-off area turns them off and the player falls back; they can't go on again
+	// until the energy has recharged.
+	[Fact]
+	public void BootsDrainEnergyAndTheBootsOffAreaTurnsThemOff()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			Place(player, LevelScene.DisableBootsMinX - 10.0f);
+			Tap(KeyCode.LeftAlt, 2);
+			Assert.True(player.BootsActive);
+			EngineHost.Frames(60);
+			Assert.InRange(player.Energy, 0.7f, 0.78f);
+			Assert.Equal(player.Energy, gameMgr.Hud.EnergyValue);
+			Assert.True(game.RunUntil(() => player.CharController.Grounded, 60));
+			Assert.Equal(LevelScene.CeilingY, player.transform.position.y, 1);
+
+			Input.SetKey(KeyCode.RightArrow, true);
+			Assert.True(game.RunUntil(() => !player.BootsActive, 60));
+			Input.SetKey(KeyCode.RightArrow, false);
+			Assert.True(player.transform.position.x >= LevelScene.DisableBootsMinX - 2.5f);
+			Assert.Equal(1.0f, player.CharController.GravityMultiplier);
+			Assert.True(game.RunUntil(() => player.CharController.Grounded, 120));
+			Assert.Equal(LevelScene.FloorY, player.transform.position.y, 1);
+
+			Place(player, LevelScene.SpawnPoint.x);
+			float energy = player.Energy;
+			Assert.True(energy < 1.0f);
+			Tap(KeyCode.LeftAlt, 2);
+			Assert.False(player.BootsActive);
+			Assert.True(player.Energy > energy);
+			AssertClean(game);
+		}
+	}
+
 	// ---- J17 + J28 ----
 
 	// J14's hook shot that splits the big ball is PlayerControllerTests' path; from there each pop (Ball.HitHook, what
