@@ -598,6 +598,13 @@ public static class LevelScene
 			visuals.layer = go.layer;
 			visuals.transform.SetParent(go.transform, false);
 			visuals.AddComponent<SpriteRenderer>().sprite = new Sprite();
+			if (type == PowerUpType.DestroyAllBalls)
+			{
+				// The blast area around the pickup: twice the 35-unit reach of the dynamite.
+				DottedLineSquare square = BootScenes.Make<DottedLineSquare>("BlastArea", go.transform);
+				square.mat = new Material(Shader.Find("Sprites/Default"));
+				square.size = new Vector2(70.0f, 70.0f);
+			}
 			return go;
 		});
 	}
