@@ -55,6 +55,15 @@ public static class CutsceneScene
 	/// <summary>Builds the cutscene named name in the scene being loaded.</summary>
 	public static CutsceneManager Build(string name)
 	{
+		GameSetupInfo setup = GameSetupInfo.Instance;
+		if (string.IsNullOrEmpty(setup.levelName))
+		{
+			// Started straight from this scene (host --scene): the level it goes before comes next, and the
+			// localization table is loaded as the intro would have.
+			setup.levelName = name.Substring(2);
+			Localization.LoadCSV(BootScenes.Localization);
+		}
+
 		BootScenes.Make<SFXManager>("SFXManager", null);
 		BootScenes.Make<FadeEffect>("FadeEffect", null);
 		BuildSpeechManager();
