@@ -62,4 +62,41 @@ public class CutsceneTests
 			Assert.Empty(game.Errors);
 		}
 	}
+
+	// Start (Return) skips the cutscene, but only once it runs: pressed during the fade from black it is ignored;
+	// pressed while the player walks, the fade to black starts at once and the level loads, the line never said.
+	[Fact]
+	public void StartSkipsTheRunningCutscene()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameSetupInfo setup = GameSetupInfo.Instance;
+			setup.levelName = "3-1";
+			setup.LoadNextLevel();
+			EngineHost.Frame();
+			CutsceneManager cutscene = ObjectTracker.GetObject<CutsceneManager>();
+			LogicPlayer player = cutscene.characters[0];
+
+			Input.SetKey(KeyCode.Return, true);
+			EngineHost.Frames(10);
+			Input.SetKey(KeyCode.Return, false);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.InCutscene, 90));
+			Assert.True(cutscene.fadeSprite.color.a < 0.01f);
+
+			Input.SetKey(KeyCode.Return, true);
+			EngineHost.Frame();
+			Input.SetKey(KeyCode.Return, false);
+			Assert.True(cutscene.fadeSprite.gameObject.activeSelf);
+			bool talked = false;
+			Assert.True(game.RunUntil(() =>
+			{
+				talked |= Object.FindObjectOfType<SpeechWidget>() != null;
+				return game.Loads.Contains("loading");
+			}, 90));
+			Assert.False(talked);
+			Assert.Equal("3-1", setup.levelToLoad);
+			Assert.Empty(EngineHost.Exceptions);
+			Assert.Empty(game.Errors);
+		}
+	}
 }
