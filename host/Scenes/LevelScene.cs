@@ -372,11 +372,13 @@ public static class LevelScene
 		hud.signPostMessage = Label("SignPostMessage", hud.signPostParent, string.Empty);
 		hud.moneyLabel = Label("Money", hud.transform, "x 0");
 
+		// Every screen but the HUD starts hidden; InGameUIManager.Init finds them anyway and shows the first one.
 		PauseScreen pause = BootScenes.Make<PauseScreen>("PauseScreen", root);
+		pause.gameObject.SetActive(false);
 		Label("PauseLabel", pause.transform, "PAUSED (A: resume, Y: menu)");
 
 		ShopScreen shop = BootScenes.Make<ShopScreen>("ShopScreen", root);
-		// Inactive until the manager shows it, so OnEnable runs once the shop data exists.
+		// Its OnEnable needs the shop data, which ShopScreen.Init creates.
 		shop.gameObject.SetActive(false);
 		shop.shopItemsPrefab = Prefab("ShopItemsInfo", BuildShopItemsPrefab);
 		for (int i = 0; i < shop.items.Length; i++)
@@ -397,6 +399,7 @@ public static class LevelScene
 		confirm.iconTexture = BootScenes.Make<UITexture>("ConfirmIcon", confirm.transform);
 
 		ControllerDisconnectedScreen disconnected = BootScenes.Make<ControllerDisconnectedScreen>("ControllerDisconnectedScreen", root);
+		disconnected.gameObject.SetActive(false);
 		Label("DisconnectedLabel", disconnected.transform, "Controller disconnected: press Return");
 	}
 
