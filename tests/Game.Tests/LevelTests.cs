@@ -584,6 +584,42 @@ public class LevelTests
 		}
 	}
 
+	// A lost controller (the flag the platform layer sets) brings up its screen, the game stopped; Return (Join Game)
+	// takes the keyboard back and leaves the game on the pause screen. A sign-out (the other flag) goes to the
+	// menu's join screen through the loading screen, without saving.
+	[Fact]
+	public void ControllerLostWaitsForAJoinAndSignOutGoesToTheJoinScreen()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-3");
+			GameSetupInfo setup = GameSetupInfo.Instance;
+			InGameUIManager ui = gameMgr.UIManager;
+			setup.wantsToGoToControllerDisconnectedScreen = true;
+			EngineHost.Frames(2);
+			Assert.False(setup.wantsToGoToControllerDisconnectedScreen);
+			Assert.True(ui.GetScreen(InGameUIScreenType.ControllerDisconnected).gameObject.activeInHierarchy);
+			Assert.True(gameMgr.Paused);
+			Assert.Equal(0.0f, Time.timeScale);
+
+			Tap(KeyCode.Return, 2);
+			Assert.True(ui.GetScreen(InGameUIScreenType.PauseScreen).gameObject.activeInHierarchy);
+			Assert.False(ui.GetScreen(InGameUIScreenType.ControllerDisconnected).gameObject.activeInHierarchy);
+			Assert.Same(Rewired.ReInput.players.GetPlayer(0), setup.userInfo.RewiredPlayer);
+			Assert.Equal(InputType.Keyboard, setup.DefaultInputType);
+			Assert.True(gameMgr.Paused);
+
+			System.IO.File.Delete(game.ProfilePath);
+			setup.wantsToGoBackToInitialScreen = true;
+			EngineHost.Frames(2);
+			Assert.Contains("loading", game.Loads);
+			Assert.True(setup.goToInitialScreen);
+			Assert.Equal(GameConstants.MenusScene, setup.levelToLoad);
+			Assert.False(System.IO.File.Exists(game.ProfilePath));
+			AssertClean(game);
+		}
+	}
+
 	// ---- J27 ----
 
 	// Finishing a level (its only trigger in the code is the Ctrl+Shift+F3 cheat) saves the next level as the story
