@@ -549,6 +549,27 @@ public class LevelTests
 		}
 	}
 
+	// A sign post shows its localized hint and button icon on the HUD while the player stands by it.
+	[Fact]
+	public void SignPostShowsItsHintWhileThePlayerStandsByIt()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			HUD hud = gameMgr.Hud;
+			Assert.False(hud.signPostParent.gameObject.activeSelf);
+			Place(player, LevelScene.SignPostX);
+			Assert.True(hud.signPostParent.gameObject.activeSelf);
+			Assert.Equal(Localization.Get(LevelScene.SignPostMessage), hud.signPostMessage.text);
+			Assert.Equal(HUD.GetSpriteNameFromButtonType(GamepadButtonType.B, InputType.Keyboard), hud.signPostIcon.spriteName);
+			Assert.NotEqual(string.Empty, hud.signPostIcon.spriteName);
+			Place(player, LevelScene.SignPostX - 20.0f);
+			Assert.False(hud.signPostParent.gameObject.activeSelf);
+			AssertClean(game);
+		}
+	}
+
 	// ---- J26 ----
 
 	// Start (Return) pauses (pause screen, time stopped); A resumes; Start then Y goes back to the menu through the
