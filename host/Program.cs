@@ -58,7 +58,11 @@ public static class Program
 
 		Scenes.RegisterAll();
 		EngineHost.Log = line => Console.WriteLine("[frame " + EngineHost.FrameCount + "] LOG: " + line);
-		EngineHost.SceneLoaded += (name, mode) => Console.WriteLine("[frame " + EngineHost.FrameCount + "] scene loaded: " + name + " (" + mode + ")");
+		EngineHost.SceneLoaded += (name, mode) =>
+		{
+			Console.WriteLine("[frame " + EngineHost.FrameCount + "] scene loaded: " + name + " (" + mode + ")");
+			switchedScene |= mode == LoadSceneMode.Single;
+		};
 		if (!EngineHost.LoadFirstScene(scene))
 		{
 			return 1;
@@ -71,9 +75,9 @@ public static class Program
 			{
 				input.Apply(frame);
 			}
-			string[] scenesBefore = EngineHost.LoadedSceneNames;
+			switchedScene = false;
 			EngineHost.Frame();
-			roots = ReportDestroyedRoots(roots, scenesBefore);
+			roots = ReportDestroyedRoots(roots);
 			ReportScreenChange();
 			if (frame % StatusEvery == 0)
 			{
@@ -87,13 +91,14 @@ public static class Program
 		return 0;
 	}
 
+	/// <summary>Set when a single-mode scene load happened during the current frame.</summary>
+	static bool switchedScene;
+
 	/// <summary>Prints the scene-root objects that went away during a frame with no single-mode scene switch.</summary>
-	static HashSet<GameObject> ReportDestroyedRoots(HashSet<GameObject> before, string[] scenesBefore)
+	static HashSet<GameObject> ReportDestroyedRoots(HashSet<GameObject> before)
 	{
 		HashSet<GameObject> now = new HashSet<GameObject>(EngineHost.RootObjects(), ReferenceEqualityComparer.Instance);
-		string[] scenesNow = EngineHost.LoadedSceneNames;
-		bool switched = scenesBefore.Length > 0 && Array.IndexOf(scenesNow, scenesBefore[0]) < 0;
-		if (!switched)
+		if (!switchedScene)
 		{
 			foreach (GameObject go in before)
 			{
