@@ -64,7 +64,7 @@ public static class CutsceneScene
 			Localization.LoadCSV(BootScenes.Localization);
 		}
 
-		BootScenes.Make<SFXManager>("SFXManager", null);
+		BootScenes.Make<SFXManager>("SFXManager", null).customRestrictions = new SFXManager.SoundTimeRestrictions[0];
 		BootScenes.Make<FadeEffect>("FadeEffect", null);
 		BuildSpeechManager();
 
