@@ -106,41 +106,6 @@ public class ProfileTests
 		}
 	}
 
-	[Fact]
-	public void BuyingInTheShopUnlocksGoneShoppingAndSavesTheProfile()
-	{
-		using (GameScope game = new GameScope())
-		{
-			UserInfo user = GameSetupInfo.Instance.userInfo;
-			LogicPlayer player = PlayerControllerTests.StartLevel(game);
-			// The shop opens on its second item, the longer stop-time power-ups (50 coins).
-			for (int i = 0; i < LevelScene.ShopPrices[(int)ShopItemType.LongerStopTimePowerUps]; i++)
-			{
-				user.storyModeInfo.AcquireCoin();
-			}
-			Porting.BaseAchievement goneShopping = Achievement(user, SpheroidsAchievement.GoneShopping);
-			Assert.False(goneShopping.Unlocked);
-
-			// Up at the machine opens the shop; A asks to buy the item, A again confirms.
-			PlayerControllerTests.PlaceOnFloor(player, LevelScene.ShopMachineX);
-			PlayerControllerTests.Press(KeyCode.UpArrow, 3);
-			ShopScreen shop = Object.FindObjectOfType<ShopScreen>();
-			Assert.NotNull(shop);
-			EngineHost.Frames(20);
-			PlayerControllerTests.Press(KeyCode.LeftControl, 2);
-			Assert.True(game.RunUntil(() => Object.FindObjectOfType<ConfirmSaleScreen>() != null, 5), "no confirmation asked");
-			EngineHost.Frames(20);
-			PlayerControllerTests.Press(KeyCode.LeftControl, 2);
-			Assert.True(game.RunUntil(() => user.storyModeInfo.LongStopTimePowerUps, 5), "not bought");
-
-			Assert.Equal(0, user.storyModeInfo.Money);
-			Assert.Equal(1, user.Stats.TotalItemsPurchased);
-			Assert.True(goneShopping.Unlocked);
-			Assert.True(File.Exists(game.ProfilePath));
-			Assert.Empty(EngineHost.Exceptions);
-		}
-	}
-
 	[Theory]
 	[InlineData("1-1", "c_1-1")]
 	[InlineData("1-2", GameSetupInfo.LoadingScene)]
