@@ -274,6 +274,27 @@ public class MenuTests
 		}
 	}
 
+	// J9: when the platform signs the user out, the menu shows the signed-out notice (the player stops), and
+	// Escape goes on to the join screen.
+	[Fact]
+	public void SignedOutNoticeGoesToTheJoinScreen()
+	{
+		using (GameScope game = new GameScope())
+		{
+			MenuManager menu = StartMenu(true);
+			WaitForScreen(game, menu, ScreenType.Invalid);
+			GameSetupInfo.Instance.wantsToGoBackToInitialScreen = true;
+			GameSetupInfo.Instance.goToUserSignedOutScreen = true;
+			WaitForScreen(game, menu, ScreenType.UserSigendOutScreen);
+			Assert.False(GameSetupInfo.Instance.wantsToGoBackToInitialScreen);
+			Assert.False(Hub.Player.enabled);
+
+			Press(KeyCode.Escape);
+			WaitForScreen(game, menu, ScreenType.InitialScreen);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
 	// J10: the loading screen shows a celebrity sentence and fills its bar while the level loads, then pauses
 	// the game behind "press A" (the Return key's icon for a keyboard user) until Return is pressed.
 	[Fact]
