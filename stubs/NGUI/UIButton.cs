@@ -11,7 +11,6 @@ public class UIButton : UIWidgetContainer
 
 	private bool mIsEnabled = true;
 	private Color mDefaultColor = Color.white;
-	private bool mIsHovered;
 
 	/// <summary>
 	/// Whether the button takes clicks; false while the component itself is disabled.
@@ -31,14 +30,6 @@ public class UIButton : UIWidgetContainer
 		set { mDefaultColor = value; }
 	}
 
-	/// <summary>
-	/// The last OnHover state (the highlight NGUI would show).
-	/// </summary>
-	public bool isHovered
-	{
-		get { return mIsHovered; }
-	}
-
 	protected virtual void OnEnable()
 	{
 		// NGUI refreshes the button's visual state here; there is nothing to draw.
@@ -46,7 +37,7 @@ public class UIButton : UIWidgetContainer
 
 	public void OnHover(bool isOver)
 	{
-		mIsHovered = isOver;
+		// NGUI would show or drop the highlight here; there is nothing to draw.
 	}
 
 	public void OnClick()

@@ -5,8 +5,8 @@ namespace Rewired
 {
 	/// <summary>
 	/// Every player reads the keyboard (DefaultKeyboardLayout) plus the joysticks assigned to it.
-	/// Map enabling is recorded only and does not filter input: the game asks for the same
-	/// action names whichever map is on.
+	/// Map enabling does not filter input: the game asks for the same action names whichever
+	/// map is on.
 	/// </summary>
 	public class Player
 	{
@@ -183,34 +183,17 @@ namespace Rewired
 			}
 
 			/// <summary>
-			/// Records which map categories are loaded and enabled per controller type.
+			/// Map loading and enabling change nothing: every player reads the same action names
+			/// whichever map is on.
 			/// </summary>
 			public class MapHelper
 			{
-				private readonly Dictionary<string, bool> mEnabled = new Dictionary<string, bool>();
-
 				public void LoadMap(ControllerType controllerType, int controllerId, string categoryName, string layoutName, bool startEnabled)
 				{
-					mEnabled[MapKey(controllerType, categoryName)] = startEnabled;
 				}
 
 				public void SetMapsEnabled(bool state, ControllerType controllerType, string categoryName)
 				{
-					mEnabled[MapKey(controllerType, categoryName)] = state;
-				}
-
-				/// <summary>
-				/// Stand-in only: the last state loaded or set for the category; false if never.
-				/// </summary>
-				public bool IsMapEnabled(ControllerType controllerType, string categoryName)
-				{
-					bool state;
-					return mEnabled.TryGetValue(MapKey(controllerType, categoryName), out state) && state;
-				}
-
-				private static string MapKey(ControllerType controllerType, string categoryName)
-				{
-					return controllerType + "/" + categoryName;
 				}
 			}
 		}

@@ -9,9 +9,7 @@ namespace UnityEngine
 		Default = 0,
 		Once = 1,
 		Clamp = 1,
-		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
+		Loop = 2
 	}
 
 	/// <summary>The play state of one clip of an Animation component.</summary>
@@ -28,7 +26,7 @@ namespace UnityEngine
 		/// <summary>Seconds.</summary>
 		public float length { get; }
 
-		/// <summary>Seconds into the clip; beyond the length while a Loop or PingPong clip keeps playing.</summary>
+		/// <summary>Seconds into the clip; beyond the length while a Loop clip keeps playing.</summary>
 		public float time { get; set; }
 
 		/// <summary>Negative plays backwards.</summary>
@@ -48,7 +46,7 @@ namespace UnityEngine
 	/// Clips are added by the scene builder with AddClip(name, length). Playing clips of an enabled component on an
 	/// active object advance by scaled time × their speed once per frame after Update (LoopHooks.StepMedia). With
 	/// wrapMode Once, Clamp or Default a clip stops when it reaches its end in the direction it plays (time ≥ length,
-	/// or time ≤ 0 when played backwards) and is rewound to 0; Loop, PingPong and ClampForever play until stopped.
+	/// or time ≤ 0 when played backwards) and is rewound to 0; Loop plays until stopped.
 	/// </summary>
 	public sealed class Animation : Behaviour
 	{

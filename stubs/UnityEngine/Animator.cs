@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator (current state, time in state, per-state lengths and stored parameters; poses nothing), AnimatorStateInfo, AnimatorClipInfo and AnimationClip.
+// Stand-in for the Unity engine: Animator (current state, time in state and per-state lengths; poses nothing), AnimatorStateInfo, AnimatorClipInfo and AnimationClip.
 using System;
 using System.Collections.Generic;
 
@@ -18,11 +18,8 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		readonly string stateName;
-
-		internal AnimatorStateInfo(string stateName, float length, float normalizedTime)
+		internal AnimatorStateInfo(float length, float normalizedTime)
 		{
-			this.stateName = stateName;
 			this.length = length;
 			this.normalizedTime = normalizedTime;
 		}
@@ -32,11 +29,6 @@ namespace UnityEngine
 
 		/// <summary>Time in the state over its length: 1 after one pass, and it keeps growing after that.</summary>
 		public float normalizedTime { get; }
-
-		public bool IsName(string name)
-		{
-			return stateName != null && stateName == name;
-		}
 	}
 
 	public struct AnimatorClipInfo
@@ -47,7 +39,6 @@ namespace UnityEngine
 		}
 
 		public AnimationClip clip { get; }
-		public float weight { get { return 1.0f; } }
 	}
 
 	/// <summary>
@@ -67,15 +58,11 @@ namespace UnityEngine
 		string[] stateNames = new string[0];
 		float[] stateLengths = new float[0];
 
-		// Play state (null: the default state) and parameters; not carried over by Instantiate.
+		// Play state (null: the default state); not carried over by Instantiate.
 		[NonSerialized]
 		string currentState;
 		[NonSerialized]
 		float timeInState;
-		[NonSerialized]
-		Dictionary<string, bool> bools;
-		[NonSerialized]
-		Dictionary<string, float> floats;
 
 		public float speed { get; set; } = 1.0f;
 
@@ -129,10 +116,10 @@ namespace UnityEngine
 			string state = CurrentState;
 			if (state == null)
 			{
-				return new AnimatorStateInfo(null, 0.0f, 0.0f);
+				return new AnimatorStateInfo(0.0f, 0.0f);
 			}
 			float length = StateLength(state);
-			return new AnimatorStateInfo(state, length, length > 0.0f ? timeInState / length : 1.0f);
+			return new AnimatorStateInfo(length, length > 0.0f ? timeInState / length : 1.0f);
 		}
 
 		/// <summary>One clip named as the current state, or none before any state exists.</summary>
@@ -146,36 +133,14 @@ namespace UnityEngine
 			return new AnimatorClipInfo[] { new AnimatorClipInfo(new AnimationClip(state, StateLength(state))) };
 		}
 
+		/// <summary>Parameters only drive transitions and poses, which the stand-in does not have: nothing reads them.</summary>
 		public void SetBool(string name, bool value)
 		{
-			if (bools == null)
-			{
-				bools = new Dictionary<string, bool>();
-			}
-			bools[name] = value;
 		}
 
-		/// <summary>The value last set, false if none was.</summary>
-		public bool GetBool(string name)
-		{
-			bool value;
-			return bools != null && bools.TryGetValue(name, out value) && value;
-		}
-
+		/// <summary>As SetBool.</summary>
 		public void SetFloat(string name, float value)
 		{
-			if (floats == null)
-			{
-				floats = new Dictionary<string, float>();
-			}
-			floats[name] = value;
-		}
-
-		/// <summary>The value last set, 0 if none was.</summary>
-		public float GetFloat(string name)
-		{
-			float value;
-			return floats != null && floats.TryGetValue(name, out value) ? value : 0.0f;
 		}
 
 		string CurrentState

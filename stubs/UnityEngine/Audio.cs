@@ -7,8 +7,7 @@ namespace UnityEngine
 	public enum AudioRolloffMode
 	{
 		Logarithmic = 0,
-		Linear = 1,
-		Custom = 2
+		Linear = 1
 	}
 
 	public sealed class AudioClip : Object
@@ -118,11 +117,6 @@ namespace UnityEngine
 			{
 				paused = true;
 			}
-		}
-
-		public void UnPause()
-		{
-			paused = false;
 		}
 
 		void Advance(float unscaledDt)

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Camera (settings stored and read back, nothing drawn), CameraClearFlags and DepthTextureMode.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,26 +7,18 @@ namespace UnityEngine
 	{
 		Skybox = 1,
 		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		Depth = 3
 	}
 
 	[Flags]
 	public enum DepthTextureMode
 	{
 		None = 0,
-		Depth = 1,
-		DepthNormals = 2,
-		MotionVectors = 4
+		Depth = 1
 	}
 
 	public sealed class Camera : Behaviour
 	{
-		// Enabled cameras on active objects, in the order they were enabled.
-		[NonSerialized]
-		static readonly List<Camera> live = new List<Camera>();
-
 		public float fieldOfView { get; set; } = 60.0f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000.0f;
@@ -51,26 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>
-		/// The first enabled camera on an active object whose GameObject is named "Main Camera" (the stand-in has no
-		/// tags, so the name of Unity's default MainCamera object stands for the tag); failing that, the first enabled
-		/// camera, in the order the cameras were enabled; null when there is none.
-		/// </summary>
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in live)
-				{
-					if (c.gameObject.name == "Main Camera")
-					{
-						return c;
-					}
-				}
-				return live.Count > 0 ? live[0] : null;
-			}
-		}
-
 		/// <summary>Copies every camera setting, the world pose and the layer of the other camera, as Unity does.</summary>
 		public void CopyFrom(Camera other)
 		{
@@ -86,16 +57,6 @@ namespace UnityEngine
 			transform.position = other.transform.position;
 			transform.rotation = other.transform.rotation;
 			gameObject.layer = other.gameObject.layer;
-		}
-
-		void OnEnable()
-		{
-			live.Add(this);
-		}
-
-		void OnDisable()
-		{
-			live.Remove(this);
 		}
 	}
 }

@@ -85,15 +85,5 @@ namespace UnityEngine
 		{
 			return Coroutines.Start(this, routine);
 		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutines.Stop(routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.StopAll(this);
-		}
 	}
 }

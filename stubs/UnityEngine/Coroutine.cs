@@ -51,25 +51,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void Stop(Coroutine c)
-		{
-			if (c != null)
-			{
-				c.done = true;
-			}
-		}
-
-		internal static void StopAll(MonoBehaviour owner)
-		{
-			foreach (Coroutine c in running)
-			{
-				if (ReferenceEquals(c.owner, owner))
-				{
-					c.done = true;
-				}
-			}
-		}
-
 		/// <summary>Resumes every coroutine whose wait is over (after Update each frame).</summary>
 		internal static void RunAll()
 		{

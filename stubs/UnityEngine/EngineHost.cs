@@ -51,11 +51,6 @@ namespace UnityEngine
 			SceneRegistry.Register(name, build);
 		}
 
-		public static bool HasScene(string name)
-		{
-			return SceneRegistry.Has(name);
-		}
-
 		/// <summary>Loads a scene at once, in single mode, outside any frame; false (and an error logged) when unknown.</summary>
 		public static bool LoadFirstScene(string name)
 		{

@@ -31,26 +31,9 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 
-		public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldLastFrame.Contains(key); }
-
 		public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && heldLastFrame.Contains(key); }
 
 		public static bool anyKey { get { return held.Count > 0; } }
-
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach (KeyCode k in held)
-				{
-					if (!heldLastFrame.Contains(k))
-					{
-						return true;
-					}
-				}
-				return false;
-			}
-		}
 
 		public static float GetAxisRaw(string axisName)
 		{

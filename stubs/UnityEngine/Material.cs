@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
-		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector2> textureOffsets = new Dictionary<string, Vector2>();
@@ -21,7 +20,6 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			floats = new Dictionary<string, float>(source.floats);
 			colors = new Dictionary<string, Color>(source.colors);
 			textures = new Dictionary<string, Texture>(source.textures);
 			textureOffsets = new Dictionary<string, Vector2>(source.textureOffsets);
@@ -43,16 +41,9 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
+		/// <summary>Nothing is drawn, so no shader reads a float property.</summary>
 		public void SetFloat(string propertyName, float value)
 		{
-			floats[propertyName] = value;
-		}
-
-		/// <summary>The value last set, 0 if none was.</summary>
-		public float GetFloat(string propertyName)
-		{
-			float value;
-			return floats.TryGetValue(propertyName, out value) ? value : 0.0f;
 		}
 
 		public void SetColor(string propertyName, Color color)

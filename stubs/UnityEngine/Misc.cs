@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public string text { get { return content; } }
 
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
-
 		public override string ToString()
 		{
 			return content;

@@ -71,11 +71,6 @@ namespace UnityEngine
 			PlayerLoop.RequestDestroy(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			PlayerLoop.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;

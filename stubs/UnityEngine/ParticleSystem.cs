@@ -70,8 +70,6 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying { get { return playState == PlayState.Playing; } }
-		public bool isPaused { get { return playState == PlayState.Paused; } }
-		public bool isStopped { get { return playState == PlayState.Stopped; } }
 		public int particleCount { get { return count; } }
 
 		/// <summary>Starts from the beginning when stopped, resumes when paused.</summary>

@@ -33,13 +33,11 @@ namespace UnityEngine
 	{
 		internal Vector3 contactPoint;
 		internal Vector3 contactNormal;
-		internal Collider thisColliderRef;
 		internal Collider otherColliderRef;
 
 		public Vector3 point { get { return contactPoint; } }
 		/// <summary>Points out of the other collider, towards the object receiving the message.</summary>
 		public Vector3 normal { get { return contactNormal; } }
-		public Collider thisCollider { get { return thisColliderRef; } }
 		public Collider otherCollider { get { return otherColliderRef; } }
 	}
 

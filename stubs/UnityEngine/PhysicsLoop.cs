@@ -342,7 +342,7 @@ namespace UnityEngine
 					pair.points.Clear();
 					foreach (Contact k in found)
 					{
-						pair.points.Add(new ContactPoint { contactPoint = k.point, contactNormal = k.normal, thisColliderRef = mine, otherColliderRef = other });
+						pair.points.Add(new ContactPoint { contactPoint = k.point, contactNormal = k.normal, otherColliderRef = other });
 						contacts.Add(k);
 					}
 					current.Add(pair);
@@ -444,7 +444,7 @@ namespace UnityEngine
 			ContactPoint[] forOther = new ContactPoint[forBody.Length];
 			for (int i = 0; i < forBody.Length; i++)
 			{
-				forOther[i] = new ContactPoint { contactPoint = forBody[i].point, contactNormal = -forBody[i].normal, thisColliderRef = p.other, otherColliderRef = p.bodyBox };
+				forOther[i] = new ContactPoint { contactPoint = forBody[i].point, contactNormal = -forBody[i].normal, otherColliderRef = p.bodyBox };
 			}
 			if (!p.body.destroyed && p.body.gameObject.activeInHierarchy)
 			{

@@ -7,9 +7,7 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode
 	{
 		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
+		On = 1
 	}
 }
 
@@ -45,16 +43,6 @@ namespace UnityEngine
 					sortingLayers.Add(value);
 				}
 				sortingLayerID = id;
-			}
-		}
-
-		public Material sharedMaterial
-		{
-			get { return currentMaterial; }
-			set
-			{
-				currentMaterial = value;
-				materialInstanced = false;
 			}
 		}
 

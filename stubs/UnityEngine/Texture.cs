@@ -3,11 +3,7 @@ namespace UnityEngine
 {
 	public enum RenderTextureFormat
 	{
-		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
-		Default = 7,
-		DefaultHDR = 9
+		Default = 7
 	}
 
 	public class Texture : Object
