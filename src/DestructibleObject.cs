@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// A pooled object that hooks can hit and destroy. On destruction it may drop a power-up.
 /// </summary>

@@ -4,8 +4,8 @@ using UnityEngine;
 /// Full-screen pixelation used as a transition: StartPixelization coarsens the picture from
 /// normal pixels to pixelSize-wide blocks over a duration, StartDepixelization goes back, and each
 /// calls its callback when done. It runs on unscaled time, so it works while the game time is
-/// stopped (the player's death freezes it). The current block size is what the image effect
-/// renders with.
+/// stopped (the player's death freezes it). This build has no image effect to draw the blocks, so
+/// only the timing and the callbacks remain.
 /// </summary>
 public class FadeEffect : MonoBehaviour
 {
@@ -13,9 +13,6 @@ public class FadeEffect : MonoBehaviour
 
 	private static FadeEffect instance;
 
-	private float fromPixelSize = 1.0f;
-	private float toPixelSize = 1.0f;
-	private float currentPixelSize = 1.0f;
 	private float duration;
 	private float timer;
 	private bool fading;
@@ -40,22 +37,14 @@ public class FadeEffect : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Size in screen pixels of the blocks the picture is drawn with; 1 means no pixelation.
-	/// </summary>
-	public float CurrentPixelSize
-	{
-		get { return currentPixelSize; }
-	}
-
 	public void StartPixelization(int pixelSize, float duration, FadeFinishedDelegate onFinished)
 	{
-		StartFade(1.0f, pixelSize, duration, onFinished);
+		StartFade(duration, onFinished);
 	}
 
 	public void StartDepixelization(int pixelSize, float duration, FadeFinishedDelegate onFinished)
 	{
-		StartFade(pixelSize, 1.0f, duration, onFinished);
+		StartFade(duration, onFinished);
 	}
 
 	private void Awake()
@@ -82,10 +71,7 @@ public class FadeEffect : MonoBehaviour
 		}
 
 		timer += Time.unscaledDeltaTime;
-		float t = duration > 0.0f ? Mathf.Clamp01(timer / duration) : 1.0f;
-		currentPixelSize = Mathf.Lerp(fromPixelSize, toPixelSize, t);
-
-		if (t >= 1.0f)
+		if (timer >= duration)
 		{
 			fading = false;
 			// Cleared before the call: the callback may start the next fade.
@@ -98,11 +84,8 @@ public class FadeEffect : MonoBehaviour
 		}
 	}
 
-	private void StartFade(float from, float to, float duration, FadeFinishedDelegate onFinished)
+	private void StartFade(float duration, FadeFinishedDelegate onFinished)
 	{
-		fromPixelSize = from;
-		toPixelSize = to;
-		currentPixelSize = from;
 		this.duration = duration;
 		this.onFinished = onFinished;
 		timer = 0.0f;

@@ -1,11 +1,8 @@
 /// <summary>
 /// The game's log: messages carry a channel and a level and go to the engine's Debug log.
-/// Messages below <see cref="minLevel"/> are dropped.
 /// </summary>
 public static class Logger
 {
-	public static LogLevel minLevel = LogLevel.Verbose;
-
 	public static void Log(string message)
 	{
 		Write(LogLevel.Info, null, message);
@@ -43,10 +40,6 @@ public static class Logger
 
 	static void Write(LogLevel level, LogChannels? channel, string message)
 	{
-		if (level < minLevel)
-		{
-			return;
-		}
 		string text = channel.HasValue ? "[" + channel.Value + "] " + message : message;
 		switch (level)
 		{

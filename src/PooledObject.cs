@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Base of objects that live in a GameObjectPool. Pool is null for an object placed in the scene
 /// that no pool adopted.
@@ -20,13 +18,6 @@ public class PooledObject : ResetteableComp
 	public virtual void Init(GameObjectPool pool)
 	{
 		this.pool = pool;
-	}
-
-	/// <summary>
-	/// Called by the pool each time the object is popped for reuse.
-	/// </summary>
-	public override void Reset()
-	{
 	}
 
 	/// <summary>

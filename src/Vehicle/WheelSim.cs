@@ -204,8 +204,7 @@ public class WheelSim : MonoBehaviour
 		}
 
 		// Sideways: the curve at the slip angle, against the sideways speed, never more than stops it.
-		float slipAngleSpeed = Mathf.Max(Mathf.Abs(groundFwdSpeed), MinSpeedForSlip);
-		slipAngle = Mathf.Atan2(groundSideSpeed, slipAngleSpeed);
+		slipAngle = Mathf.Atan2(groundSideSpeed, slipSpeed);
 		float sideForce = -Mathf.Sign(groundSideSpeed) * sidewaysFriction.Evaluate(slipAngle) * FrictionValueToCoefficient * load;
 		float maxSideForce = wheelShareMass * Mathf.Abs(groundSideSpeed) / dt;
 		sideForce = Mathf.Clamp(sideForce, -maxSideForce, maxSideForce);
