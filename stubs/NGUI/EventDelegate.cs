@@ -1,4 +1,4 @@
-// Stand-in for NGUI: EventDelegate, one entry of a widget's callback list (a delegate, or a target and method name; a clone keeps a target inside the cloned hierarchy remapped).
+// Stand-in for NGUI: EventDelegate, one entry of a widget's callback list (a target and method name; a clone keeps a target inside the cloned hierarchy remapped).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,15 +13,9 @@ public class EventDelegate
 	public MonoBehaviour target;
 	public string methodName;
 
-	private Action mCallback;
-
+	/// <summary>Used by Instantiate, which deep-copies callback lists through a parameterless constructor.</summary>
 	public EventDelegate()
 	{
-	}
-
-	public EventDelegate(Action call)
-	{
-		mCallback = call;
 	}
 
 	public EventDelegate(MonoBehaviour target, string methodName)
@@ -32,11 +26,6 @@ public class EventDelegate
 
 	public bool Execute()
 	{
-		if (mCallback != null)
-		{
-			mCallback();
-			return true;
-		}
 		if (target == null || string.IsNullOrEmpty(methodName))
 		{
 			return false;

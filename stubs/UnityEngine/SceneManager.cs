@@ -28,16 +28,6 @@ namespace UnityEngine.SceneManagement
 			SceneRegistry.Request(sceneName, LoadSceneMode.Single, false);
 		}
 
-		public static void LoadScene(string sceneName, LoadSceneMode mode)
-		{
-			SceneRegistry.Request(sceneName, mode, false);
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return SceneRegistry.Request(sceneName, LoadSceneMode.Single, true);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			return SceneRegistry.Request(sceneName, mode, true);
