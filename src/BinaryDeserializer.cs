@@ -122,35 +122,17 @@ public class BinaryDeserializer : IBasicDeserializer
 
 	public bool Deserialize(string key, ref int value)
 	{
-		object stored;
-		if (values.TryGetValue(key, out stored) && stored is int)
-		{
-			value = (int)stored;
-			return true;
-		}
-		return false;
+		return Read(key, ref value);
 	}
 
 	public bool Deserialize(string key, ref float value)
 	{
-		object stored;
-		if (values.TryGetValue(key, out stored) && stored is float)
-		{
-			value = (float)stored;
-			return true;
-		}
-		return false;
+		return Read(key, ref value);
 	}
 
 	public bool Deserialize(string key, ref bool value)
 	{
-		object stored;
-		if (values.TryGetValue(key, out stored) && stored is bool)
-		{
-			value = (bool)stored;
-			return true;
-		}
-		return false;
+		return Read(key, ref value);
 	}
 
 	public bool Deserialize(string key, ISerializable child)
@@ -161,5 +143,16 @@ public class BinaryDeserializer : IBasicDeserializer
 			return false;
 		}
 		return child.Deserialize(sub);
+	}
+
+	private bool Read<T>(string key, ref T value)
+	{
+		object stored;
+		if (values.TryGetValue(key, out stored) && stored is T)
+		{
+			value = (T)stored;
+			return true;
+		}
+		return false;
 	}
 }

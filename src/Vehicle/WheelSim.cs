@@ -179,10 +179,7 @@ public class WheelSim : MonoBehaviour
 			// follows the torques on it.
 			slipRatio = (angularVelocity * radius - groundFwdSpeed) / slipSpeed;
 			fwdForce = Mathf.Sign(slipRatio) * forwardFriction.Evaluate(slipRatio) * FrictionValueToCoefficient * load;
-			float inertia = 0.5f * wheelMass * radius * radius;
-			float brakeTorque = BrakeTorque + HandBrakeTorque;
-			angularVelocity += (MotorTorque - fwdForce * radius) / inertia * dt;
-			angularVelocity = ApplyBrakeToSpin(angularVelocity, brakeTorque / inertia * dt);
+			SpinWheel(MotorTorque - fwdForce * radius, dt);
 
 			// The curve is steep below its peak, so the spin is not integrated there: the wheel
 			// grips again once the demand fits under the peak, and otherwise stays at the peak
@@ -229,14 +226,20 @@ public class WheelSim : MonoBehaviour
 		body.AddForceAtPosition(fwdForce * forward + sideForce * right, hit.point, ForceMode.Force);
 	}
 
-	// Brakes slow the wheel's spin by up to the given change, but never reverse it.
-	static float ApplyBrakeToSpin(float angularVelocity, float maxChange)
+	// The torque speeds up the wheel's spin; then the brakes slow it, but never reverse it.
+	void SpinWheel(float torque, float dt)
 	{
-		if (Mathf.Abs(angularVelocity) <= maxChange)
+		float inertia = 0.5f * wheelMass * radius * radius;
+		angularVelocity += torque / inertia * dt;
+		float maxBrakeChange = (BrakeTorque + HandBrakeTorque) / inertia * dt;
+		if (Mathf.Abs(angularVelocity) <= maxBrakeChange)
 		{
-			return 0.0f;
+			angularVelocity = 0.0f;
 		}
-		return angularVelocity - Mathf.Sign(angularVelocity) * maxChange;
+		else
+		{
+			angularVelocity -= Mathf.Sign(angularVelocity) * maxBrakeChange;
+		}
 	}
 
 	void UpdateWheelInAir(float dt)
@@ -251,10 +254,7 @@ public class WheelSim : MonoBehaviour
 		wheelSlipping = false;
 
 		// In the air only the motor and the brakes turn the wheel.
-		float inertia = 0.5f * wheelMass * radius * radius;
-		float brakeTorque = BrakeTorque + HandBrakeTorque;
-		angularVelocity += MotorTorque / inertia * dt;
-		angularVelocity = ApplyBrakeToSpin(angularVelocity, brakeTorque / inertia * dt);
+		SpinWheel(MotorTorque, dt);
 	}
 
 	void UpdateSkidmarks(Car car, float dt)
