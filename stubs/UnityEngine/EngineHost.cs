@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		/// <summary>The real time one Frame() advances by default.</summary>
+		/// <summary>The real time one Frame() advances by.</summary>
 		public const float DefaultStep = 1f / 60f;
 
 		static readonly List<Exception> exceptions = new List<Exception>();
@@ -65,12 +65,7 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			Frame(DefaultStep);
-		}
-
-		public static void Frame(float realStep)
-		{
-			PlayerLoop.RunFrame(realStep);
+			PlayerLoop.RunFrame(DefaultStep);
 		}
 
 		public static void Frames(int count)

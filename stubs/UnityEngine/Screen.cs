@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 
 		public override string ToString()
 		{
@@ -17,11 +16,11 @@ namespace UnityEngine
 	{
 		static readonly Resolution[] modes =
 		{
-			new Resolution { width = 1024, height = 768, refreshRate = 60 },
-			new Resolution { width = 1280, height = 720, refreshRate = 60 },
-			new Resolution { width = 1366, height = 768, refreshRate = 60 },
-			new Resolution { width = 1600, height = 900, refreshRate = 60 },
-			new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+			new Resolution { width = 1024, height = 768 },
+			new Resolution { width = 1280, height = 720 },
+			new Resolution { width = 1366, height = 768 },
+			new Resolution { width = 1600, height = 900 },
+			new Resolution { width = 1920, height = 1080 },
 		};
 
 		public static int width { get; private set; } = 1280;
@@ -29,7 +28,7 @@ namespace UnityEngine
 		public static bool fullScreen { get; set; }
 
 		/// <summary>The mode the display runs in (the window's size in this stand-in).</summary>
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 
 		public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
 

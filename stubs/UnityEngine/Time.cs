@@ -27,8 +27,6 @@ namespace UnityEngine
 		/// <summary>Scaled time since start; inside FixedUpdate, the fixed clock.</summary>
 		public static float time { get { return inFixedStep ? fixedTimeValue : scaledTime; } }
 
-		public static float unscaledTime { get; private set; }
-
 		public static float realtimeSinceStartup { get; private set; }
 
 		public static int frameCount { get; private set; }
@@ -38,7 +36,6 @@ namespace UnityEngine
 		internal static void Advance(float realStep)
 		{
 			unscaledDeltaTime = realStep;
-			unscaledTime += realStep;
 			realtimeSinceStartup += realStep;
 			frameDelta = System.Math.Min(realStep, maximumDeltaTime) * scale;
 			scaledTime += frameDelta;
@@ -53,7 +50,6 @@ namespace UnityEngine
 			fixedTimeValue = 0;
 			scaledTime = 0;
 			unscaledDeltaTime = 0;
-			unscaledTime = 0;
 			realtimeSinceStartup = 0;
 			frameCount = 0;
 			fixedDeltaTime = 0.02f;
