@@ -9,9 +9,9 @@ using UnityEngine;
 /// </summary>
 public static class BackgroundController
 {
-	public const float ForegroundDepth = 0.0f;
-	public const float BackgroundDepth = 50.0f;
-	public const float PlanesSplitDepth = 30.0f;
+	private const float ForegroundDepth = 0.0f;
+	private const float BackgroundDepth = 50.0f;
+	private const float PlanesSplitDepth = 30.0f;
 
 	public static bool IsBackground(Vector3 position)
 	{

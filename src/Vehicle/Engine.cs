@@ -111,7 +111,7 @@ public class Engine
 	}
 
 	// Full-throttle torque at the given rpm.
-	public float EngineTorque(float atRpm)
+	float EngineTorque(float atRpm)
 	{
 		float fraction;
 		if (atRpm < peakTorqueRpm)

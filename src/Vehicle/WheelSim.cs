@@ -14,9 +14,9 @@ public class WheelSim : MonoBehaviour
 {
 	// The curves' values are tenths of a friction coefficient: the default forward peak of 10 holds
 	// a force equal to the wheel's load.
-	public const float FrictionValueToCoefficient = 0.1f;
+	const float FrictionValueToCoefficient = 0.1f;
 	// Slip angles and ratios use at least this speed, so they stay finite near standstill.
-	public const float MinSpeedForSlip = 1.0f;
+	const float MinSpeedForSlip = 1.0f;
 
 	public SuspensionDesc suspensionSpring = SuspensionDesc.DefaultSuspension;
 	public WheelSlipFrictionCurveDesc forwardFriction;
