@@ -6,24 +6,17 @@ namespace Rewired
 	public class Controller
 	{
 		private readonly int mId;
-		private readonly string mName;
 		private readonly ControllerType mType;
 
-		public Controller(int id, string name, ControllerType type)
+		public Controller(int id, ControllerType type)
 		{
 			mId = id;
-			mName = name;
 			mType = type;
 		}
 
 		public int id
 		{
 			get { return mId; }
-		}
-
-		public string name
-		{
-			get { return mName; }
 		}
 
 		public ControllerType type
@@ -41,8 +34,8 @@ namespace Rewired
 		private readonly Dictionary<string, bool> mButtons = new Dictionary<string, bool>();
 		private readonly Dictionary<string, float> mAxes = new Dictionary<string, float>();
 
-		public Joystick(int id, string name)
-			: base(id, name, ControllerType.Joystick)
+		public Joystick(int id)
+			: base(id, ControllerType.Joystick)
 		{
 		}
 

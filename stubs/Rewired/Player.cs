@@ -10,27 +10,13 @@ namespace Rewired
 	/// </summary>
 	public class Player
 	{
-		private readonly int mId;
-		private readonly string mName;
 		private readonly bool mIsSystem;
 		private readonly ControllerHelper mControllers;
 
-		internal Player(int id, string name, bool isSystem)
+		internal Player(bool isSystem)
 		{
-			mId = id;
-			mName = name;
 			mIsSystem = isSystem;
 			mControllers = new ControllerHelper(this);
-		}
-
-		public int id
-		{
-			get { return mId; }
-		}
-
-		public string name
-		{
-			get { return mName; }
 		}
 
 		public ControllerHelper controllers
@@ -120,14 +106,6 @@ namespace Rewired
 			public MapHelper maps
 			{
 				get { return mMaps; }
-			}
-
-			/// <summary>
-			/// The joysticks assigned to this player.
-			/// </summary>
-			public IList<Joystick> Joysticks
-			{
-				get { return mJoysticks.AsReadOnly(); }
 			}
 
 			internal List<Joystick> joystickList

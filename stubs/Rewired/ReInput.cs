@@ -23,24 +23,12 @@ namespace Rewired
 		public static event System.Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 
 		/// <summary>
-		/// Stand-in only: calls the ControllerConnectedEvent handlers with args.
-		/// </summary>
-		public static void RaiseControllerConnectedEvent(ControllerStatusChangedEventArgs args)
-		{
-			System.Action<ControllerStatusChangedEventArgs> handlers = ControllerConnectedEvent;
-			if (handlers != null)
-			{
-				handlers(args);
-			}
-		}
-
-		/// <summary>
 		/// Player 0 and the system player, the same objects on every call.
 		/// </summary>
 		public class PlayerHelper
 		{
-			private readonly Player mPlayer0 = new Player(0, "Player0", false);
-			private readonly Player mSystemPlayer = new Player(SystemPlayerId, "System", true);
+			private readonly Player mPlayer0 = new Player(false);
+			private readonly Player mSystemPlayer = new Player(true);
 
 			internal PlayerHelper()
 			{
@@ -82,7 +70,7 @@ namespace Rewired
 		/// </summary>
 		public class ControllerHelper
 		{
-			private readonly Controller mKeyboard = new Controller(0, "Keyboard", ControllerType.Keyboard);
+			private readonly Controller mKeyboard = new Controller(0, ControllerType.Keyboard);
 			private readonly List<Joystick> mJoysticks = new List<Joystick>();
 
 			internal ControllerHelper()
@@ -119,16 +107,20 @@ namespace Rewired
 			/// ControllerConnectedEvent for it. Connecting an id again returns the joystick already
 			/// there and raises nothing.
 			/// </summary>
-			public Joystick ConnectJoystick(int joystickId, string name)
+			public Joystick ConnectJoystick(int joystickId)
 			{
 				Joystick joystick = GetJoystick(joystickId);
 				if (joystick != null)
 				{
 					return joystick;
 				}
-				joystick = new Joystick(joystickId, name);
+				joystick = new Joystick(joystickId);
 				mJoysticks.Add(joystick);
-				RaiseControllerConnectedEvent(new ControllerStatusChangedEventArgs(name, joystickId, ControllerType.Joystick));
+				System.Action<ControllerStatusChangedEventArgs> handlers = ControllerConnectedEvent;
+				if (handlers != null)
+				{
+					handlers(new ControllerStatusChangedEventArgs(joystickId, ControllerType.Joystick));
+				}
 				return joystick;
 			}
 		}

@@ -8,20 +8,16 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Clamp = 1,
 		Loop = 2
 	}
 
 	/// <summary>The play state of one clip of an Animation component.</summary>
 	public sealed class AnimationState
 	{
-		internal AnimationState(string name, float length)
+		internal AnimationState(float length)
 		{
-			this.name = name;
 			this.length = length;
 		}
-
-		public string name { get; }
 
 		/// <summary>Seconds.</summary>
 		public float length { get; }
@@ -34,18 +30,12 @@ namespace UnityEngine
 
 		/// <summary>True while the clip plays.</summary>
 		public bool enabled { get; set; }
-
-		public float normalizedTime
-		{
-			get { return length > 0.0f ? time / length : 0.0f; }
-			set { time = value * length; }
-		}
 	}
 
 	/// <summary>
 	/// Clips are added by the scene builder with AddClip(name, length). Playing clips of an enabled component on an
 	/// active object advance by scaled time × their speed once per frame after Update (LoopHooks.StepMedia). With
-	/// wrapMode Once, Clamp or Default a clip stops when it reaches its end in the direction it plays (time ≥ length,
+	/// wrapMode Once or Default a clip stops when it reaches its end in the direction it plays (time ≥ length,
 	/// or time ≤ 0 when played backwards) and is rewound to 0; Loop plays until stopped.
 	/// </summary>
 	public sealed class Animation : Behaviour
@@ -132,16 +122,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Stops and rewinds every clip.</summary>
-		public void Stop()
-		{
-			foreach (AnimationState state in States.Values)
-			{
-				state.enabled = false;
-				state.time = 0.0f;
-			}
-		}
-
 		Dictionary<string, AnimationState> States
 		{
 			get
@@ -151,7 +131,7 @@ namespace UnityEngine
 					states = new Dictionary<string, AnimationState>();
 					for (int i = 0; i < clipNames.Length; ++i)
 					{
-						states[clipNames[i]] = new AnimationState(clipNames[i], clipLengths[i]);
+						states[clipNames[i]] = new AnimationState(clipLengths[i]);
 					}
 				}
 				return states;

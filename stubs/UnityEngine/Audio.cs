@@ -17,7 +17,6 @@ namespace UnityEngine
 		}
 
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 
 		/// <summary>Seconds: samples over frequency.</summary>
@@ -29,7 +28,6 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
-			clip.channels = channels;
 			clip.frequency = frequency;
 			return clip;
 		}
@@ -73,13 +71,6 @@ namespace UnityEngine
 
 		/// <summary>True from Play until Stop, Pause or the end of a non-looping clip.</summary>
 		public bool isPlaying { get { return playing && !paused; } }
-
-		/// <summary>Playback position in seconds.</summary>
-		public float time
-		{
-			get { return position; }
-			set { position = value; }
-		}
 
 		/// <summary>
 		/// Resumes a paused source where it was; otherwise plays the clip from the start. A source that is disabled,

@@ -6,8 +6,7 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
-		Depth = 3
+		Color = 2
 	}
 
 	[Flags]

@@ -20,10 +20,6 @@ namespace UnityEngine
 		[NonSerialized]
 		Transform ownTransform;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
-		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector2> textureOffsets = new Dictionary<string, Vector2>();
 
 		public Material(Shader shader)
@@ -20,53 +18,24 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			colors = new Dictionary<string, Color>(source.colors);
-			textures = new Dictionary<string, Texture>(source.textures);
 			textureOffsets = new Dictionary<string, Vector2>(source.textureOffsets);
 		}
 
 		public Shader shader { get; set; }
 
-		/// <summary>The "_Color" property.</summary>
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
-
-		/// <summary>The "_MainTex" property.</summary>
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
-		/// <summary>Nothing is drawn, so no shader reads a float property.</summary>
+		/// <summary>Nothing is drawn, so no shader reads a float, colour or texture property.</summary>
 		public void SetFloat(string propertyName, float value)
 		{
 		}
 
+		/// <summary>As SetFloat.</summary>
 		public void SetColor(string propertyName, Color color)
 		{
-			colors[propertyName] = color;
 		}
 
-		/// <summary>The colour last set, transparent black if none was.</summary>
-		public Color GetColor(string propertyName)
-		{
-			Color value;
-			return colors.TryGetValue(propertyName, out value) ? value : new Color(0, 0, 0, 0);
-		}
-
+		/// <summary>As SetFloat.</summary>
 		public void SetTexture(string propertyName, Texture texture)
 		{
-			textures[propertyName] = texture;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			Texture value;
-			return textures.TryGetValue(propertyName, out value) ? value : null;
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)

@@ -43,12 +43,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Has(Type type, string name)
-		{
-			MethodInfo[] m = Find(type, name);
-			return m[0] != null || m[1] != null;
-		}
-
 		/// <summary>Calls the message on one component; a thrown exception is logged, as Unity does, and the loop goes on.</summary>
 		internal static void Send(Component target, string name, object arg = null)
 		{

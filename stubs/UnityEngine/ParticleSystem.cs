@@ -62,13 +62,6 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
 
-		/// <summary>Seconds into the current cycle.</summary>
-		public float time
-		{
-			get { return playTime; }
-			set { playTime = value; }
-		}
-
 		public bool isPlaying { get { return playState == PlayState.Playing; } }
 		public int particleCount { get { return count; } }
 

@@ -26,32 +26,26 @@ namespace UnityEngine
 		public Vector3 point { get { return hitPoint; } }
 		public Vector3 normal { get { return hitNormal; } }
 		public float distance { get { return hitDistance; } }
-		public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
 	}
 
 	public struct ContactPoint
 	{
 		internal Vector3 contactPoint;
 		internal Vector3 contactNormal;
-		internal Collider otherColliderRef;
 
 		public Vector3 point { get { return contactPoint; } }
 		/// <summary>Points out of the other collider, towards the object receiving the message.</summary>
 		public Vector3 normal { get { return contactNormal; } }
-		public Collider otherCollider { get { return otherColliderRef; } }
 	}
 
 	/// <summary>What OnCollisionEnter/Stay/Exit receive: the other side of the contact.</summary>
 	public class Collision
 	{
-		internal Collider otherCollider;
 		internal Rigidbody otherBody;
 		internal ContactPoint[] contactPoints = new ContactPoint[0];
 		internal Vector3 relative;
 
-		public Collider collider { get { return otherCollider; } }
 		public Rigidbody rigidbody { get { return otherBody; } }
-		public GameObject gameObject { get { return otherCollider == null ? null : otherCollider.gameObject; } }
 		public ContactPoint[] contacts { get { return contactPoints; } }
 		/// <summary>Velocity of the other side minus this side's, before the contact was resolved.</summary>
 		public Vector3 relativeVelocity { get { return relative; } }

@@ -342,7 +342,7 @@ namespace UnityEngine
 					pair.points.Clear();
 					foreach (Contact k in found)
 					{
-						pair.points.Add(new ContactPoint { contactPoint = k.point, contactNormal = k.normal, otherColliderRef = other });
+						pair.points.Add(new ContactPoint { contactPoint = k.point, contactNormal = k.normal });
 						contacts.Add(k);
 					}
 					current.Add(pair);
@@ -444,16 +444,16 @@ namespace UnityEngine
 			ContactPoint[] forOther = new ContactPoint[forBody.Length];
 			for (int i = 0; i < forBody.Length; i++)
 			{
-				forOther[i] = new ContactPoint { contactPoint = forBody[i].point, contactNormal = -forBody[i].normal, otherColliderRef = p.bodyBox };
+				forOther[i] = new ContactPoint { contactPoint = forBody[i].point, contactNormal = -forBody[i].normal };
 			}
 			if (!p.body.destroyed && p.body.gameObject.activeInHierarchy)
 			{
-				Collision c = new Collision { otherCollider = p.other, otherBody = null, contactPoints = forBody, relative = -p.bodyVelocity };
+				Collision c = new Collision { otherBody = null, contactPoints = forBody, relative = -p.bodyVelocity };
 				p.body.gameObject.SendMessageToAll(message, c);
 			}
 			if (p.other.IsLive)
 			{
-				Collision c = new Collision { otherCollider = p.bodyBox, otherBody = p.body, contactPoints = forOther, relative = p.bodyVelocity };
+				Collision c = new Collision { otherBody = p.body, contactPoints = forOther, relative = p.bodyVelocity };
 				p.other.gameObject.SendMessageToAll(message, c);
 			}
 		}
