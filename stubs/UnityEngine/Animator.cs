@@ -6,26 +6,18 @@ namespace UnityEngine
 {
 	public class AnimationClip : Object
 	{
-		internal AnimationClip(string name, float length)
+		internal AnimationClip(string name)
 		{
 			this.name = name;
-			this.length = length;
 		}
-
-		/// <summary>Seconds.</summary>
-		public float length { get; private set; }
 	}
 
 	public struct AnimatorStateInfo
 	{
-		internal AnimatorStateInfo(float length, float normalizedTime)
+		internal AnimatorStateInfo(float normalizedTime)
 		{
-			this.length = length;
 			this.normalizedTime = normalizedTime;
 		}
-
-		/// <summary>Seconds of one pass of the state.</summary>
-		public float length { get; }
 
 		/// <summary>Time in the state over its length: 1 after one pass, and it keeps growing after that.</summary>
 		public float normalizedTime { get; }
@@ -116,10 +108,10 @@ namespace UnityEngine
 			string state = CurrentState;
 			if (state == null)
 			{
-				return new AnimatorStateInfo(0.0f, 0.0f);
+				return new AnimatorStateInfo(0.0f);
 			}
 			float length = StateLength(state);
-			return new AnimatorStateInfo(length, length > 0.0f ? timeInState / length : 1.0f);
+			return new AnimatorStateInfo(length > 0.0f ? timeInState / length : 1.0f);
 		}
 
 		/// <summary>One clip named as the current state, or none before any state exists.</summary>
@@ -130,7 +122,7 @@ namespace UnityEngine
 			{
 				return new AnimatorClipInfo[0];
 			}
-			return new AnimatorClipInfo[] { new AnimatorClipInfo(new AnimationClip(state, StateLength(state))) };
+			return new AnimatorClipInfo[] { new AnimatorClipInfo(new AnimationClip(state)) };
 		}
 
 		/// <summary>Parameters only drive transitions and poses, which the stand-in does not have: nothing reads them.</summary>

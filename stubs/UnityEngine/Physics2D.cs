@@ -29,11 +29,6 @@ namespace UnityEngine
 		public Vector2 normal { get { return hitNormal; } }
 		public float distance { get { return hitDistance; } }
 		public float fraction { get { return hitFraction; } }
-
-		public static implicit operator bool(RaycastHit2D hit)
-		{
-			return hit.hitCollider != null;
-		}
 	}
 
 	public static class Physics2D

@@ -42,7 +42,6 @@ namespace UnityEngine
 		sealed class ContactPair
 		{
 			public Rigidbody body;
-			public BoxCollider bodyBox;
 			public BoxCollider other;
 			public List<ContactPoint> points = new List<ContactPoint>();
 			public Vector3 bodyVelocity;
@@ -334,7 +333,7 @@ namespace UnityEngine
 					ContactPair pair;
 					if (!contactPairs.TryGetValue((mine, other), out pair))
 					{
-						pair = new ContactPair { body = rb, bodyBox = mine, other = other, isNew = true };
+						pair = new ContactPair { body = rb, other = other, isNew = true };
 						contactPairs.Add((mine, other), pair);
 					}
 					pair.stamp = stamp;
