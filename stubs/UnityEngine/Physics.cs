@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: 3D physics for the car module (Physics.Raycast, Collider, BoxCollider, Rigidbody, Collision, ContactPoint, RaycastHit, ForceMode).
 // Only box colliders exist (oriented by their transform, scaled by lossyScale). As in PhysX, a ray
-// does not report a box its origin is inside; triggers are hit. Rigidbodies are integrated each fixed
+// does not report a box its origin is inside. Rigidbodies are integrated each fixed
 // step by PhysicsLoop.cs.
 using System;
 using System.Collections.Generic;
@@ -10,9 +10,7 @@ namespace UnityEngine
 	public enum ForceMode
 	{
 		Force = 0,
-		Impulse = 1,
-		VelocityChange = 2,
-		Acceleration = 5
+		Impulse = 1
 	}
 
 	public struct RaycastHit
@@ -59,7 +57,6 @@ namespace UnityEngine
 		internal int physicsId;
 
 		bool colliderEnabled = true;
-		bool trigger;
 
 		public bool enabled
 		{
@@ -79,12 +76,6 @@ namespace UnityEngine
 		}
 
 		internal override bool IsEnabledFlag { get { return colliderEnabled; } }
-
-		public bool isTrigger
-		{
-			get { return trigger; }
-			set { trigger = value; }
-		}
 
 		/// <summary>The Rigidbody on this object or its nearest ancestor, or null for static colliders.</summary>
 		public Rigidbody attachedRigidbody

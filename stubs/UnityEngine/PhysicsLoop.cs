@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the physics step run after each round of FixedUpdate (3D rigidbodies, then 2D trigger messages).
-// 3D: every live non-kinematic Rigidbody gets its accumulated forces, torques and impulses, gravity
-// (useGravity), drag and angularDrag (v *= 1 - drag*dt, as PhysX), the maxAngularVelocity clamp,
+// 3D: every live Rigidbody gets its accumulated forces, torques and impulses, gravity, angularDrag
+// (w *= 1 - angularDrag*dt, as PhysX) and Unity's default maxAngularVelocity clamp (7 rad/s),
 // then moves its transform. Its box colliders are then pushed out of static box colliders (those
 // without a Rigidbody) with an inelastic impulse and friction 0.6 at each penetrating corner, and
 // OnCollisionEnter/Stay/Exit go to the body's object and to the static collider's object.
@@ -59,6 +59,9 @@ namespace UnityEngine
 		static readonly Dictionary<long, TriggerPair> triggerPairs = new Dictionary<long, TriggerPair>();
 		static readonly Dictionary<(BoxCollider, BoxCollider), ContactPair> contactPairs = new Dictionary<(BoxCollider, BoxCollider), ContactPair>();
 		static int stamp;
+
+		// Unity's default Rigidbody.maxAngularVelocity, in radians per second.
+		const float MaxAngularVelocity = 7f;
 
 		// ---- 2D triggers ----
 
@@ -203,11 +206,6 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (rb.isKinematic)
-				{
-					ClearAccumulators(rb);
-					continue;
-				}
 				Integrate(rb, dt);
 				Collide(rb, current);
 			}
@@ -240,13 +238,9 @@ namespace UnityEngine
 		static void ClearAccumulators(Rigidbody rb)
 		{
 			rb.forceSum = Vector3.zero;
-			rb.accelerationSum = Vector3.zero;
 			rb.impulseSum = Vector3.zero;
-			rb.velocityChangeSum = Vector3.zero;
 			rb.torqueSum = Vector3.zero;
-			rb.angularAccelerationSum = Vector3.zero;
 			rb.angularImpulseSum = Vector3.zero;
-			rb.angularVelocityChangeSum = Vector3.zero;
 		}
 
 		static void Integrate(Rigidbody rb, float dt)
@@ -257,21 +251,17 @@ namespace UnityEngine
 			float invMass = 1f / rb.mass;
 
 			Vector3 v = rb.linearVelocity;
-			v += (invMass * rb.forceSum + rb.accelerationSum) * dt + invMass * rb.impulseSum + rb.velocityChangeSum;
-			if (rb.useGravity)
-			{
-				v += Physics.gravity * dt;
-			}
+			v += invMass * rb.forceSum * dt + invMass * rb.impulseSum;
+			v += Physics.gravity * dt;
 			Vector3 w = rb.spin;
-			w += rb.InverseInertiaTimes(rb.torqueSum * dt + rb.angularImpulseSum) + rb.angularAccelerationSum * dt + rb.angularVelocityChangeSum;
+			w += rb.InverseInertiaTimes(rb.torqueSum * dt + rb.angularImpulseSum);
 			ClearAccumulators(rb);
 
-			v *= Math.Max(0f, 1f - rb.drag * dt);
 			w *= Math.Max(0f, 1f - rb.angularDrag * dt);
 			float spin = w.magnitude;
-			if (spin > rb.maxAngularVelocity && spin > 0)
+			if (spin > MaxAngularVelocity)
 			{
-				w *= rb.maxAngularVelocity / spin;
+				w *= MaxAngularVelocity / spin;
 			}
 			rb.linearVelocity = v;
 			rb.spin = w;
@@ -311,7 +301,7 @@ namespace UnityEngine
 				foreach (Collider c in Physics.colliders.ToArray())
 				{
 					BoxCollider other = c as BoxCollider;
-					if (other == null || !other.IsLive || other.isTrigger || other.attachedRigidbody != null)
+					if (other == null || !other.IsLive || other.attachedRigidbody != null)
 					{
 						continue;
 					}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the 3D Rigidbody (forces, torques, velocities, drag and gravity, integrated each fixed step by PhysicsLoop.cs).
+// Stand-in for the Unity engine: the 3D Rigidbody (forces, torques, velocities, angular drag and gravity, integrated each fixed step by PhysicsLoop.cs).
 // The centre of mass and inertia tensor follow the attached box colliders (uniform density) until
 // set; the inertia tensor's axes are the body's own (inertiaTensorRotation is identity).
 using System;
@@ -8,11 +8,7 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		float bodyMass = 1f;
-		float linearDrag;
 		float rotationalDrag = 0.05f;
-		float maxSpin = 7f;
-		bool gravityOn = true;
-		bool kinematic;
 
 		[NonSerialized]
 		internal Vector3 linearVelocity;
@@ -21,19 +17,11 @@ namespace UnityEngine
 		[NonSerialized]
 		internal Vector3 forceSum;
 		[NonSerialized]
-		internal Vector3 accelerationSum;
-		[NonSerialized]
 		internal Vector3 impulseSum;
-		[NonSerialized]
-		internal Vector3 velocityChangeSum;
 		[NonSerialized]
 		internal Vector3 torqueSum;
 		[NonSerialized]
-		internal Vector3 angularAccelerationSum;
-		[NonSerialized]
 		internal Vector3 angularImpulseSum;
-		[NonSerialized]
-		internal Vector3 angularVelocityChangeSum;
 		[NonSerialized]
 		bool centerOfMassSet;
 		[NonSerialized]
@@ -49,34 +37,10 @@ namespace UnityEngine
 			set { bodyMass = Math.Max(value, 1e-7f); }
 		}
 
-		public float drag
-		{
-			get { return linearDrag; }
-			set { linearDrag = value; }
-		}
-
 		public float angularDrag
 		{
 			get { return rotationalDrag; }
 			set { rotationalDrag = value; }
-		}
-
-		public float maxAngularVelocity
-		{
-			get { return maxSpin; }
-			set { maxSpin = value; }
-		}
-
-		public bool useGravity
-		{
-			get { return gravityOn; }
-			set { gravityOn = value; }
-		}
-
-		public bool isKinematic
-		{
-			get { return kinematic; }
-			set { kinematic = value; }
 		}
 
 		public Vector3 velocity
@@ -146,14 +110,8 @@ namespace UnityEngine
 			case ForceMode.Force:
 				forceSum += force;
 				break;
-			case ForceMode.Acceleration:
-				accelerationSum += force;
-				break;
 			case ForceMode.Impulse:
 				impulseSum += force;
-				break;
-			case ForceMode.VelocityChange:
-				velocityChangeSum += force;
 				break;
 			}
 		}
@@ -165,14 +123,8 @@ namespace UnityEngine
 			case ForceMode.Force:
 				torqueSum += torque;
 				break;
-			case ForceMode.Acceleration:
-				angularAccelerationSum += torque;
-				break;
 			case ForceMode.Impulse:
 				angularImpulseSum += torque;
-				break;
-			case ForceMode.VelocityChange:
-				angularVelocityChangeSum += torque;
 				break;
 			}
 		}
@@ -204,11 +156,11 @@ namespace UnityEngine
 			return f > 0 ? 1f / f : 0f;
 		}
 
-		/// <summary>Box colliders attached to this body (this object or children without their own body), triggers excluded.</summary>
+		/// <summary>Box colliders attached to this body (this object or children without their own body).</summary>
 		internal BoxCollider[] Boxes()
 		{
 			BoxCollider[] all = GetComponentsInChildren<BoxCollider>();
-			return Array.FindAll(all, b => !b.isTrigger && b.IsLive && b.attachedRigidbody == this);
+			return Array.FindAll(all, b => b.IsLive && b.attachedRigidbody == this);
 		}
 
 		void MassProperties(out Vector3 com, out Vector3 inertia)
