@@ -16,26 +16,16 @@ namespace UnityEngine
 		{
 		}
 
-		public int samples { get; private set; }
-		public int frequency { get; private set; }
+		/// <summary>Seconds.</summary>
+		public float length { get; private set; }
 
-		/// <summary>Seconds: samples over frequency.</summary>
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0.0f; } }
-
-		/// <summary>A silent clip of lengthSamples samples per channel at frequency Hz (Unity's form; stream is ignored).</summary>
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		/// <summary>Stand-in only: a silent clip lasting about that many seconds (a whole number of samples at 44100 Hz).</summary>
+		public static AudioClip Create(string name, float seconds)
 		{
 			AudioClip clip = new AudioClip();
 			clip.name = name;
-			clip.samples = lengthSamples;
-			clip.frequency = frequency;
+			clip.length = (float)(int)Math.Round(seconds * 44100.0) / 44100;
 			return clip;
-		}
-
-		/// <summary>Stand-in only: a silent mono clip lasting about that many seconds (sampled at 44100 Hz).</summary>
-		public static AudioClip Create(string name, float seconds)
-		{
-			return Create(name, (int)Math.Round(seconds * 44100.0), 1, 44100, false);
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Material (shader and named properties held in dictionaries) and Shader (found by name, compiles nothing).
+// Stand-in for the Unity engine: Material (texture offsets held, other properties dropped: nothing is drawn) and Shader (found by name, compiles nothing).
 using System;
 using System.Collections.Generic;
 
@@ -8,20 +8,17 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Vector2> textureOffsets = new Dictionary<string, Vector2>();
 
+		/// <summary>Nothing is drawn, so the shader is not kept.</summary>
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
-		/// <summary>A copy of the source's shader, name and every property.</summary>
+		/// <summary>A copy of the source's name and texture offsets.</summary>
 		public Material(Material source)
 		{
-			shader = source.shader;
 			name = source.name;
 			textureOffsets = new Dictionary<string, Vector2>(source.textureOffsets);
 		}
-
-		public Shader shader { get; set; }
 
 		/// <summary>Nothing is drawn, so no shader reads a float, colour or texture property.</summary>
 		public void SetFloat(string propertyName, float value)
