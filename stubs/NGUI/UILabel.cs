@@ -1,6 +1,4 @@
 // Stand-in for NGUI: UILabel, a widget holding the text it shows.
-using UnityEngine;
-
 public class UILabel : UIWidget
 {
 	protected string mText = "";

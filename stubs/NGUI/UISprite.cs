@@ -1,6 +1,4 @@
 // Stand-in for NGUI: UISprite, a widget showing a named sprite of an atlas (an empty atlas by default).
-using UnityEngine;
-
 public class UISprite : UIWidget
 {
 	protected UIAtlas mAtlas;

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: GameObject, a named, layered, activatable holder of components.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
