@@ -103,7 +103,7 @@ namespace UnityEngine
 				}
 				catch (System.Exception e)
 				{
-					Messages.ReportException(e);
+					EngineHost.RecordException(e);
 					c.done = true;
 					return;
 				}

@@ -70,13 +70,8 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				ReportException(e.InnerException ?? e);
+				EngineHost.RecordException(e.InnerException ?? e);
 			}
-		}
-
-		internal static void ReportException(Exception e)
-		{
-			EngineHost.RecordException(e);
 		}
 	}
 }

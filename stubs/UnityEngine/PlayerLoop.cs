@@ -192,10 +192,6 @@ namespace UnityEngine
 			}
 			else if (comp != null)
 			{
-				if (comp is Transform)
-				{
-					return;
-				}
 				comp.destroyPending = true;
 				if (comp.enableDone)
 				{
@@ -333,8 +329,6 @@ namespace UnityEngine
 			gameObjects.Clear();
 			components.Clear();
 			pendingDestroy.Clear();
-			deferred.Clear();
-			deferDepth = 0;
 			fixedAccumulator = 0;
 		}
 	}
