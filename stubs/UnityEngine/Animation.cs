@@ -57,20 +57,26 @@ namespace UnityEngine
 		/// <summary>Stand-in only: adds (or replaces) a clip of that name and length in seconds.</summary>
 		public void AddClip(string name, float length)
 		{
-			int index = Array.IndexOf(clipNames, name);
-			string[] names = (string[])clipNames.Clone();
-			float[] lengths = (float[])clipLengths.Clone();
+			SetLength(ref clipNames, ref clipLengths, name, length);
+			states = null;
+		}
+
+		/// <summary>Adds or replaces the length of that name in new arrays (also Animator's state lengths).</summary>
+		internal static void SetLength(ref string[] names, ref float[] lengths, string name, float length)
+		{
+			int index = Array.IndexOf(names, name);
+			string[] newNames = (string[])names.Clone();
+			float[] newLengths = (float[])lengths.Clone();
 			if (index < 0)
 			{
-				index = names.Length;
-				Array.Resize(ref names, index + 1);
-				Array.Resize(ref lengths, index + 1);
-				names[index] = name;
+				index = newNames.Length;
+				Array.Resize(ref newNames, index + 1);
+				Array.Resize(ref newLengths, index + 1);
+				newNames[index] = name;
 			}
-			lengths[index] = length;
-			clipNames = names;
-			clipLengths = lengths;
-			states = null;
+			newLengths[index] = length;
+			names = newNames;
+			lengths = newLengths;
 		}
 
 		/// <summary>The state of that clip, or null when there is no such clip.</summary>

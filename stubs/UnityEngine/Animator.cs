@@ -61,19 +61,7 @@ namespace UnityEngine
 		/// <summary>Stand-in only: the length in seconds of a state's clip (the first state given is the default state).</summary>
 		public void SetStateLength(string state, float seconds)
 		{
-			int index = Array.IndexOf(stateNames, state);
-			string[] names = (string[])stateNames.Clone();
-			float[] lengths = (float[])stateLengths.Clone();
-			if (index < 0)
-			{
-				index = names.Length;
-				Array.Resize(ref names, index + 1);
-				Array.Resize(ref lengths, index + 1);
-				names[index] = state;
-			}
-			lengths[index] = seconds;
-			stateNames = names;
-			stateLengths = lengths;
+			Animation.SetLength(ref stateNames, ref stateLengths, state, seconds);
 		}
 
 		/// <summary>
