@@ -53,9 +53,9 @@ namespace UnityEngine
 		int count;
 
 		public float startLifetime { get; set; } = 5.0f;
-		public float startSize { get; set; } = 1.0f;
+		public float startSize { get; } = 1.0f;
 		public Color startColor { get; set; } = Color.white;
-		public int maxParticles { get; set; } = 1000;
+		public int maxParticles { get; } = 1000;
 
 		/// <summary>Seconds of one cycle (read-only in Unity; the stand-in lets a scene builder set it).</summary>
 		public float duration { get; set; } = 5.0f;

@@ -261,17 +261,11 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
 
-		static Vector3 gravityValue = new Vector3(0f, -9.81f, 0f);
-
 		internal static readonly List<Collider> colliders = new List<Collider>();
 		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
 		static int nextId;
 
-		public static Vector3 gravity
-		{
-			get { return gravityValue; }
-			set { gravityValue = value; }
-		}
+		public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
 		internal static void Register(Collider c)
 		{

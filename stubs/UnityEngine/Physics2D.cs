@@ -38,8 +38,6 @@ namespace UnityEngine
 		/// <summary>Penetration up to this depth counts as touching, not overlapping.</summary>
 		internal const double TouchTolerance = 1e-4;
 
-		static Vector2 gravityValue = new Vector2(0f, -9.81f);
-
 		// Live (enabled, active) colliders in creation order, kept by Collider2D.OnEnable/OnDisable.
 		internal static readonly List<Collider2D> colliders = new List<Collider2D>();
 		static int nextId;
@@ -56,11 +54,7 @@ namespace UnityEngine
 
 		static readonly List<Candidate> candidates = new List<Candidate>();
 
-		public static Vector2 gravity
-		{
-			get { return gravityValue; }
-			set { gravityValue = value; }
-		}
+		public static Vector2 gravity { get; } = new Vector2(0f, -9.81f);
 
 		internal static void Register(Collider2D c)
 		{
