@@ -309,7 +309,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Nearest box the ray enters within maxDistance; boxes containing the origin are skipped.</summary>
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = new RaycastHit();
 			Vector3 d = direction.normalized;

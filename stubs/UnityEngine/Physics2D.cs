@@ -33,8 +33,6 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
-
 		/// <summary>Penetration up to this depth counts as touching, not overlapping.</summary>
 		internal const double TouchTolerance = 1e-4;
 
@@ -86,7 +84,7 @@ namespace UnityEngine
 			colliders.Remove(c);
 		}
 
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth)
 		{
 			Collect(origin, 0, 0, 0, direction, distance, layerMask, minDepth, maxDepth);
 			RaycastHit2D[] one = new RaycastHit2D[1];
@@ -94,20 +92,20 @@ namespace UnityEngine
 			return one[0];
 		}
 
-		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask, float minDepth, float maxDepth)
 		{
 			Collect(origin, 0, 0, 0, direction, distance, layerMask, minDepth, maxDepth);
 			return Write(results, distance);
 		}
 
-		public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+		public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask, float minDepth, float maxDepth)
 		{
 			Collect(origin, 0, 0, Math.Max(radius, 0f), direction, distance, layerMask, minDepth, maxDepth);
 			return Write(results, distance);
 		}
 
 		/// <summary>Box cast; the box is axis-aligned (angle is ignored: the game always passes 0).</summary>
-		public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+		public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask, float minDepth, float maxDepth)
 		{
 			Collect(origin, 0.5 * Math.Abs(size.x), 0.5 * Math.Abs(size.y), 0, direction, distance, layerMask, minDepth, maxDepth);
 			return Write(results, distance);
