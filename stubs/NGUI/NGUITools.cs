@@ -7,9 +7,10 @@ public static class NGUITools
 
 	/// <summary>
 	/// Plays the clip on a shared AudioSource (on a "NGUITools Sound" object kept across scene
-	/// loads) and returns that source; a null clip plays nothing and returns null.
+	/// loads, at full volume and normal pitch) and returns that source; a null clip plays nothing
+	/// and returns null.
 	/// </summary>
-	public static AudioSource PlaySound(AudioClip clip, float volume = 1f, float pitch = 1f)
+	public static AudioSource PlaySound(AudioClip clip)
 	{
 		if (clip == null)
 		{
@@ -22,8 +23,6 @@ public static class NGUITools
 			mSource = go.AddComponent<AudioSource>();
 		}
 		mSource.clip = clip;
-		mSource.volume = volume;
-		mSource.pitch = pitch;
 		mSource.Play();
 		return mSource;
 	}

@@ -64,22 +64,15 @@ namespace UnityEngine
 			Animation.SetLength(ref stateNames, ref stateLengths, state, seconds);
 		}
 
-		/// <summary>
-		/// Enters the state. Without a normalizedTime, a state already playing goes on where it is (as in Unity) and
-		/// any other starts from its beginning; with one, the state starts at that fraction of its length.
-		/// </summary>
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		/// <summary>Enters the state: a state already playing goes on where it is (as in Unity), any other starts from its beginning.</summary>
+		public void Play(string stateName)
 		{
-			if (float.IsNegativeInfinity(normalizedTime))
+			if (stateName == CurrentState)
 			{
-				if (stateName == CurrentState)
-				{
-					return;
-				}
-				normalizedTime = 0.0f;
+				return;
 			}
 			currentState = stateName;
-			timeInState = normalizedTime * StateLength(stateName);
+			timeInState = 0.0f;
 		}
 
 		/// <summary>Advances the current state by deltaTime × speed, whether or not the animator is enabled.</summary>

@@ -116,7 +116,7 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+		public void AddTorque(Vector3 torque, ForceMode mode)
 		{
 			switch (mode)
 			{
