@@ -167,11 +167,11 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in Fields(source.GetType()))
 			{
-				f.SetValue(target, CopyValue(f.GetValue(source), f.FieldType, map, depth));
+				f.SetValue(target, CopyValue(f.GetValue(source), map, depth));
 			}
 		}
 
-		static object CopyValue(object value, Type declared, Dictionary<object, object> map, int depth)
+		static object CopyValue(object value, Dictionary<object, object> map, int depth)
 		{
 			if (value == null)
 			{
@@ -198,7 +198,7 @@ namespace UnityEngine
 				Array dst = Array.CreateInstance(t.GetElementType(), src.Length);
 				for (int i = 0; i < src.Length; i++)
 				{
-					dst.SetValue(CopyValue(src.GetValue(i), t.GetElementType(), map, depth + 1), i);
+					dst.SetValue(CopyValue(src.GetValue(i), map, depth + 1), i);
 				}
 				return dst;
 			}
@@ -208,7 +208,7 @@ namespace UnityEngine
 				IList dst = (IList)Activator.CreateInstance(t);
 				foreach (object item in src)
 				{
-					dst.Add(CopyValue(item, t.GetGenericArguments()[0], map, depth + 1));
+					dst.Add(CopyValue(item, map, depth + 1));
 				}
 				return dst;
 			}

@@ -53,11 +53,7 @@ namespace UnityEngine
 	public static class Graphics
 	{
 		/// <summary>Nothing is drawn, so there is nothing to copy.</summary>
-		public static void Blit(Texture source, RenderTexture dest, Material mat)
-		{
-		}
-
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
 		{
 		}
 	}
