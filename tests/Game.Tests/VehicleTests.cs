@@ -6,90 +6,20 @@ using Xunit;
 // Drives the game's Car (src/Vehicle) on the engine stand-in, and checks the rules it rests on.
 public class VehicleTests
 {
-	class TestInput : BaseCarInputController
+	// The example's car (examples/Vehicle) on its flat ground, at rest on its wheels (height 0.36) or
+	// high above the ground; the test changes the held pedals through the phase it passes.
+	static ExampleCar BuildCar(bool onGround, ScriptedCarInput.Phase[] phases)
 	{
-		public float setThrottle;
-		public float setBrake;
-
-		public TestInput(InputType type) : base(type)
-		{
-		}
-
-		public override void UpdateInputs()
-		{
-			throttle = setThrottle;
-			brake = setBrake;
-		}
-
-		public override void RegisterCallbacks(bool register)
-		{
-		}
-	}
-
-	class TestCar : Car
-	{
-		public TestInput input;
-
-		protected override BaseCarInputController CreateInputController(InputType inputType)
-		{
-			input = new TestInput(inputType);
-			return input;
-		}
-	}
-
-	const float WheelRadius = 0.35f;
-
-	// A rear-wheel-drive car resting on its wheels (at height 0.36) over a flat ground box, or
-	// the same car with no ground under it.
-	static TestCar BuildCar(bool withGround)
-	{
-		TestCar car = null;
-		EngineHost.RegisterScene("VehicleTest", () =>
-		{
-			if (withGround)
-			{
-				GameObject ground = new GameObject("Ground");
-				ground.transform.position = new Vector3(0.0f, -0.5f, 0.0f);
-				ground.AddComponent<BoxCollider>().size = new Vector3(4000.0f, 1.0f, 4000.0f);
-			}
-
-			GameObject carObject = new GameObject("Car");
-			carObject.transform.position = new Vector3(0.0f, 0.36f, 0.0f);
-			carObject.AddComponent<Rigidbody>();
-			BoxCollider body = carObject.AddComponent<BoxCollider>();
-			body.center = new Vector3(0.0f, 0.55f, 0.0f);
-			body.size = new Vector3(1.8f, 0.5f, 4.2f);
-
-			car = carObject.AddComponent<TestCar>();
-			car.mass = 1200.0f;
-			car.suspensionDamper = 3.0f;
-			car.tractionType = Car.DriveWheelsType.RearWheelsDrive;
-			car.engine = new Engine();
-			car.engine.maxTorque = 250.0f;
-
-			GameObject centerOfMass = new GameObject("Center Of Mass");
-			centerOfMass.transform.parent = carObject.transform;
-			centerOfMass.transform.localPosition = new Vector3(0.0f, 0.2f, -0.39f);
-			car.centerOfMass = centerOfMass.transform;
-
-			car.frontWheels = new Transform[] { MakeWheel(carObject, -0.8f, 1.3f), MakeWheel(carObject, 0.8f, 1.3f) };
-			car.rearWheels = new Transform[] { MakeWheel(carObject, -0.8f, -1.3f), MakeWheel(carObject, 0.8f, -1.3f) };
-			car.SetupInputs(InputType.AI);
-		});
+		ExampleCar car = null;
+		Vector3 position = new Vector3(0.0f, onGround ? 0.36f : 100.0f, 0.0f);
+		EngineHost.RegisterScene("VehicleTest", () => { car = VehicleScene.Build(position, phases); });
 		EngineHost.LoadFirstScene("VehicleTest");
 		return car;
 	}
 
-	static Transform MakeWheel(GameObject car, float x, float z)
+	static ScriptedCarInput.Phase[] Hold(float throttle, float brake)
 	{
-		GameObject wheel = new GameObject("Wheel");
-		wheel.transform.parent = car.transform;
-		wheel.transform.localPosition = new Vector3(x, 0.0f, z);
-		Mesh mesh = new Mesh();
-		mesh.bounds = new Bounds(Vector3.zero, new Vector3(0.25f, 2.0f * WheelRadius, 2.0f * WheelRadius));
-		wheel.AddComponent<MeshFilter>().sharedMesh = mesh;
-		wheel.AddComponent<MeshRenderer>();
-		return wheel.transform;
+		return new ScriptedCarInput.Phase[] { new ScriptedCarInput.Phase(0.0f, throttle, brake, 0.0f) };
 	}
 
 	static void RunSeconds(float seconds)
@@ -115,8 +45,7 @@ public class VehicleTests
 	public void FullThrottleSpeedsUpOnItsWheelsAndShiftsUp()
 	{
 		EngineHost.Reset();
-		TestCar car = BuildCar(true);
-		car.input.setThrottle = 1.0f;
+		ExampleCar car = BuildCar(true, Hold(1.0f, 0.0f));
 
 		RunSeconds(1.0f);
 		float speedAfter1s = SpeedKmh(car);
@@ -148,8 +77,7 @@ public class VehicleTests
 	public void GearboxShiftsDownWhenRpmFalls()
 	{
 		EngineHost.Reset();
-		TestCar car = BuildCar(true);
-		car.input.setThrottle = 1.0f;
+		ExampleCar car = BuildCar(true, Hold(1.0f, 0.0f));
 		float end = Time.time + 15.0f;
 		while (car.gearbox.currentGear < 3 && Time.time < end)
 		{
@@ -159,8 +87,7 @@ public class VehicleTests
 
 		// Braking: the rpm falls with the wheels, and each shift down comes once it is below the
 		// gearbox's shiftDownRpm.
-		car.input.setThrottle = 0.0f;
-		car.input.setBrake = 1.0f;
+		car.phases[0] = new ScriptedCarInput.Phase(0.0f, 0.0f, 1.0f, 0.0f);
 		List<int> gears = new List<int> { 3 };
 		while (SpeedKmh(car) > 10.0f)
 		{
@@ -180,8 +107,7 @@ public class VehicleTests
 	public void WheelOffTheGroundGivesNoDriveForce()
 	{
 		EngineHost.Reset();
-		TestCar car = BuildCar(false);
-		car.input.setThrottle = 1.0f;
+		ExampleCar car = BuildCar(false, Hold(1.0f, 0.0f));
 		RunSeconds(0.5f);
 
 		foreach (WheelSim wheel in Wheels(car))
