@@ -88,12 +88,7 @@ public class SaveSystem
 				}
 			}
 		}
-		catch (IOException exc)
-		{
-			Logger.LogWarning(LogChannels.IO, "Error reading " + filename + ": " + exc.Message);
-			result = SaveResult.ErrorReading;
-		}
-		catch (UnauthorizedAccessException exc)
+		catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException)
 		{
 			Logger.LogWarning(LogChannels.IO, "Error reading " + filename + ": " + exc.Message);
 			result = SaveResult.ErrorReading;
@@ -132,12 +127,7 @@ public class SaveSystem
 			}
 			result = SaveResult.Ok;
 		}
-		catch (IOException exc)
-		{
-			Logger.LogWarning(LogChannels.IO, "Error writing " + filename + ": " + exc.Message);
-			result = SaveResult.ErrorWriting;
-		}
-		catch (UnauthorizedAccessException exc)
+		catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException)
 		{
 			Logger.LogWarning(LogChannels.IO, "Error writing " + filename + ": " + exc.Message);
 			result = SaveResult.ErrorWriting;
