@@ -13,7 +13,7 @@ public class CoreRulesTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = PlayerControllerTests.StartLevel(game);
+			LogicPlayer player = PlayerControllerTests.StartLevel();
 			DestructiblePlatform crate = Object.FindObjectOfType<DestructiblePlatform>();
 			Collider2D col = crate.GetComponent<Collider2D>();
 			Transform[] pieces = crate.pieces;
@@ -25,7 +25,7 @@ public class CoreRulesTests
 
 			// A hook shot up from under the crate breaks it; its pieces fly and fade, then it goes back to its pool.
 			PlayerControllerTests.PlaceOnFloor(player, LevelScene.DestructiblePlatformX);
-			PlayerControllerTests.Press(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Assert.True(game.RunUntil(() => !col.enabled, 30), "the crate was not hit");
 			EngineHost.Frames(10);
 			Assert.True(pieces[0].gameObject.activeSelf);
@@ -52,7 +52,7 @@ public class CoreRulesTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = PlayerControllerTests.StartLevel(game);
+			LogicPlayer player = PlayerControllerTests.StartLevel();
 			player.timeRecoveringAfterHit = 1.0f;
 			Assert.Equal(LogicPlayer.PlayerState.Normal, player.State);
 
@@ -81,7 +81,7 @@ public class CoreRulesTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			PlayerControllerTests.StartLevel(game);
+			PlayerControllerTests.StartLevel();
 			Spikey spikey = Object.FindObjectOfType<Spikey>();
 			Transform eye = spikey.eye.transform;
 

@@ -74,6 +74,28 @@ public sealed class GameScope : IDisposable
 		return false;
 	}
 
+	/// <summary>Starts the level as the game does (story mode) and runs its first frame.</summary>
+	public static GameManager StartLevel(string levelName)
+	{
+		GameSetupInfo setup = GameSetupInfo.Instance;
+		setup.levelName = levelName;
+		setup.gameType = GameType.StoryMode;
+		Xunit.Assert.True(EngineHost.LoadFirstScene(levelName));
+		EngineHost.Frame();
+		GameManager gameMgr = ObjectTracker.GetObject<GameManager>();
+		Xunit.Assert.True(gameMgr.Initialized);
+		return gameMgr;
+	}
+
+	/// <summary>Presses a key for the given frames, then releases it and runs one more frame.</summary>
+	public static void Tap(KeyCode key, int frames)
+	{
+		Input.SetKey(key, true);
+		EngineHost.Frames(frames);
+		Input.SetKey(key, false);
+		EngineHost.Frame();
+	}
+
 	public void Dispose()
 	{
 		EngineHost.SceneLoaded -= onLoad;

@@ -10,34 +10,12 @@ public class LevelTests
 {
 	// ---- helpers ----
 
-	/// <summary>Starts the level as the game does and runs its first frame.</summary>
-	static GameManager StartLevel(string levelName)
-	{
-		GameSetupInfo setup = GameSetupInfo.Instance;
-		setup.levelName = levelName;
-		setup.gameType = GameType.StoryMode;
-		Assert.True(EngineHost.LoadFirstScene(levelName));
-		EngineHost.Frame();
-		GameManager gameMgr = ObjectTracker.GetObject<GameManager>();
-		Assert.True(gameMgr.Initialized);
-		return gameMgr;
-	}
-
 	/// <summary>Puts the player standing at x on the floor (or at y), the camera on it as a respawn does, and lets it settle.</summary>
 	static void Place(LogicPlayer player, float x, float y = LevelScene.FloorY)
 	{
 		player.transform.position = new Vector3(x, y, 0.0f);
 		ObjectTracker.GetObject<GameManager>().GameCam.ResetToPlayer();
 		EngineHost.Frames(2);
-	}
-
-	/// <summary>Presses a key for the given frames, then releases it and runs one more frame.</summary>
-	static void Tap(KeyCode key, int frames)
-	{
-		Input.SetKey(key, true);
-		EngineHost.Frames(frames);
-		Input.SetKey(key, false);
-		EngineHost.Frame();
 	}
 
 	static int ActiveHearts(HUD hud)
@@ -114,7 +92,7 @@ public class LevelTests
 		{
 			GiveMoney(7);
 			GameSetupInfo.Instance.initialLives = 2;
-			GameManager gameMgr = StartLevel("2-3");
+			GameManager gameMgr = GameScope.StartLevel("2-3");
 			LogicPlayer player = LevelScene.Player;
 
 			Assert.Equal("Player 1", player.name);
@@ -143,10 +121,10 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			Place(player, LevelScene.DisableBootsMinX - 10.0f);
-			Tap(KeyCode.LeftAlt, 2);
+			GameScope.Tap(KeyCode.LeftAlt, 2);
 			Assert.True(player.BootsActive);
 			EngineHost.Frames(60);
 			Assert.InRange(player.Energy, 0.7f, 0.78f);
@@ -165,7 +143,7 @@ public class LevelTests
 			Place(player, LevelScene.SpawnPoint.x);
 			float energy = player.Energy;
 			Assert.True(energy < 1.0f);
-			Tap(KeyCode.LeftAlt, 2);
+			GameScope.Tap(KeyCode.LeftAlt, 2);
 			Assert.False(player.BootsActive);
 			Assert.True(player.Energy > energy);
 			AssertClean(game);
@@ -184,7 +162,7 @@ public class LevelTests
 		{
 			UserInfo user = GameSetupInfo.Instance.userInfo;
 			user.Stats.ballsDestroyed[(int)BallType.Heavy, (int)BallSize.Big] = 90;
-			StartLevel("1-1");
+			GameScope.StartLevel("1-1");
 			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
 			Ball big = enemies.ActiveBalls.Find(b => b.size == BallSize.Big);
 			HashSet<Ball> others = new HashSet<Ball>(enemies.ActiveBalls);
@@ -225,7 +203,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			StartLevel("1-1");
+			GameScope.StartLevel("1-1");
 			EngineHost.Frames(20);
 			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
 			WeaponsMgr weapons = ObjectTracker.GetObject<WeaponsMgr>();
@@ -273,11 +251,11 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			HUD hud = gameMgr.Hud;
 			Place(player, LevelScene.DestructiblePlatformX);
-			Tap(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Assert.True(game.RunUntil(() => player.ShieldActive, 120));
 			Assert.True(player.shield.gameObject.activeSelf);
 			Assert.Equal(1, GameSetupInfo.Instance.userInfo.Stats.powerUpsAcquired[(int)PowerUpType.Shield]);
@@ -293,9 +271,9 @@ public class LevelTests
 			Assert.True(game.RunUntil(() => player.MaxHooksActive == 2, 60));
 			Assert.Equal(WeaponType.DoubleHook, player.SelectedWeapon);
 			Place(player, LevelScene.SpawnPoint.x);
-			Tap(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			EngineHost.Frames(3);
-			Tap(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Assert.Equal(2, Object.FindObjectsOfType<Hook>().Length);
 			AssertClean(game);
 		}
@@ -309,7 +287,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			Input.SetKey(KeyCode.RightArrow, true);
 			EngineHost.Frames(30);
 			Input.SetKey(KeyCode.RightArrow, false);
@@ -334,14 +312,14 @@ public class LevelTests
 		using (GameScope game = new GameScope())
 		{
 			GiveMoney(30);
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			InGameUIManager ui = gameMgr.UIManager;
 			InGameUIScreen shop = ui.GetScreen(InGameUIScreenType.ShopScreen);
 			ConfirmSaleScreen confirm = (ConfirmSaleScreen)ui.GetScreen(InGameUIScreenType.ConfirmSaleScreen);
 			StoryModeInfo story = GameSetupInfo.Instance.userInfo.storyModeInfo;
 			Place(player, LevelScene.ShopMachineX);
-			Tap(KeyCode.UpArrow, 2);
+			GameScope.Tap(KeyCode.UpArrow, 2);
 			Assert.True(gameMgr.Paused);
 			Assert.True(shop.gameObject.activeInHierarchy);
 			EngineHost.Frames(20);
@@ -349,18 +327,18 @@ public class LevelTests
 			Assert.Equal(0.0f, Time.timeScale);
 
 			// Focus starts on item 1, the longer stop time (50 coins).
-			Tap(KeyCode.LeftControl, 2);
+			GameScope.Tap(KeyCode.LeftControl, 2);
 			EngineHost.Frames(20);
 			Assert.Contains(game.Logs, l => l.Contains("Unable to do the purchase. Conditions not met"));
 			Assert.False(confirm.gameObject.activeInHierarchy);
 			Assert.Equal(30, story.Money);
 
 			GiveMoney(40);
-			Tap(KeyCode.LeftControl, 2);
+			GameScope.Tap(KeyCode.LeftControl, 2);
 			EngineHost.Frames(20);
 			Assert.True(confirm.gameObject.activeInHierarchy);
 			Assert.Equal("Are you sure you want to purchase " + LevelScene.ShopDescriptions[1] + " for " + LevelScene.ShopPrices[1] + " coins?", confirm.textLabel.text);
-			Tap(KeyCode.LeftControl, 2);
+			GameScope.Tap(KeyCode.LeftControl, 2);
 			EngineHost.Frames(20);
 			Assert.True(shop.gameObject.activeInHierarchy);
 			Assert.Equal(20, story.Money);
@@ -372,12 +350,12 @@ public class LevelTests
 			Assert.True(GameSetupInfo.Instance.userInfo.AchievementsMgr.Achievements[(int)SpheroidsAchievement.GoneShopping].Unlocked);
 
 			GiveMoney(50);
-			Tap(KeyCode.LeftControl, 2);
+			GameScope.Tap(KeyCode.LeftControl, 2);
 			EngineHost.Frames(20);
 			Assert.False(confirm.gameObject.activeInHierarchy);
 			Assert.Equal(70, story.Money);
 
-			Tap(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			EngineHost.Frames(2);
 			Assert.False(gameMgr.Paused);
 			Assert.False(shop.gameObject.activeInHierarchy);
@@ -395,7 +373,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			Health health = gameMgr.HealthSystem;
 			Assert.Equal(3, health.LivesLeft);
@@ -431,7 +409,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			Health health = gameMgr.HealthSystem;
 			Place(player, LevelScene.SpikeyX - 6.0f);
@@ -460,7 +438,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			Zone zone = Object.FindObjectOfType<Zone>();
 			Assert.Equal(Zone.ZoneState.Idle, zone.State);
@@ -499,20 +477,20 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			StartLevel("1-1");
+			GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			MechanicDoor door = Object.FindObjectOfType<MechanicDoor>();
 			Transform doorVisuals = door.doorVisuals;
 			float doorY = doorVisuals.position.y;
 			Place(player, LevelScene.DoorButtonX);
-			Tap(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Assert.True(game.RunUntil(() => doorVisuals.position.y >= doorY + LevelScene.DoorHeight - 0.01f, 180));
 
 			MovingPlatform platform = Named<MovingPlatform>("ButtonPlatform");
 			EngineHost.Frames(30);
 			Assert.Equal(LevelScene.ButtonPlatformFrom, platform.transform.position);
 			Place(player, LevelScene.PlatformButtonX);
-			Tap(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Assert.True(game.RunUntil(() => platform.transform.position.x > LevelScene.ButtonPlatformFrom.x + 2.0f, 120));
 			AssertClean(game);
 		}
@@ -525,7 +503,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			MovingPlatform platform = Named<MovingPlatform>("TriggerPlatform");
 			EngineHost.Frames(30);
@@ -555,7 +533,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			HUD hud = gameMgr.Hud;
 			Assert.False(hud.signPostParent.gameObject.activeSelf);
@@ -579,24 +557,24 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-2");
+			GameManager gameMgr = GameScope.StartLevel("1-2");
 			InGameUIScreen pause = gameMgr.UIManager.GetScreen(InGameUIScreenType.PauseScreen);
-			Tap(KeyCode.Return, 1);
+			GameScope.Tap(KeyCode.Return, 1);
 			EngineHost.Frame();
 			Assert.True(gameMgr.Paused);
 			Assert.True(pause.gameObject.activeInHierarchy);
 			Assert.Equal(0.0f, Time.timeScale);
 
-			Tap(KeyCode.LeftControl, 1);
+			GameScope.Tap(KeyCode.LeftControl, 1);
 			EngineHost.Frame();
 			Assert.False(gameMgr.Paused);
 			Assert.False(pause.gameObject.activeInHierarchy);
 			Assert.Equal(1.0f, Time.timeScale);
 
 			GiveMoney(5);
-			Tap(KeyCode.Return, 1);
+			GameScope.Tap(KeyCode.Return, 1);
 			Assert.True(gameMgr.Paused);
-			Tap(KeyCode.LeftAlt, 1);
+			GameScope.Tap(KeyCode.LeftAlt, 1);
 			EngineHost.Frame();
 			Assert.Contains("loading", game.Loads);
 			Assert.Equal(GameConstants.MenusScene, GameSetupInfo.Instance.levelToLoad);
@@ -613,7 +591,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-3");
+			GameManager gameMgr = GameScope.StartLevel("1-3");
 			GameSetupInfo setup = GameSetupInfo.Instance;
 			InGameUIManager ui = gameMgr.UIManager;
 			setup.wantsToGoToControllerDisconnectedScreen = true;
@@ -623,7 +601,7 @@ public class LevelTests
 			Assert.True(gameMgr.Paused);
 			Assert.Equal(0.0f, Time.timeScale);
 
-			Tap(KeyCode.Return, 2);
+			GameScope.Tap(KeyCode.Return, 2);
 			Assert.True(ui.GetScreen(InGameUIScreenType.PauseScreen).gameObject.activeInHierarchy);
 			Assert.False(ui.GetScreen(InGameUIScreenType.ControllerDisconnected).gameObject.activeInHierarchy);
 			Assert.Same(Rewired.ReInput.players.GetPlayer(0), setup.userInfo.RewiredPlayer);
@@ -650,10 +628,10 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			StartLevel("1-4");
+			GameScope.StartLevel("1-4");
 			Input.SetKey(KeyCode.LeftControl, true);
 			Input.SetKey(KeyCode.LeftShift, true);
-			Tap(KeyCode.F3, 1);
+			GameScope.Tap(KeyCode.F3, 1);
 			Input.SetKey(KeyCode.LeftControl, false);
 			Input.SetKey(KeyCode.LeftShift, false);
 			EngineHost.Frames(2);
@@ -726,7 +704,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
 			SFXManager sfx = ObjectTracker.GetObject<SFXManager>();
 			EngineHost.Frames(10);
@@ -790,7 +768,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			GameCamera cam = gameMgr.GameCam;
 			Place(player, 100.0f);
@@ -823,7 +801,7 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			LogicPlayer player = LevelScene.Player;
 			EnemiesManager enemies = ObjectTracker.GetObject<EnemiesManager>();
 			EngineHost.Frames(10);
@@ -859,16 +837,16 @@ public class LevelTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			GameManager gameMgr = StartLevel("1-1");
+			GameManager gameMgr = GameScope.StartLevel("1-1");
 			Input.SetKey(KeyCode.LeftControl, true);
 			Input.SetKey(KeyCode.LeftShift, true);
-			Tap(KeyCode.F4, 1);
+			GameScope.Tap(KeyCode.F4, 1);
 			Assert.Equal(1000, GameSetupInfo.Instance.userInfo.storyModeInfo.Money);
 			Assert.Equal("x 1000", gameMgr.Hud.moneyLabel.text);
 
-			Tap(KeyCode.F5, 1);
+			GameScope.Tap(KeyCode.F5, 1);
 			Assert.False(gameMgr.Hud.gameObject.activeSelf);
-			Tap(KeyCode.F5, 1);
+			GameScope.Tap(KeyCode.F5, 1);
 			Assert.True(gameMgr.Hud.gameObject.activeSelf);
 			Input.SetKey(KeyCode.LeftControl, false);
 			Input.SetKey(KeyCode.LeftShift, false);

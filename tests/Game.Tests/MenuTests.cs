@@ -32,15 +32,6 @@ public class MenuTests
 		get { return ObjectTracker.GetObject<MenuSceneController>(); }
 	}
 
-	/// <summary>Holds the key for a few frames, then releases it for one.</summary>
-	static void Press(KeyCode key)
-	{
-		Input.SetKey(key, true);
-		EngineHost.Frames(3);
-		Input.SetKey(key, false);
-		EngineHost.Frame();
-	}
-
 	/// <summary>Runs until the menu shows the screen (none for Invalid) and takes input.</summary>
 	static void WaitForScreen(GameScope game, MenuManager menu, ScreenType type)
 	{
@@ -52,7 +43,7 @@ public class MenuTests
 	static void Join(GameScope game, MenuManager menu)
 	{
 		WaitForScreen(game, menu, ScreenType.InitialScreen);
-		Press(KeyCode.Return);
+		GameScope.Tap(KeyCode.Return, 3);
 		WaitForScreen(game, menu, ScreenType.Invalid);
 	}
 
@@ -69,7 +60,7 @@ public class MenuTests
 	static void OpenZoneScreen(GameScope game, MenuManager menu, float x, ScreenType type)
 	{
 		WalkTo(game, x);
-		Press(KeyCode.LeftControl);
+		GameScope.Tap(KeyCode.LeftControl, 3);
 		WaitForScreen(game, menu, type);
 	}
 
@@ -115,14 +106,14 @@ public class MenuTests
 			Assert.True(Hub.InPlayZone);
 			Assert.True(Hub.playTrigger.menuInfo.activeSelf);
 
-			Press(KeyCode.LeftControl);
+			GameScope.Tap(KeyCode.LeftControl, 3);
 			WaitForScreen(game, menu, ScreenType.PlayGameScreen);
 			PlayGameScreen screen = (PlayGameScreen)menu.CurrScreen;
 			Assert.False(Hub.Player.enabled);
 			Assert.False(screen.continueStoryButton.isEnabled);
 			Assert.Equal(new[] { screen.newGameStoryButton.gameObject }, screen.iterativeWidgets);
 
-			Press(KeyCode.LeftControl);
+			GameScope.Tap(KeyCode.LeftControl, 3);
 			EngineHost.Frame();
 			GameSetupInfo setup = GameSetupInfo.Instance;
 			Assert.Equal("1-1", setup.levelName);
@@ -145,28 +136,28 @@ public class MenuTests
 			MenuManager menu = StartMenu(true);
 			OpenZoneScreen(game, menu, MenuScene.PlayTriggerX, ScreenType.PlayGameScreen);
 			Assert.Equal(3, menu.CurrScreen.iterativeWidgets.Length);
-			Press(KeyCode.DownArrow);
+			GameScope.Tap(KeyCode.DownArrow, 3);
 			EngineHost.Frames(15);
-			Press(KeyCode.DownArrow);
+			GameScope.Tap(KeyCode.DownArrow, 3);
 			EngineHost.Frames(15);
-			Press(KeyCode.LeftControl);
+			GameScope.Tap(KeyCode.LeftControl, 3);
 			WaitForScreen(game, menu, ScreenType.SelectLevelScreen);
 
 			SelectLevelScreen screen = (SelectLevelScreen)menu.CurrScreen;
 			Assert.Equal("Chapter 1: The Park", screen.selectedChapterLabel.text);
-			Press(KeyCode.RightArrow);
+			GameScope.Tap(KeyCode.RightArrow, 3);
 			Assert.Equal("Chapter 2: The Docks", screen.selectedChapterLabel.text);
 			Assert.True(screen.levelImages[1].gameObject.activeSelf);
 			Assert.False(screen.levelImages[0].gameObject.activeSelf);
 			EngineHost.Frames(15);
-			Press(KeyCode.RightArrow);
+			GameScope.Tap(KeyCode.RightArrow, 3);
 			Assert.Equal("Chapter 1: The Park", screen.selectedChapterLabel.text);
 			EngineHost.Frames(15);
-			Press(KeyCode.LeftArrow);
+			GameScope.Tap(KeyCode.LeftArrow, 3);
 			Assert.Equal("Chapter 2: The Docks", screen.selectedChapterLabel.text);
 			EngineHost.Frames(15);
 
-			Press(KeyCode.LeftControl);
+			GameScope.Tap(KeyCode.LeftControl, 3);
 			EngineHost.Frame();
 			Assert.Equal("2-1", setup.levelName);
 			Assert.Equal(GameType.PlayLevel, setup.gameType);
@@ -189,19 +180,19 @@ public class MenuTests
 			Assert.Equal(0.5f, screen.musicVolume.value, 3);
 			Assert.Equal("1280 x 720", screen.resolutionButton.GetComponentInChildren<UILabel>().text);
 
-			Press(KeyCode.RightArrow);
+			GameScope.Tap(KeyCode.RightArrow, 3);
 			Assert.Equal(0.6f, screen.musicVolume.value, 3);
 			Assert.Equal(0.6f, MusicManager.Instance.Volume, 3);
 			EngineHost.Frames(15);
-			Press(KeyCode.DownArrow);
+			GameScope.Tap(KeyCode.DownArrow, 3);
 			EngineHost.Frames(15);
-			Press(KeyCode.LeftArrow);
+			GameScope.Tap(KeyCode.LeftArrow, 3);
 			Assert.Equal(0.4f, screen.sfxVolume.value, 3);
 			Assert.Equal(0.4f, ObjectTracker.GetObject<SFXManager>().volume, 3);
 			EngineHost.Frames(15);
 
 			File.Delete(game.ProfilePath);
-			Press(KeyCode.LeftShift);
+			GameScope.Tap(KeyCode.LeftShift, 3);
 			Assert.True(File.Exists(game.ProfilePath));
 			Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(game.ProfilePath), "graphics.txt")));
 			WaitForScreen(game, menu, ScreenType.Invalid);
@@ -230,16 +221,16 @@ public class MenuTests
 			MenuManager menu = StartMenu(true);
 			OpenZoneScreen(game, menu, MenuScene.OptionsTriggerX, ScreenType.OptionsScreen);
 			// Up from the first entry wraps round to the last, Credits.
-			Press(KeyCode.UpArrow);
+			GameScope.Tap(KeyCode.UpArrow, 3);
 			OptionsScreen options = (OptionsScreen)menu.CurrScreen;
 			Assert.Equal(1.0f, options.labels[4].color.r, 3);
 			Assert.Equal(0.5f, options.labels[0].color.r, 3);
 			EngineHost.Frames(15);
-			Press(KeyCode.LeftControl);
+			GameScope.Tap(KeyCode.LeftControl, 3);
 			WaitForScreen(game, menu, ScreenType.CreditsScreen);
 			Assert.True(File.Exists(game.ProfilePath));
 
-			Press(KeyCode.LeftShift);
+			GameScope.Tap(KeyCode.LeftShift, 3);
 			WaitForScreen(game, menu, ScreenType.Invalid);
 			Assert.True(Hub.Player.enabled);
 			Assert.Empty(EngineHost.Exceptions);
@@ -255,14 +246,14 @@ public class MenuTests
 			MenuManager menu = StartMenu(true);
 			WalkTo(game, MenuScene.ExitTriggerX);
 			Assert.True(Hub.InExitZone);
-			Press(KeyCode.LeftShift);
+			GameScope.Tap(KeyCode.LeftShift, 3);
 			WaitForScreen(game, menu, ScreenType.ConfirmExit);
 
-			Press(KeyCode.LeftShift);
+			GameScope.Tap(KeyCode.LeftShift, 3);
 			WaitForScreen(game, menu, ScreenType.Invalid);
 			Assert.False(EngineHost.QuitRequested);
 
-			Press(KeyCode.LeftShift);
+			GameScope.Tap(KeyCode.LeftShift, 3);
 			WaitForScreen(game, menu, ScreenType.ConfirmExit);
 			Input.SetKey(KeyCode.LeftControl, true);
 			EngineHost.Frames(3);
@@ -289,7 +280,7 @@ public class MenuTests
 			Assert.False(GameSetupInfo.Instance.wantsToGoBackToInitialScreen);
 			Assert.False(Hub.Player.enabled);
 
-			Press(KeyCode.Escape);
+			GameScope.Tap(KeyCode.Escape, 3);
 			WaitForScreen(game, menu, ScreenType.InitialScreen);
 			Assert.Empty(EngineHost.Exceptions);
 		}
@@ -320,7 +311,7 @@ public class MenuTests
 			Assert.Equal(0.0f, Time.timeScale);
 			Assert.True(loading != null);
 
-			Press(KeyCode.Return);
+			GameScope.Tap(KeyCode.Return, 3);
 			Assert.Equal(1.0f, Time.timeScale);
 			Assert.True(loading == null);
 			Assert.Contains(TestLevel, EngineHost.LoadedSceneNames);

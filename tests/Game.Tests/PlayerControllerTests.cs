@@ -8,12 +8,10 @@ using Xunit;
 /// </summary>
 public class PlayerControllerTests
 {
-	// Starts level 1-2 (GameScope registers the scene builders) as the game does and returns its player once the GameManager has spawned it.
-	internal static LogicPlayer StartLevel(GameScope game)
+	// Starts level 1-2 as the game does and returns its player once the GameManager has spawned it.
+	internal static LogicPlayer StartLevel()
 	{
-		GameSetupInfo.Instance.levelName = "1-2";
-		Assert.True(EngineHost.LoadFirstScene("1-2"));
-		Assert.True(game.RunUntil(() => LevelScene.Player != null, 10));
+		GameScope.StartLevel("1-2");
 		EngineHost.Frames(2);
 		return LevelScene.Player;
 	}
@@ -25,14 +23,6 @@ public class PlayerControllerTests
 		player.CharController.ResetState();
 		EngineHost.Frames(3);
 		Assert.True(player.CharController.Grounded);
-	}
-
-	// Holds key for frames frames, then lets it go.
-	internal static void Press(KeyCode key, int frames)
-	{
-		Input.SetKey(key, true);
-		EngineHost.Frames(frames);
-		Input.SetKey(key, false);
 	}
 
 	static List<Ball> Balls(BallType type, BallSize size, float minX, float maxX)
@@ -54,7 +44,7 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			// The closed mechanic door is a solid wall from DoorX - 1; the player's box is 4 wide, its origin in the middle.
 			PlaceOnFloor(player, LevelScene.DoorX - 16.0f);
 
@@ -80,7 +70,7 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			PlaceOnFloor(player, 240.0f);
 			int jumps = 0;
 			int landings = 0;
@@ -116,7 +106,7 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			PlaceOnFloor(player, LevelScene.LadderX);
 
 			Input.SetKey(KeyCode.UpArrow, true);
@@ -142,11 +132,11 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			PlaceOnFloor(player, 240.0f);
 
 			// The boots go on when Y is let go.
-			Press(KeyCode.LeftAlt, 2);
+			GameScope.Tap(KeyCode.LeftAlt, 2);
 			EngineHost.Frame();
 			Assert.True(player.BootsActive);
 			Assert.True(game.RunUntil(() => player.CharController.Grounded, 120), "never reached the ceiling");
@@ -170,7 +160,7 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			List<Ball> big = Balls(BallType.Yellow, BallSize.Big, LevelScene.BigBallPenMinX, LevelScene.BigBallPenMaxX);
 			Assert.Single(big);
 			Ball ball = big[0];
@@ -180,7 +170,7 @@ public class PlayerControllerTests
 			// Stand a little ahead of the ball, so it runs into the cable.
 			PlaceOnFloor(player, Mathf.Clamp(ball.transform.position.x + 6.0f * dir, LevelScene.BigBallPenMinX + 6.0f, LevelScene.BigBallPenMaxX - 6.0f));
 
-			Press(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Assert.True(game.RunUntil(() => !ball.gameObject.activeInHierarchy, 120), "the big ball was not hit");
 			EngineHost.Frame();
 
@@ -198,11 +188,11 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			// Under the ledge, away from the ladder: the hook, 50 units a second, meets the ledge's underside long before its full length.
 			PlaceOnFloor(player, 292.0f);
 
-			Press(KeyCode.LeftShift, 2);
+			GameScope.Tap(KeyCode.LeftShift, 2);
 			Hook hook = null;
 			Assert.True(game.RunUntil(() => (hook = Object.FindObjectOfType<Hook>()) != null, 5));
 			float headTop = 0.0f;
@@ -225,11 +215,11 @@ public class PlayerControllerTests
 	{
 		using (GameScope game = new GameScope())
 		{
-			LogicPlayer player = StartLevel(game);
+			LogicPlayer player = StartLevel();
 			Vector3 magnetPos = LevelScene.FixedMagnetPos;
 			PlaceOnFloor(player, magnetPos.x + 6.0f);
 
-			Press(KeyCode.Space, 3);
+			GameScope.Tap(KeyCode.Space, 3);
 			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Hooked, 60), "not hooked, state " + player.State);
 			MagnetHook hook = (MagnetHook)player.AttachedHook;
 			Assert.Equal(MagnetHook.HookState.Hooked, hook.State);
@@ -238,7 +228,7 @@ public class PlayerControllerTests
 
 			// Up shortens the rope and lifts the player off the floor; let go, it swings under the magnet at a fixed distance.
 			float hookedRope = ((Vector2)(player.Center - magnetPos)).magnitude;
-			Press(KeyCode.UpArrow, 30);
+			GameScope.Tap(KeyCode.UpArrow, 30);
 			EngineHost.Frames(2);
 			Assert.True(player.transform.position.y > LevelScene.FloorY + 4.0f, "not lifted: y " + player.transform.position.y);
 			float rope = ((Vector2)(player.Center - magnetPos)).magnitude;
