@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -57,6 +58,11 @@ public static class Program
 		}
 
 		Scenes.RegisterAll();
+		if (scene != BootScenes.PreIntro && scene != BootScenes.Introduction)
+		{
+			// Started past the intro, which loads the localization table: load it as the intro would have.
+			Localization.LoadCSV(BootScenes.Localization);
+		}
 		EngineHost.Log = line => Console.WriteLine("[frame " + EngineHost.FrameCount + "] LOG: " + line);
 		EngineHost.SceneLoaded += (name, mode) =>
 		{
@@ -112,8 +118,9 @@ public static class Program
 	}
 
 	static string lastScreen;
+	static string lastFocus;
 
-	/// <summary>Prints the menu screen shown (none: the menu hub) when it changes; nothing outside the menu.</summary>
+	/// <summary>Prints the menu screen shown (none: the menu hub) and the control it focuses when either changes; nothing outside the menu.</summary>
 	static void ReportScreenChange()
 	{
 		string screen = ScreenName();
@@ -121,7 +128,29 @@ public static class Program
 		{
 			Console.WriteLine("[frame " + EngineHost.FrameCount + "] screen: " + screen);
 		}
+		string focus = FocusedWidget();
+		if (focus != null && focus != lastFocus)
+		{
+			Console.WriteLine("[frame " + EngineHost.FrameCount + "] focus: " + focus);
+		}
 		lastScreen = screen;
+		lastFocus = focus;
+	}
+
+	/// <summary>
+	/// The control the shown menu screen has focused once it has faded in, or null. BaseScreen keeps the index
+	/// protected, so it is read by reflection.
+	/// </summary>
+	static string FocusedWidget()
+	{
+		MenuManager menu = ObjectTracker.GetObject<MenuManager>();
+		BaseScreen screen = menu != null ? menu.CurrScreen : null;
+		if (screen == null || screen.iterativeWidgets == null || !screen.ActiveAndNotFading)
+		{
+			return null;
+		}
+		int index = (int)typeof(BaseScreen).GetField("focusedWidget", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+		return index >= 0 && index < screen.iterativeWidgets.Length ? screen.iterativeWidgets[index].name : null;
 	}
 
 	/// <summary>The menu screen shown ("none" for the menu hub), or null when there is no menu.</summary>
@@ -136,7 +165,7 @@ public static class Program
 		return menu.CurrScreenType == ScreenType.Invalid ? "none" : menu.CurrScreenType.ToString();
 	}
 
-	/// <summary>Loaded scenes, menu screen, player position and state, and the visible labels' texts and sliders' values.</summary>
+	/// <summary>Loaded scenes, menu screen and focus, player position and state, and the visible labels' texts, sliders' values and toggles' states.</summary>
 	public static string StatusLine()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -145,6 +174,11 @@ public static class Program
 		if (screen != null)
 		{
 			sb.Append(" screen=").Append(screen);
+			string focus = FocusedWidget();
+			if (focus != null)
+			{
+				sb.Append(" focus=").Append(focus);
+			}
 		}
 		LogicPlayer player = UnityEngine.Object.FindObjectOfType<LogicPlayer>();
 		if (player != null)
@@ -164,6 +198,10 @@ public static class Program
 		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
 		{
 			sb.Append(" | ").Append(slider.name).Append(": ").Append(slider.value.ToString("0.00", CultureInfo.InvariantCulture));
+		}
+		foreach (UIToggle toggle in UnityEngine.Object.FindObjectsOfType<UIToggle>())
+		{
+			sb.Append(" | ").Append(toggle.name).Append(": ").Append(toggle.value ? "on" : "off");
 		}
 		return sb.ToString();
 	}

@@ -58,10 +58,8 @@ public static class CutsceneScene
 		GameSetupInfo setup = GameSetupInfo.Instance;
 		if (string.IsNullOrEmpty(setup.levelName))
 		{
-			// Started straight from this scene (host --scene): the level it goes before comes next, and the
-			// localization table is loaded as the intro would have.
+			// Started straight from this scene (host --scene): the level it goes before comes next.
 			setup.levelName = name.Substring(2);
-			Localization.LoadCSV(BootScenes.Localization);
 		}
 
 		BootScenes.Make<SFXManager>("SFXManager", null).customRestrictions = new SFXManager.SoundTimeRestrictions[0];
