@@ -333,8 +333,9 @@ public class LogicPlayer : MonoBehaviour
 		// Setup states
 		this.stateMachine = new PlayerStateMachine(this);
 
-		// A forced re-init adds these handlers again, so each event would then fire more than
-		// once.
+		// Removed first, so a forced re-init does not add these handlers twice.
+		this.charController.JumpStarted -= this.OnJumpStarted;
+		this.charController.CharLanded -= this.OnCharacterLanded;
 		this.charController.JumpStarted += this.OnJumpStarted;
 		this.charController.CharLanded += this.OnCharacterLanded;
 		this.charController.InvertGravity(false);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -91,6 +92,20 @@ public class MenuTests
 			Assert.Equal("SPHEROIDS_MENU", GenericUserManager.Instance.RichPresence);
 			Assert.True(Hub.Player.enabled);
 			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+
+	// S11: joining inits the hub player a second time; one jump still plays the jump sound once.
+	[Fact]
+	public void JumpAfterJoiningPlaysTheJumpSoundOnce()
+	{
+		using (GameScope game = new GameScope())
+		{
+			MenuManager menu = StartMenu(false);
+			Join(game, menu);
+			GameScope.Tap(KeyCode.LeftControl, 3);
+			List<AudioSource> jumps = new List<AudioSource>(Object.FindObjectsOfType<AudioSource>());
+			Assert.Single(jumps.FindAll(s => s.isPlaying && s.clip == Hub.Player.jumpSound));
 		}
 	}
 
