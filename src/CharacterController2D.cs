@@ -123,8 +123,9 @@ public class CharacterController2D : MonoBehaviour
 	public void SetMovementInputs(Vector2 move, bool jump)
 	{
 		moveInput = move;
-		// A jump starts on a new press, not while the button is held.
-		if (jump && !jumpInput)
+		// A jump starts on a new press, not while the button is held. A press while time is stopped
+		// (pause, shop) is not kept for after the resume.
+		if (jump && !jumpInput && Time.timeScale > 0.0f)
 			jumpRequested = true;
 		jumpInput = jump;
 	}

@@ -570,6 +570,9 @@ public class LevelTests
 			Assert.False(gameMgr.Paused);
 			Assert.False(pause.gameObject.activeInHierarchy);
 			Assert.Equal(1.0f, Time.timeScale);
+			// The A that resumed is not kept as a jump for after the pause.
+			EngineHost.Frames(10);
+			Assert.Equal(LevelScene.FloorY, LevelScene.Player.transform.position.y);
 
 			GiveMoney(5);
 			GameScope.Tap(KeyCode.Return, 1);
