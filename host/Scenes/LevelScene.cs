@@ -954,7 +954,8 @@ public static class LevelScene
 		boots.bootsDisabledSound = AudioClip.Create("BootsDisabled", 0.3f);
 		Pieces.disableBootsArea = boots;
 
-		CameraPointOfInterest poi = Box("CameraPointOfInterest", null, new Vector3(PointOfInterestX, FloorY + 10.0f, 0.0f), new Vector2(20.0f, 20.0f), Vector2.zero, "Triggers", true)
+		// The area reaches the no-attraction distances (30), so the pull and the wider view fade in instead of jumping.
+		CameraPointOfInterest poi = Box("CameraPointOfInterest", null, new Vector3(PointOfInterestX, FloorY + 10.0f, 0.0f), new Vector2(60.0f, 60.0f), Vector2.zero, "Triggers", true)
 			.gameObject.AddComponent<CameraPointOfInterest>();
 		poi.maxAttractionDistX = 5.0f;
 		poi.noAttractionDistX = 30.0f;
