@@ -310,8 +310,12 @@ public class CharacterController2D : MonoBehaviour
 		pos.y = y;
 		transform.position = pos;
 
+		// Off the ladder the climbing speed is dropped, so the character does not hop over the top.
 		if ((y >= top && climb > 0.0f && GroundBelow()) || (y <= bottom && climb < 0.0f))
+		{
 			state = CharState.Normal;
+			velocity = new Vector2(0.0f, 0.0f);
+		}
 	}
 
 	// Moves the box by delta, horizontal then vertical, stopping at solids. When snapping, a

@@ -117,7 +117,10 @@ public class PlayerControllerTests
 				onLadder |= player.CharController.State == CharacterController2D.CharState.OnLadder;
 			}
 			Input.SetKey(KeyCode.UpArrow, false);
-			Assert.True(game.RunUntil(() => player.CharController.Grounded, 60), "not standing after the climb");
+			// Off the top it stands on the ledge without a hop above it.
+			float highest = player.transform.position.y;
+			Assert.True(game.RunUntil(() => (highest = Mathf.Max(highest, player.transform.position.y)) >= 0.0f && player.CharController.Grounded, 60), "not standing after the climb");
+			Assert.Equal(LevelScene.LadderTopY, highest, 2);
 
 			Assert.True(onLadder, "never on the ladder");
 			Assert.Equal(CharacterController2D.CharState.Normal, player.CharController.State);
