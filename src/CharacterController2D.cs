@@ -26,7 +26,7 @@ public class CharacterController2D : MonoBehaviour
 	private const float DepthRange = 25.0f;
 
 	public float maxSpeed = 30.0f;
-	public float groundAcceleration = 300.0f;
+	public float groundAcceleration = 3000.0f;
 	public float airAcceleration = 150.0f;
 	public float jumpSpeed = 45.0f;
 	public float defaultGravity = -100.0f;	// Used when the level has no LevelManager.
