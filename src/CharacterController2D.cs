@@ -387,17 +387,25 @@ public class CharacterController2D : MonoBehaviour
 		float z = transform.position.z;
 		int count = Physics2D.BoxCastNonAlloc(center - dir * PushOutDist, size, 0.0f, dir, hits,
 			dist + PushOutDist + skinWidth, solidMask, z - DepthRange, z + DepthRange);
+		blocker = null;
+		float first = 0.0f;
+		Vector2 across = new Vector2(Mathf.Abs(dir.y), Mathf.Abs(dir.x));
 		for (int i = 0; i < count; ++i)
 		{
 			Collider2D col = hits[i].collider;
 			// Overlapping already where the cast starts: not in the way of this move.
 			if (col == BoxCol || col.isTrigger || hits[i].distance <= 0.0f)
 				continue;
-			blocker = col;
-			return Mathf.Min(hits[i].distance - PushOutDist - skinWidth, dist);
+			if (blocker == null)
+			{
+				blocker = col;
+				first = hits[i].distance;
+			}
+			// Of two met at the same distance, the one across the box's middle wins (a belt beside the floor).
+			else if (hits[i].distance <= first + skinWidth && Mathf.Abs(Vector2.Dot(col.bounds.center - (Vector3)center, across)) <= Vector2.Dot(col.bounds.extents, across))
+				blocker = col;
 		}
-		blocker = null;
-		return dist;
+		return (blocker != null ? Mathf.Min(first - PushOutDist - skinWidth, dist) : dist);
 	}
 
 	private bool GroundBelow()

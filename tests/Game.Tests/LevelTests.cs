@@ -515,6 +515,9 @@ public class LevelTests
 			float x0 = player.transform.position.x;
 			EngineHost.Frames(30);
 			Assert.InRange(player.transform.position.x - x0, 3.0f, 7.0f);
+			// It rides on until its middle leaves the belt, though its edge reaches the floor beside it first.
+			EngineHost.Frames(120);
+			Assert.Equal(LevelScene.ConveyorMaxX, player.transform.position.x, 1);
 
 			Place(player, LevelScene.TeleporterAX);
 			Input.SetKey(KeyCode.UpArrow, true);
