@@ -260,6 +260,9 @@ public class CharacterController2D : MonoBehaviour
 		Move(target - start, false, 0.0f);
 		Vector2 end = BoxCenter;
 		velocity = (end - start) / dt;
+		// Rewound to the shortest rope the player is at the magnet: a touch, which ends the rewind.
+		if (hook.State == MagnetHook.HookState.Rewinding && (end - head).magnitude <= hook.minSizeHooked + skinWidth)
+			++contacts;
 		hook.UpdateHookAfterCharacterCollider(end, contacts);
 		Land(dt, impact);
 	}

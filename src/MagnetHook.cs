@@ -163,7 +163,7 @@ public partial class MagnetHook : Hook, IGrapplingHook {
       
       // sizeChangingVel is negative here, so Min always picks the rewind step and hookedSize
       // shrinks each tick.
-      float sizeDelta = Mathf.Min(size, dt*sizeChangingVel);
+      float sizeDelta = Mathf.Max(minSizeHooked - hookedSize, dt*sizeChangingVel);
       hookedSize += sizeDelta;
       vec *= hookedSize/size;
       

@@ -111,6 +111,33 @@ public class LevelTests
 		}
 	}
 
+	// ---- J15 ----
+
+	// S13: X while hooked rewinds the rope; the rewind stops at the shortest rope under the magnet instead of running
+	// the rope through zero and flipping the player over the magnet.
+	[Fact]
+	public void MagnetRopeRewindStopsAtTheShortestRope()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameScope.StartLevel("1-1");
+			LogicPlayer player = LevelScene.Player;
+			Vector3 magnetPos = LevelScene.FixedMagnetPos;
+			Place(player, magnetPos.x);
+			GameScope.Tap(KeyCode.Space, 3);
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Hooked, 60));
+			MagnetHook hook = (MagnetHook)player.AttachedHook;
+			Input.SetKey(KeyCode.Space, true);
+			EngineHost.Frames(90);
+			Input.SetKey(KeyCode.Space, false);
+			EngineHost.Frames(30);
+			Assert.InRange(magnetPos.y - player.Center.y, hook.minSizeHooked - 0.1f, hook.minSizeHooked + 0.1f);
+			// At the magnet the rewind is over: the rope length answers the stick again.
+			Assert.Equal(MagnetHook.HookState.Hooked, hook.State);
+			AssertClean(game);
+		}
+	}
+
 	// ---- J16 ----
 
 	// (Putting the boots on and walking on the ceiling is PlayerControllerTests' path.) The boots drain their energy,
