@@ -161,8 +161,7 @@ public partial class MagnetHook : Hook, IGrapplingHook {
     else if(state == HookState.Rewinding) {
       sizeChangingVel = -rewindSpeed;
       
-      // sizeChangingVel is negative here, so Min always picks the rewind step and hookedSize
-      // shrinks each tick.
+      // sizeChangingVel is negative here: hookedSize shrinks each tick, down to minSizeHooked.
       float sizeDelta = Mathf.Max(minSizeHooked - hookedSize, dt*sizeChangingVel);
       hookedSize += sizeDelta;
       vec *= hookedSize/size;
