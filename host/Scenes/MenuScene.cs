@@ -185,7 +185,6 @@ public static class MenuScene
 	{
 		Transform panel;
 		InitialScreen screen = Screen<InitialScreen>("InitialScreen", root, out panel);
-		Label("Title", panel, "SPHEROIDS");
 		Label("JoinPrompt", panel, "Press Start (Return) to join");
 		screen.leftIcon = BootScenes.Make<UISprite>("LeftIcon", panel);
 		screen.rightIcon = BootScenes.Make<UISprite>("RightIcon", panel);
