@@ -4,12 +4,13 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Key changes to apply before given frames. One change per line: <c>FRAME KEYCODE down|up</c>
-/// (KeyCode names as in UnityEngine.KeyCode); <c>#</c> starts a comment.
+/// Key changes and platform events to apply before given frames. One per line: <c>FRAME KEYCODE down|up</c>
+/// (KeyCode names as in UnityEngine.KeyCode), <c>FRAME signout</c> (the platform's user signed out) or
+/// <c>FRAME controller-lost</c> (the platform lost the controller); <c>#</c> starts a comment.
 /// </summary>
 public class InputScript
 {
-	readonly Dictionary<int, List<KeyValuePair<KeyCode, bool>>> changes = new Dictionary<int, List<KeyValuePair<KeyCode, bool>>>();
+	readonly Dictionary<int, List<Action>> changes = new Dictionary<int, List<Action>>();
 
 	public static InputScript Load(string path)
 	{
@@ -36,31 +37,45 @@ public class InputScript
 			}
 			int frame;
 			KeyCode key;
-			if (parts.Length != 3 || !int.TryParse(parts[0], out frame) || !Enum.TryParse(parts[1], false, out key)
-				|| (parts[2] != "down" && parts[2] != "up"))
+			Action change = null;
+			bool hasFrame = int.TryParse(parts[0], out frame);
+			if (hasFrame && parts.Length == 2 && parts[1] == "signout")
 			{
-				throw new FormatException("input script line " + lineNo + ": expected 'FRAME KEYCODE down|up', got '" + raw.Trim() + "'");
+				change = () => GenericUserManager.Instance.SignOut();
 			}
-			List<KeyValuePair<KeyCode, bool>> list;
+			else if (hasFrame && parts.Length == 2 && parts[1] == "controller-lost")
+			{
+				change = () => GameSetupInfo.Instance.wantsToGoToControllerDisconnectedScreen = true;
+			}
+			else if (hasFrame && parts.Length == 3 && Enum.TryParse(parts[1], false, out key) && (parts[2] == "down" || parts[2] == "up"))
+			{
+				bool down = parts[2] == "down";
+				change = () => Input.SetKey(key, down);
+			}
+			if (change == null)
+			{
+				throw new FormatException("input script line " + lineNo + ": expected 'FRAME KEYCODE down|up', 'FRAME signout' or 'FRAME controller-lost', got '" + raw.Trim() + "'");
+			}
+			List<Action> list;
 			if (!script.changes.TryGetValue(frame, out list))
 			{
-				list = new List<KeyValuePair<KeyCode, bool>>();
+				list = new List<Action>();
 				script.changes[frame] = list;
 			}
-			list.Add(new KeyValuePair<KeyCode, bool>(key, parts[2] == "down"));
+			list.Add(change);
 		}
 		return script;
 	}
 
-	/// <summary>Sets the keys the script changes at that frame; call it just before running the frame.</summary>
+	/// <summary>Applies the script's key changes and platform events of that frame; call it just before running the frame.</summary>
 	public void Apply(int frame)
 	{
-		List<KeyValuePair<KeyCode, bool>> list;
+		List<Action> list;
 		if (changes.TryGetValue(frame, out list))
 		{
-			foreach (KeyValuePair<KeyCode, bool> change in list)
+			foreach (Action change in list)
 			{
-				Input.SetKey(change.Key, change.Value);
+				change();
 			}
 		}
 	}

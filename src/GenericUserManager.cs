@@ -1,5 +1,5 @@
 // Plain stand-in for a platform sign-in service (console user accounts, Steam and the like):
-// on this desktop build there is one local user, who is always signed in at once.
+// on this desktop build there is one local user, who is always signed in at once; the host reports a sign-out.
 
 /// <summary>
 /// Signs in the local user and keeps the rich-presence string the game sets.
@@ -46,6 +46,17 @@ public class GenericUserManager
 		{
 			callback(true, this);
 		}
+	}
+
+	/// <summary>
+	/// The platform's notice that its user signed out: the game goes back to its initial screen and tells the
+	/// player on the signed-out screen.
+	/// </summary>
+	public void SignOut()
+	{
+		Logger.Log(LogChannels.IO, "User signed out: " + System.Environment.UserName);
+		GameSetupInfo.Instance.goToUserSignedOutScreen = true;
+		GameSetupInfo.Instance.wantsToGoBackToInitialScreen = true;
 	}
 
 	public void SetRichPresenceString(string presence)

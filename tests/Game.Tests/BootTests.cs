@@ -40,4 +40,15 @@ public class BootTests
 			EngineHost.SceneLoaded -= onLoad;
 		}
 	}
+
+	[Fact]
+	public void InputScriptRejectsAMalformedLineWithItsNumber()
+	{
+		InputScript.Parse(new[] { "5 signout # the platform", "6 controller-lost", "7 Return down" });
+		foreach (string bad in new[] { "9 signout now", "x controller-lost", "9 Return held" })
+		{
+			System.FormatException e = Assert.Throws<System.FormatException>(() => InputScript.Parse(new[] { "# comment", bad }));
+			Assert.StartsWith("input script line 2:", e.Message);
+		}
+	}
 }

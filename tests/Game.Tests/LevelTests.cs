@@ -616,9 +616,9 @@ public class LevelTests
 		}
 	}
 
-	// A lost controller (the flag the platform layer sets) brings up its screen, the game stopped; Return (Join Game)
-	// takes the keyboard back and leaves the game on the pause screen. A sign-out (the other flag) goes to the
-	// menu's join screen through the loading screen, without saving.
+	// A lost controller (the platform's event, raised by the host's input script) brings up its screen, the game
+	// stopped; Return (Join Game) takes the keyboard back and leaves the game on the pause screen. A sign-out (the
+	// other event) goes back to the menu through the loading screen, without saving.
 	[Fact]
 	public void ControllerLostWaitsForAJoinAndSignOutGoesToTheJoinScreen()
 	{
@@ -627,7 +627,7 @@ public class LevelTests
 			GameManager gameMgr = GameScope.StartLevel("1-3");
 			GameSetupInfo setup = GameSetupInfo.Instance;
 			InGameUIManager ui = gameMgr.UIManager;
-			setup.wantsToGoToControllerDisconnectedScreen = true;
+			InputScript.Parse(new[] { "1 controller-lost" }).Apply(1);
 			EngineHost.Frames(2);
 			Assert.False(setup.wantsToGoToControllerDisconnectedScreen);
 			Assert.True(ui.GetScreen(InGameUIScreenType.ControllerDisconnected).gameObject.activeInHierarchy);
@@ -642,7 +642,7 @@ public class LevelTests
 			Assert.True(gameMgr.Paused);
 
 			System.IO.File.Delete(game.ProfilePath);
-			setup.wantsToGoBackToInitialScreen = true;
+			InputScript.Parse(new[] { "1 signout" }).Apply(1);
 			EngineHost.Frames(2);
 			Assert.Contains("loading", game.Loads);
 			Assert.True(setup.goToInitialScreen);

@@ -280,7 +280,7 @@ public class MenuTests
 		}
 	}
 
-	// J9: when the platform signs the user out, the menu shows the signed-out notice (the player stops), and
+	// J9: when the platform signs the user out (the host's input script raises it), the menu shows the signed-out notice (the player stops), and
 	// Escape goes on to the join screen.
 	[Fact]
 	public void SignedOutNoticeGoesToTheJoinScreen()
@@ -289,8 +289,7 @@ public class MenuTests
 		{
 			MenuManager menu = StartMenu(true);
 			WaitForScreen(game, menu, ScreenType.Invalid);
-			GameSetupInfo.Instance.wantsToGoBackToInitialScreen = true;
-			GameSetupInfo.Instance.goToUserSignedOutScreen = true;
+			InputScript.Parse(new[] { "1 signout" }).Apply(1);
 			WaitForScreen(game, menu, ScreenType.UserSigendOutScreen);
 			Assert.False(GameSetupInfo.Instance.wantsToGoBackToInitialScreen);
 			Assert.False(Hub.Player.enabled);
