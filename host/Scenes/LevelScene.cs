@@ -43,6 +43,9 @@ public sealed class LevelPieces
 /// beside one (LogicPlayer.transform.position; the player's feet are at its origin). The balls bounce in
 /// raised pens whose floor and walls are on the "DontCollidePlayers" layer: balls bounce on them, the
 /// player walks under them and the hook passes through them, so a ball can be shot from below.
+/// Popping a pen's ball drops its power-up (PenPowerUps): the Heavy ball the dynamite (destroy all balls), the
+/// Armoured ball an extra life, the Fast ball stop time, the Shielded ball a double hook, the SingleHit ball slow
+/// down time; breaking the crate drops a shield. A power-up falls through the pen floor to the arena floor.
 /// Start a level as the game does (GameSetupInfo.Instance.levelName/gameType, then
 /// EngineHost.LoadFirstScene(name)); the player is LevelScene.Player once the first frame has run, and
 /// LevelScene.Pieces holds the pieces built.
@@ -72,6 +75,8 @@ public static class LevelScene
 	public static readonly Vector3 BigBallStart = new Vector3(41.0f, 40.0f, 0.0f);
 	/// <summary>Pens of the other kinds, PenWidth wide each from KindPensMinX, in this order (Joinable holds two Small balls, SingleHit its one-pop ball, the others one Medium).</summary>
 	public static readonly BallType[] PenKinds = { BallType.Heavy, BallType.Joinable, BallType.Armoured, BallType.Fast, BallType.Shielded, BallType.SingleHit };
+	/// <summary>The power-up the ball of each pen drops when popped, in PenKinds order.</summary>
+	public static readonly PowerUpType[] PenPowerUps = { PowerUpType.DestroyAllBalls, PowerUpType.Invalid, PowerUpType.ExtraLife, PowerUpType.StopTime, PowerUpType.DoubleHook, PowerUpType.SlowDownTime };
 	public const float KindPensMinX = 70.0f;
 	public const float PenWidth = 30.0f;
 
@@ -187,7 +192,7 @@ public static class LevelScene
 		}
 	}
 
-	/// <summary>The level part of the host's status line (in-game screen, lives, money, live balls by size, power-up); empty outside a level.</summary>
+	/// <summary>The level part of the host's status line (in-game screen, lives, money, live balls by size, power-up, weapon); empty outside a level.</summary>
 	public static string StatusText()
 	{
 		GameManager gameMgr = ObjectTracker.GetObject<GameManager>();
@@ -229,7 +234,7 @@ public static class LevelScene
 		return " ui=" + screen + " lives=" + gameMgr.HealthSystem.LivesLeft + "/" + gameMgr.HealthSystem.MaxLives
 			+ " money=" + GameSetupInfo.Instance.userInfo.storyModeInfo.Money
 			+ " balls=B" + bySize[0] + ",M" + bySize[1] + ",S" + bySize[2] + ",VS" + bySize[3]
-			+ " powerup=" + powerUp;
+			+ " powerup=" + powerUp + " weapon=" + gameMgr.Hud.WeaponType;
 	}
 
 	public static void Register()
@@ -313,7 +318,7 @@ public static class LevelScene
 	static void BuildWeaponsManager()
 	{
 		WeaponsMgr weapons = BootScenes.Make<WeaponsMgr>("WeaponsMgr", null);
-		weapons.simpleHookPrefab = Prefab("SimpleHook", () => BuildHookPrefab("SimpleHook", false, false));
+		weapons.simpleHookPrefab = Prefab("SimpleHook", () => BuildHookPrefab("SimpleHook", false, true));
 		weapons.grapplingHookPrefab = Prefab("GrapplingHook", () => BuildHookPrefab("GrapplingHook", true, false));
 		weapons.electricHookPrefab = Prefab("ElectricHook", () => BuildHookPrefab("ElectricHook", false, true));
 	}
@@ -542,6 +547,10 @@ public static class LevelScene
 		ball.splitVerticalSpeed = 30.0f;
 		ball.minBounceSpeed = 10.0f;
 		ball.ballPopSound = AudioClip.Create("BallPop", 0.3f);
+		// Heavy balls shake the camera when they bounce near the player, whose feet are 24 or more below a ball
+		// bouncing on a pen floor.
+		ball.camShakeOnBounce = type == BallType.Heavy;
+		ball.shakeInfo.distNoEffect = 30.0f;
 		// The unit mesh and collider are scaled to the radius, as in the ball prefabs of the game.
 		go.transform.localScale = new Vector3(radius, radius, 1.0f);
 		CircleCollider2D col = go.AddComponent<CircleCollider2D>();
@@ -721,6 +730,7 @@ public static class LevelScene
 			{
 				Pieces.penBalls[i] = PlaceBall(type, BallSize.Medium, new Vector3(x, PenFloorY + 14.0f, 0.0f), PenFloorY);
 			}
+			Pieces.penBalls[i].powerUpType = PenPowerUps[i];
 		}
 	}
 

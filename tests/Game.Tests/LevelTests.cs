@@ -18,6 +18,20 @@ public class LevelTests
 		EngineHost.Frames(2);
 	}
 
+	/// <summary>Puts the player under the ball of that kind's pen and hits it with the player's hook until it pops.</summary>
+	static void PopPenBallAbove(LogicPlayer player, BallType type)
+	{
+		Ball ball = LevelScene.Pieces.penBalls[System.Array.IndexOf(LevelScene.PenKinds, type)];
+		Hook hook = ObjectTracker.GetObject<WeaponsMgr>().simpleHookPrefab.GetComponent<Hook>();
+		Place(player, ball.transform.position.x);
+		for (int i = 0; i < 2 && ball; i++)
+		{
+			Assert.True(ball.HitHook(hook));
+			EngineHost.Frame();
+		}
+		Assert.False(ball);
+	}
+
 	static int ActiveHearts(HUD hud)
 	{
 		int count = 0;
@@ -222,9 +236,9 @@ public class LevelTests
 
 	// ---- J18 ----
 
-	// Ball kinds: a shielded ball hit by a plain hook or dynamite only speeds up (no split, shield kept) until an
-	// electrified hook takes the shield off, and then it splits like the others; two joinable balls side by side
-	// glide together and become one ball a size bigger.
+	// Ball kinds: a shielded ball hit by a hook that is not electrified (the magnet hook) or dynamite only speeds up
+	// (no split, shield kept) until an electrified hook (the one the player shoots) takes the shield off, and then it
+	// splits like the others; two joinable balls side by side glide together and become one ball a size bigger.
 	[Fact]
 	public void ShieldedBallsNeedAnElectrifiedHookAndJoinableBallsJoin()
 	{
@@ -237,7 +251,7 @@ public class LevelTests
 			ShieldedBall shielded = (ShieldedBall)enemies.ActiveBalls.Find(b => b.type == BallType.Shielded);
 			int liveBalls = LiveBalls(new HashSet<Ball>()).Count;
 
-			Assert.True(shielded.HitHook(weapons.simpleHookPrefab.GetComponent<Hook>()));
+			Assert.True(shielded.HitHook(weapons.grapplingHookPrefab.GetComponent<Hook>()));
 			Assert.True(shielded.HitHook(null));
 			EngineHost.Frames(5);
 			Assert.True(shielded.gameObject.activeInHierarchy);
@@ -245,7 +259,7 @@ public class LevelTests
 			Assert.True(shielded.shield.activeSelf);
 			Assert.Equal(liveBalls, LiveBalls(new HashSet<Ball>()).Count);
 
-			Hook electric = weapons.electricHookPrefab.GetComponent<Hook>();
+			Hook electric = weapons.simpleHookPrefab.GetComponent<Hook>();
 			Assert.True(shielded.HitHook(electric));
 			EngineHost.Frames(5);
 			Assert.False(shielded.ShieldOn);
@@ -272,7 +286,8 @@ public class LevelTests
 	// ---- J19 ----
 
 	// Power-ups: the hook breaks the crate, its shield power-up falls on the player and is taken (shield on, counted
-	// in the stats); an extra life adds a heart; a double hook lets two hooks fly at once.
+	// in the stats); the armoured ball's extra life adds a heart; the shielded ball's double hook (once the hook has
+	// taken its shield off and popped it) lets two hooks fly at once.
 	[Fact]
 	public void PowerUpsFallOnThePlayerAndTakeEffect()
 	{
@@ -287,14 +302,13 @@ public class LevelTests
 			Assert.True(player.shield.gameObject.activeSelf);
 			Assert.Equal(1, GameSetupInfo.Instance.userInfo.Stats.powerUpsAcquired[(int)PowerUpType.Shield]);
 
-			PowerUpManager powerUps = ObjectTracker.GetObject<PowerUpManager>();
 			int lives = gameMgr.HealthSystem.LivesLeft;
-			powerUps.CreateNewPowerUp(PowerUpType.ExtraLife, player.transform.position + new Vector3(0.0f, 15.0f, 0.0f));
+			PopPenBallAbove(player, BallType.Armoured);
 			Assert.True(game.RunUntil(() => gameMgr.HealthSystem.LivesLeft == lives + 1, 60));
 			Assert.Equal(lives + 1, ActiveHearts(hud));
 
 			Assert.Equal(1, player.MaxHooksActive);
-			powerUps.CreateNewPowerUp(PowerUpType.DoubleHook, player.transform.position + new Vector3(0.0f, 15.0f, 0.0f));
+			PopPenBallAbove(player, BallType.Shielded);
 			Assert.True(game.RunUntil(() => player.MaxHooksActive == 2, 60));
 			Assert.Equal(WeaponType.DoubleHook, player.SelectedWeapon);
 			Place(player, LevelScene.SpawnPoint.x);
@@ -795,7 +809,7 @@ public class LevelTests
 	// ---- J31 ----
 
 	// The camera follows the walking player, keeping it within its dead zone, and a point of interest pulls it and
-	// widens its field of view.
+	// widens its field of view; a heavy ball bouncing over the player shakes it.
 	[Fact]
 	public void CameraFollowsThePlayerAndAPointOfInterestPullsIt()
 	{
@@ -821,6 +835,10 @@ public class LevelTests
 			Place(player, LevelScene.PointOfInterestX - 2.0f);
 			EngineHost.Frames(60);
 			Assert.True(cam.Cam.fieldOfView > fov + 1.0f);
+
+			Assert.Equal(Vector3.zero, cam.ShakeOffset);
+			Place(player, LevelScene.Pieces.penBalls[System.Array.IndexOf(LevelScene.PenKinds, BallType.Heavy)].transform.position.x);
+			Assert.True(game.RunUntil(() => cam.ShakeOffset.sqrMagnitude > 0.0f, 150));
 			AssertClean(game);
 		}
 	}
