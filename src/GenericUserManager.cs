@@ -28,7 +28,7 @@ public class GenericUserManager
 	}
 
 	/// <summary>
-	/// The last rich-presence string set (e.g. "SPHEROIDS_MENU").
+	/// The last rich-presence string set.
 	/// </summary>
 	public string RichPresence
 	{
