@@ -280,8 +280,8 @@ public class MenuTests
 		}
 	}
 
-	// J9: when the platform signs the user out (the host's input script raises it), the menu shows the signed-out notice (the player stops), and
-	// Escape goes on to the join screen.
+	// J9: when the platform signs the user out (the host's input script raises it), the menu shows the signed-out
+	// notice (the player stops), and Escape goes on to the join screen.
 	[Fact]
 	public void SignedOutNoticeGoesToTheJoinScreen()
 	{
