@@ -31,6 +31,11 @@ public class ForceCharacterInputsAction : BaseCutsceneActionExecution
 	{
 		base.ActionEnded();
 
+		// With no character StartAction set no override, so there is nothing to remove.
+		if(action.character == null)
+		{
+			return;
+		}
 		InputController controller = action.character.Inputs;
 		controller.CutsceneCallback = null;
 	}

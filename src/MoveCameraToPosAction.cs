@@ -16,8 +16,7 @@ public class MoveCameraToPosAction : BaseCutsceneActionExecution
 	public override void StartAction ()
 	{
 		base.StartAction();
-		// On a missing target, camera stays unset; the early return leaves Update without a
-		// camera.
+		// On a missing target, camera stays unset and Update ends the action at once.
 		if(action.targetPos == null)
 		{
 			DebugUtils.Assert(false, "Either the target pos of this action is null. That's a big issue!");
@@ -39,6 +38,10 @@ public class MoveCameraToPosAction : BaseCutsceneActionExecution
 	
 	public override bool Update (float dt)
 	{
+		if(camera == null)
+		{
+			return true;
+		}
 		// Interpolates from the pose captured at start. For example, with duration 2 at timer 0.5,
 		// t is 0.25 before easing, and the exact target is snapped once the duration is reached.
 		timer += dt;

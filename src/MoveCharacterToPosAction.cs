@@ -34,6 +34,11 @@ public class MoveCharacterToPosAction : BaseCutsceneActionExecution
 	public override void ActionEnded ()
 	{
 		base.ActionEnded ();
+		// With no character there is nobody to give control back to.
+		if(action.character == null)
+		{
+			return;
+		}
 		action.character.EndCutscene();
 		action.character.PlayerLookAt(action.lookRight);
 	}

@@ -78,8 +78,8 @@ public class SpeechWidget : PooledObject
     //-----------------------------------------------------------
     public void StartSpeech(string text, Transform attachedTo, Vector2 offset, SpeechBalloonType balloonType, SpeechFinishedDelegate finishCallback)
     {
-        // Text is a localization key; the shown string is the translation, but the duration below
-        // uses the key's length.
+        // Text is a localization key; the shown string is the translation, and the duration below
+        // uses its length.
         string str = Localization.Get(text);
         this.text = str;
         this.attachedTo = attachedTo;
@@ -89,8 +89,8 @@ public class SpeechWidget : PooledObject
 
         textAppearing = true;
         timer = 0.0f;
-        // With the defaults, a 10-character key types for 0.25 + 10 * 0.1 = 1.25 s.
-        textAppearDuration = constTimePerSpeech + text.Length * timePerLetter;
+        // With the defaults, a 10-character text types for 0.25 + 10 * 0.1 = 1.25 s.
+        textAppearDuration = constTimePerSpeech + str.Length * timePerLetter;
 
         // Set the position immediately
         transform.position = attachedTo.position + this.offset;

@@ -5,8 +5,9 @@ using Xunit;
 public class CutsceneTests
 {
 	// J11: starting level 1-1 plays its cutscene: fade in, the player walks to the mark, says the line from the
-	// localization table while the camera moves, turns round; then the fade to black loads the level through the
-	// loading screen. A held plays it three times as fast.
+	// localization table while the camera moves, typed out at a pace set by the line's length (0.25 s and 0.1 s a
+	// letter), turns round; then the fade to black loads the level through the loading screen. A held plays it three
+	// times as fast.
 	[Fact]
 	public void CutscenePlaysTheTalkAndLoadsTheLevel()
 	{
@@ -28,6 +29,8 @@ public class CutsceneTests
 			float fade = -1.0f;
 			Vector3 cameraPos = Vector3.zero;
 			float fastest = 0.0f;
+			float typedFrom = -1.0f;
+			float typedTo = -1.0f;
 			Assert.True(game.RunUntil(() =>
 			{
 				if (game.Loads.Contains("loading"))
@@ -46,12 +49,15 @@ public class CutsceneTests
 				{
 					said = widget.textLabel.text;
 					xWhenTalking = player.transform.position.x;
+					typedFrom = typedFrom < 0.0f ? Time.time : typedFrom;
+					typedTo = Time.time;
 				}
 				return false;
 			}, 400));
 
 			Assert.True(wasInCutscene);
 			Assert.Equal("Here we go again. Time to pop some balls!", said);
+			Assert.InRange(typedTo - typedFrom, 4.0f, 4.4f);
 			Assert.InRange(xWhenTalking, CutsceneScene.WalkTarget.x - 2.0f, CutsceneScene.WalkTarget.x + 2.0f);
 			Assert.True(facing > 0.0f);
 			Assert.Equal(CutsceneScene.CameraTarget, cameraPos);
@@ -97,6 +103,35 @@ public class CutsceneTests
 			Assert.Equal("3-1", setup.levelToLoad);
 			Assert.Empty(EngineHost.Exceptions);
 			Assert.Empty(game.Errors);
+		}
+	}
+
+	// Scene actions get no character: a forced-input or walk action without one, and a camera move without a
+	// target, are reported and end, and the cutscene plays on to the level.
+	[Fact]
+	public void ActionsWithoutTheirCharacterOrTargetEndAndTheCutscenePlaysOn()
+	{
+		using (GameScope game = new GameScope())
+		{
+			EngineHost.RegisterScene("c_1-1", () =>
+			{
+				CutsceneManager manager = CutsceneScene.Build("c_1-1");
+				List<CutsceneAction> actions = new List<CutsceneAction>(manager.actions);
+				foreach (CutsceneActionType type in new[] { CutsceneActionType.PlayerForceInputs, CutsceneActionType.PlayerMoveToPosition, CutsceneActionType.MoveCameraToPosition })
+				{
+					CutsceneAction action = new CutsceneAction();
+					action.actionType = type;
+					action.startType = CutsceneActionStartType.AtGivenTime;
+					actions.Add(action);
+				}
+				manager.actions = actions.ToArray();
+			});
+			GameSetupInfo.Instance.levelName = "1-1";
+			GameSetupInfo.Instance.LoadNextLevel();
+			Input.SetKey(KeyCode.LeftControl, true);
+			Assert.True(game.RunUntil(() => game.Loads.Contains("loading"), 400));
+			Assert.Empty(EngineHost.Exceptions);
+			Assert.Equal(3, game.Errors.Count);
 		}
 	}
 }
