@@ -75,8 +75,11 @@ public class DestructiblePlatform : DestructibleObject
 				
 				Vector2 movement = newPositionPiece - oldPositionPiece;
 				float distToMove = movement.magnitude;
-				// If a piece did not move this frame, distToMove is zero and this division yields
-				// non-finite values.
+				// A piece that did not move this frame (zero frame time) has nothing to hit.
+				if(distToMove <= 0.0f)
+				{
+					continue;
+				}
 				movement *= (1.0f / distToMove);
 				
 				RaycastHit2D hit = Physics2D.Raycast(oldPositionPiece, movement, distToMove, layerMask, minZ, maxZ);
@@ -173,6 +176,7 @@ public class DestructiblePlatform : DestructibleObject
 		base.Reset();
 		
 		state = PlatformState.Idle;
+		timer = 0.0f;
 		col.enabled = true;
 		spriteRenderer.enabled = true;
 		

@@ -61,9 +61,10 @@ public class MovingPlatform : MovingPlatformBase
 	
 	protected override void DoFixedUpdate (float dt)
 	{
-		// When stopped the platform freezes in its current state and timer.
+		// When stopped the platform freezes in its current state and timer, and reports no speed.
 		if(stopped)
 		{
+			vel = new Vector2(0.0f, 0.0f);
 			return;
 		}
 	

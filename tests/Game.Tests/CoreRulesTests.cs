@@ -43,6 +43,13 @@ public class CoreRulesTests
 				Assert.Equal(restPositions[i], pieces[i].localPosition);
 				Assert.Equal(1.0f, pieces[i].GetComponent<SpriteRenderer>().color.a);
 			}
+
+			// Broken again, its pieces fly for the whole time again before it goes back.
+			GameScope.Tap(KeyCode.LeftShift, 2);
+			Assert.True(game.RunUntil(() => !col.enabled, 30), "the crate was not hit again");
+			EngineHost.Frames(10);
+			Assert.True(crate.gameObject.activeSelf);
+			Assert.NotEqual(restPositions[0], pieces[0].localPosition);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

@@ -537,8 +537,9 @@ public class LevelTests
 		}
 	}
 
-	// Stepping on the trigger starts its platform; the conveyor belt carries a standing player; pushing up in a
-	// teleporter takes the player to the other end, and the ball time comes back to normal.
+	// Stepping on the trigger starts its platform, and a death while it moves puts it back at rest on its first point;
+	// the conveyor belt carries a standing player; pushing up in a teleporter takes the player to the other end, and
+	// the ball time comes back to normal.
 	[Fact]
 	public void TriggerPlatformConveyorAndTeleporterMoveThings()
 	{
@@ -551,6 +552,12 @@ public class LevelTests
 			Assert.Equal(LevelScene.TriggerPlatformFrom, platform.transform.position);
 			Place(player, LevelScene.PlatformTriggerX);
 			Assert.True(game.RunUntil(() => platform.transform.position.x > LevelScene.TriggerPlatformFrom.x + 2.0f, 120));
+			Place(player, 0.5f * (LevelScene.DeathAreaMinX + LevelScene.DeathAreaMaxX));
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Dying, 10));
+			Assert.True(game.RunUntil(() => player.State == LogicPlayer.PlayerState.Normal, 120));
+			EngineHost.Frames(2);
+			Assert.Equal(LevelScene.TriggerPlatformFrom, platform.transform.position);
+			Assert.Equal(Vector2.zero, platform.Velocity);
 
 			Place(player, LevelScene.ConveyorMinX + 4.0f);
 			float x0 = player.transform.position.x;
