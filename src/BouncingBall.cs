@@ -163,9 +163,8 @@ public class BouncingBall : Ball
         {
             const float lengthAdjust = 0.07f;
             float newRadius = radius - lengthAdjust;
-            // This narrower confirming cast starts from the X-pass origin, not from the updated
-            // pos.
-            hit = Physics2D.CircleCastNonAlloc(origin, newRadius, dir,
+            // This narrower confirming cast starts from the same point as the Y cast.
+            hit = Physics2D.CircleCastNonAlloc(pos, newRadius, dir,
                 hits, dist, colMask, minZ, maxZ);
             hitWithY = hit > 0;
         }
