@@ -132,12 +132,12 @@ public class AccumParticleSystemsManager : MonoBehaviour
                 particles[index][doneParticles] = this.particlesToAdd[index][n];
             }
 
-            // Get rid of all the particles that were already added
-            this.particlesToAdd[index].Clear();
-
             int newNumParticles = numExistingParticles + nParticlesToAdd;
             particleSystems[index].SetParticles(particles[index], newNumParticles);
         }
+
+        // Get rid of all the queued particles, added or not, so none is emitted late
+        this.particlesToAdd[index].Clear();
     }
 
     public void AddParticlesInCircle(string systemName, Vector3 center, float radius, int numParticles, float initialVel, float duration, float size, Color initialCol)

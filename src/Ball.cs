@@ -334,8 +334,8 @@ public class Ball : DestructibleObject
 	
 	public override void Release()
 	{
-		// Only unpooled balls drop the respawn handler here; pooled balls keep the handler, which
-		// Init registers only once because of the initialized flag.
+		// Only unpooled balls drop the respawn and show-trigger handlers here; pooled balls keep
+		// them, as Init registers them only once because of the initialized flag.
 		if (Pool == null)
 		{
 			GameManager gm = ObjectTracker.GetObject<GameManager>();
@@ -343,6 +343,10 @@ public class Ball : DestructibleObject
 			if (gm != null)
 			{
 				gm.PlayerRespawned -= new MoveToPositionDelegate(OnPlayerRespawned);
+			}
+			if (showTrigger != null)
+			{
+				showTrigger.PlayerEntersTriggerEvent -= new BallShowTriggerDelegate(OnPlayerEntersTrigger);
 			}
 		}
 		

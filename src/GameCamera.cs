@@ -132,6 +132,15 @@ public class GameCamera : DebugRenderObj
         }
     }
 
+    void OnDestroy()
+    {
+        // The layer targets and materials made in Init go with the camera.
+        Destroy(bgOnlyRenderTarget);
+        Destroy(fgOnlyRenderTarget);
+        Destroy(composeMat);
+        Destroy(blurPlaneMat);
+    }
+
     void OnRenderImage(RenderTexture src, RenderTexture dest)
     {
         RenderTexture temporaryRenderTexture = RenderTexture.GetTemporary(src.width, src.height, src.depth, src.format);

@@ -180,8 +180,8 @@ public partial class MagnetHook : Hook, IGrapplingHook {
     if(state != HookState.Dead && state != HookState.Pulling) {
       // If hooked and too far, destroy hook
       if(state == HookState.Hooked && size > maxSizeHooked*MaxSizeFactorToRelease) {
-        // Too stretched: the hook lets go and the head returns.
-        state = HookState.Pulling;
+        // Too stretched: the hook lets go of the magnet and the head returns.
+        ReleaseHook(false);
       }
       
       // Check collisions

@@ -104,8 +104,8 @@ public class PlayerStateDying : PlayerState
 			{
 				changeState = false;
 				// Lives left are computed before ReduceHealth. With 3 lives and 1 removed, 2
-				// remain, so the player goes to Recovering; at 0 the pixel fade and respawn run
-				// instead.
+				// remain, so the player goes to Recovering; at 0 ReduceHealth raises OutOfHealth,
+				// and the GameManager refills the lives and respawns the player at once.
 				int livesLeft = health.LivesLeft - numLivesToRemove;
 				health.ReduceHealth(numLivesToRemove);
 				Logger.Log(LogChannels.GameLogic, "Player " + player.PlayerIndex + " hit! Decreasing health. Lives left = " + health.LivesLeft);

@@ -155,9 +155,11 @@ public class PowerUp : PooledObject {
 			wantedDistTraveled = hits[0].distance;
 			for (int i = 0; i < numHits; i++) {
 				LogicPlayer player = hits[i].collider.GetComponent<LogicPlayer>();
-				// Any player among the hits collects the power-up.
+				// The first player among the hits collects the power-up, which is then released and
+				// moves no more.
 				if (player != null) {
 					PlayerAcquiredPowerUp(player);
+					return;
 				}
 			}
 		}

@@ -95,7 +95,10 @@ public class ShopMachine : MonoBehaviour
 			// The dismiss event returns the machine to SignVisible so the player can open the shop
 			// again without leaving.
 			shopScreen = inGameUIManager.GetScreen(InGameUIScreenType.ShopScreen) as ShopScreen;
-			shopScreen.ScreenDismissedEvent += OnShopScreenDismissed;
+			if(shopScreen != null)
+			{
+				shopScreen.ScreenDismissedEvent += OnShopScreenDismissed;
+			}
 		}
 		DebugUtils.Assert(shopScreen != null, "Couldn't find the shop screen! Can't use the shop in this level");
 		

@@ -115,6 +115,8 @@ public class Zone : MonoBehaviour {
         if(index < 0) {
           AddBallToZone(ball);
         }
+        // A ball that left and came back in the same frame stays in the zone.
+        ballsToUnregister.Remove(ball);
       }
       #endregion
     }
@@ -125,8 +127,7 @@ public class Zone : MonoBehaviour {
       #region balls
       Ball ball = col.GetComponent<Ball>();
       if(ball != null) {
-        // Deferred removal; a ball leaving and re-entering in the same frame is removed again in
-        // Update.
+        // Deferred removal; a ball re-entering in the same frame is taken off this list again.
         ballsToUnregister.Add(ball);
       }
       #endregion
@@ -180,7 +181,8 @@ public class Zone : MonoBehaviour {
   }
   
   public void PlayerEntersTrigger(LogicPlayer player) {
-    // Only an idle zone reacts, so entering a finished zone does nothing.
+    // An idle zone activates and an active one tracks each player who enters; entering a finished
+    // zone does nothing.
     if(state == ZoneState.Idle) {
       // Activate zone
       state = ZoneState.Active;
@@ -202,6 +204,9 @@ public class Zone : MonoBehaviour {
         Vector2 pos = new Vector2(transform.position.x, transform.position.y) + localCamPos;
         gameCam.FixCameraOnPos(pos, fixCameraXAxis, fixCameraYAxis);
       }
+    }
+    else if(state == ZoneState.Active && players.IndexOf(player) < 0) {
+      players.Add(player);
     }
   }
   
