@@ -1595,8 +1595,8 @@ namespace Vehicle
 				}
 
 				// The wall push is applied at the centre-of-mass height so it does not roll the
-				// car. This uses the centerOfMass transform, which must be assigned.
-				colPoint.y = centerOfMass.position.y;
+				// car: the centerOfMass transform's, or the body's when none is assigned.
+				colPoint.y = centerOfMass != null ? centerOfMass.position.y : rb.worldCenterOfMass.y;
 				rb.AddForceAtPosition(addedForce, colPoint);
 
 				lastColToEnvPos = colPoint;

@@ -41,6 +41,14 @@ public class VehicleTests
 		return car.GetComponentsInChildren<WheelSim>();
 	}
 
+	// A static box standing on the ground, its centre at x, z.
+	static void Wall(float x, float z, Vector3 size)
+	{
+		GameObject wall = new GameObject("Wall");
+		wall.transform.position = new Vector3(x, 0.5f * size.y, z);
+		wall.AddComponent<BoxCollider>().size = size;
+	}
+
 	[Fact]
 	public void FullThrottleSpeedsUpOnItsWheelsAndShiftsUp()
 	{
@@ -131,5 +139,20 @@ public class VehicleTests
 		Assert.InRange(velocity.z, -0.001f, 0.001f);
 		Assert.True(velocity.y < -1.0f);
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void CarWithoutCenterOfMassTransformHitsAWallSideways()
+	{
+		EngineHost.Reset();
+		ExampleCar car = BuildCar(true, Hold(0.0f, 0.0f));
+		car.centerOfMass = null;
+		Wall(-2.0f, 0.0f, new Vector3(1.0f, 2.0f, 10.0f));
+		EngineHost.Frame();
+		car.GetComponent<Rigidbody>().velocity = new Vector3(-10.0f, 0.0f, 0.0f);
+
+		RunSeconds(0.5f);
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.True(car.transform.position.x > -0.7f, "x " + car.transform.position.x);
 	}
 }
