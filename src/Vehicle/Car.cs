@@ -1010,7 +1010,7 @@ namespace Vehicle
 				}
 				else
 				{
-					speedFactor = Mathf.Clamp01( (velAngle-minAngleToConsiderDrifting)/(angleForMaxDriftingEffect-minAngleToConsiderDrifting) ); 
+					speedFactor = Mathf.Clamp01( (Mathf.Abs(velAngle)-minAngleToConsiderDrifting)/(angleForMaxDriftingEffect-minAngleToConsiderDrifting) ); 
 				}
 				
 				// The lateral drag multiplier blends from driftingMinDragLageralFactor at the

@@ -155,4 +155,26 @@ public class VehicleTests
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.True(car.transform.position.x > -0.7f, "x " + car.transform.position.x);
 	}
+
+	// A car sliding at 25 m/s, 50 degrees off its heading to the given side (+1 right, -1 left),
+	// no pedals or handbrake held; its sideways speed after 0.2 s.
+	static float SidewaysSpeedAfterSlide(float side)
+	{
+		EngineHost.Reset();
+		ExampleCar car = BuildCar(true, Hold(0.0f, 0.0f));
+		EngineHost.Frame();
+		float angle = 50.0f * Mathf.Deg2Rad;
+		car.GetComponent<Rigidbody>().velocity = 25.0f * new Vector3(side * Mathf.Sin(angle), 0.0f, Mathf.Cos(angle));
+		RunSeconds(0.2f);
+		Assert.Empty(EngineHost.Exceptions);
+		return car.transform.InverseTransformDirection(car.GetComponent<Rigidbody>().velocity).x;
+	}
+
+	[Fact]
+	public void DriftToEitherSideLosesTheSameSidewaysSpeed()
+	{
+		float right = SidewaysSpeedAfterSlide(1.0f);
+		float left = SidewaysSpeedAfterSlide(-1.0f);
+		Assert.Equal(right, -left, 0.001f);
+	}
 }
