@@ -4,7 +4,8 @@
 // then moves its transform. Its box colliders are then pushed out of static box colliders (those
 // without a Rigidbody) with an inelastic impulse and friction 0.6 at each penetrating corner, and
 // OnCollisionEnter/Stay/Exit go to the body's object and to the static collider's object.
-// Body-to-body contacts are not simulated.
+// Boxes of two bodies that touch are only reported, to each body with the other's rigidbody; they
+// are not pushed apart.
 // 2D: OnTriggerEnter2D/Stay2D/Exit2D are sent for every overlapping (or touching) pair of live
 // Collider2D where at least one side isTrigger, to each side's GameObject with the other collider.
 // Unity would also require a Rigidbody2D on one side, but the game's player and balls move by their
@@ -43,6 +44,8 @@ namespace UnityEngine
 		{
 			public Rigidbody body;
 			public BoxCollider other;
+			public Rigidbody otherBody;
+			public Vector3 otherVelocity;
 			public List<ContactPoint> points = new List<ContactPoint>();
 			public Vector3 bodyVelocity;
 			public int stamp;
@@ -301,7 +304,7 @@ namespace UnityEngine
 				foreach (Collider c in Physics.colliders.ToArray())
 				{
 					BoxCollider other = c as BoxCollider;
-					if (other == null || !other.IsLive || other.attachedRigidbody != null)
+					if (other == null || !other.IsLive || other.attachedRigidbody == rb)
 					{
 						continue;
 					}
@@ -310,29 +313,34 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					// Push out along the deepest contact of this pair.
-					Contact deepest = found[0];
-					foreach (Contact k in found)
+					Rigidbody otherBody = other.attachedRigidbody;
+					if (otherBody == null)
 					{
-						if (k.depth > deepest.depth)
+						// Push out along the deepest contact of this pair.
+						Contact deepest = found[0];
+						foreach (Contact k in found)
 						{
-							deepest = k;
+							if (k.depth > deepest.depth)
+							{
+								deepest = k;
+							}
 						}
+						rb.transform.position += deepest.normal * deepest.depth;
+						contacts.AddRange(found);
 					}
-					rb.transform.position += deepest.normal * deepest.depth;
 					ContactPair pair;
 					if (!contactPairs.TryGetValue((mine, other), out pair))
 					{
-						pair = new ContactPair { body = rb, other = other, isNew = true };
+						pair = new ContactPair { body = rb, other = other, otherBody = otherBody, isNew = true };
 						contactPairs.Add((mine, other), pair);
 					}
 					pair.stamp = stamp;
 					pair.bodyVelocity = velocityBefore;
+					pair.otherVelocity = otherBody != null ? otherBody.linearVelocity : Vector3.zero;
 					pair.points.Clear();
 					foreach (Contact k in found)
 					{
 						pair.points.Add(new ContactPoint { contactPoint = k.point, contactNormal = k.normal });
-						contacts.Add(k);
 					}
 					current.Add(pair);
 				}
@@ -375,7 +383,7 @@ namespace UnityEngine
 			rb.spin += rb.InverseInertiaTimes(Vector3.Cross(r, impulse));
 		}
 
-		/// <summary>Corners of either box inside the other; normals point out of the static box.</summary>
+		/// <summary>Corners of either box inside the other; normals point out of the other box.</summary>
 		static List<Contact> Touch(BoxCollider mine, BoxCollider other)
 		{
 			List<Contact> found = new List<Contact>();
@@ -437,10 +445,11 @@ namespace UnityEngine
 			}
 			if (!p.body.destroyed && p.body.gameObject.activeInHierarchy)
 			{
-				Collision c = new Collision { otherBody = null, contactPoints = forBody, relative = -p.bodyVelocity };
+				Collision c = new Collision { otherBody = p.otherBody, contactPoints = forBody, relative = p.otherVelocity - p.bodyVelocity };
 				p.body.gameObject.SendMessageToAll(message, c);
 			}
-			if (p.other.IsLive)
+			// Another body gets the contact through its own pair.
+			if (p.other.IsLive && p.otherBody == null)
 			{
 				Collision c = new Collision { otherBody = p.body, contactPoints = forOther, relative = p.bodyVelocity };
 				p.other.gameObject.SendMessageToAll(message, c);
