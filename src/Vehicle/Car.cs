@@ -1650,12 +1650,12 @@ namespace Vehicle
 		float GetCarToCarCollisionTorque(Vector3 localImpactPoint, Vector3 localForce)
 		{
 			// Yaw impulse is the Y of (local impact point × local force), scaled by 0.002 and
-			// squared, so the sign is lost and the result is never negative. Example: a cross Y of
-			// 500 gives 1.0, which the clamp keeps at 1, times maxAngularVelForCrash gives 2π
-			// rad/s.
+			// squared keeping its sign, so the spin follows the side of the hit. Example: a cross
+			// Y of 500 gives 1.0, which the clamp keeps at 1, times maxAngularVelForCrash gives 2π
+			// rad/s; -500 gives -2π rad/s.
 			float yAngularVelocity = Vector3.Cross(localImpactPoint, localForce).y;
 			yAngularVelocity *= 0.002f;
-			yAngularVelocity *= yAngularVelocity;
+			yAngularVelocity *= Mathf.Abs(yAngularVelocity);
 			yAngularVelocity = Mathf.Clamp(yAngularVelocity, -1.0f, 1.0f);
 			
 			yAngularVelocity *= maxAngularVelForCrash;
@@ -1666,7 +1666,7 @@ namespace Vehicle
 		float CalculateTimeToDriftAfterCrash(float collisionTorque, float impactStrength, float massFactor)
 		{
 			// Calculate torque prop
-			float torquePropCoef = Mathf.Min(collisionTorque / maxAngularVelForCrash, 1.0f);
+			float torquePropCoef = Mathf.Min(Mathf.Abs(collisionTorque) / maxAngularVelForCrash, 1.0f);
 			
 			// Calculate strength prop.
 			float strengthProp = massFactor * impactStrength * Car.SidewaysRepelForceConstant;

@@ -177,4 +177,41 @@ public class VehicleTests
 		float left = SidewaysSpeedAfterSlide(-1.0f);
 		Assert.Equal(right, -left, 0.001f);
 	}
+
+	// An AI van at rest, hit behind its front wheels on the right (side +1) or left (-1) by a car of
+	// three times its mass crossing at 10 m/s; its yaw rate once it spins (or after 0.5 s). The van
+	// is taller than the car, as the stand-in finds contacts only at corners inside a box.
+	static float SpinAfterSideHit(float side)
+	{
+		EngineHost.Reset();
+		ExampleCar car = null;
+		ExampleCar other = null;
+		EngineHost.RegisterScene("VehicleTest", () =>
+		{
+			car = VehicleScene.Build(new Vector3(0.0f, 0.36f, 0.0f), Hold(0.0f, 0.0f));
+			car.GetComponent<BoxCollider>().size = new Vector3(1.8f, 1.0f, 4.2f);
+			other = VehicleScene.Build(new Vector3(side * 3.5f, 0.36f, -0.7f), Hold(0.0f, 0.0f));
+			other.mass = 3600.0f;
+			other.transform.rotation = Quaternion.Euler(0.0f, -side * 90.0f, 0.0f);
+		});
+		EngineHost.LoadFirstScene("VehicleTest");
+		EngineHost.Frame();
+		other.GetComponent<Rigidbody>().velocity = new Vector3(-side * 10.0f, 0.0f, 0.0f);
+
+		Rigidbody body = car.GetComponent<Rigidbody>();
+		float end = Time.time + 0.5f;
+		while (Mathf.Abs(body.angularVelocity.y) < 0.5f && Time.time < end)
+		{
+			EngineHost.Frame();
+		}
+		Assert.Empty(EngineHost.Exceptions);
+		return body.angularVelocity.y;
+	}
+
+	[Fact]
+	public void CarHitFromEitherSideSpinsAwayFromTheHit()
+	{
+		Assert.True(SpinAfterSideHit(1.0f) >= 0.5f, "hit on the right");
+		Assert.True(SpinAfterSideHit(-1.0f) <= -0.5f, "hit on the left");
+	}
 }
