@@ -909,9 +909,7 @@ namespace Vehicle
 			
 			if(jumping)
 			{
-				// The air time advances by the fixed step while this runs in Update, so it depends
-				// on frame rate.
-				timeJumping += Time.fixedDeltaTime;
+				timeJumping += dt;
 				
 				// Boost earnt when jumping
 				if(timeJumping >= minTimeInAirToConsiderJump)
