@@ -316,6 +316,10 @@ public class SkidmarkManager : MonoBehaviour
 			meshNormals[meshBaseIndex + 1] = prevNode.normal;
 			meshNormals[meshBaseIndex + 2] = node.normal;
 			meshNormals[meshBaseIndex + 3] = node.normal;
+			meshTangents[meshBaseIndex + 0] = prevNode.tangent;
+			meshTangents[meshBaseIndex + 1] = prevNode.tangent;
+			meshTangents[meshBaseIndex + 2] = node.tangent;
+			meshTangents[meshBaseIndex + 3] = node.tangent;
 			meshColors[meshBaseIndex + 0] = new Color(prevNode.color.r, prevNode.color.g, prevNode.color.b, prevNode.intensity);
 			meshColors[meshBaseIndex + 1] = new Color(prevNode.color.r, prevNode.color.g, prevNode.color.b, prevNode.intensity);
 			meshColors[meshBaseIndex + 2] = new Color(node.color.r, node.color.g, node.color.b, node.intensity);
@@ -332,6 +336,7 @@ public class SkidmarkManager : MonoBehaviour
 
 		mesh.vertices = meshVerts.InternalArray;
 		mesh.normals = meshNormals.InternalArray;
+		mesh.tangents = meshTangents.InternalArray;
 		mesh.colors = meshColors.InternalArray;
 		// triangles can use the whole array if there are more nodes than total supported skidmarks
 		if (numNodes < maxSkidmarkNodes) {
