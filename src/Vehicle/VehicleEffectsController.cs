@@ -68,7 +68,7 @@ public class VehicleEffectsController : MonoBehaviour
 		}
 
 		// create the fire trail effects attached to the end of the trail
-		if (fireTrailFX != null) {
+		if (fireTrailFX != null && car != null) {
 			// One fire trail per wheel in car.wheels order, so UpdateEnabled can index both arrays
 			// together.
 			fireTrailEffects = new ParticleSystem[car.wheels.Length];
