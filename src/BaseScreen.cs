@@ -271,13 +271,13 @@ public abstract class BaseScreen : MonoBehaviour
             Init();
         }
 
-        fadeState = FadeState.Enabled;
-
         for (int i = 0; i < fadingWidgets.Length; ++i)
         {
             UIBaseFading fw = fadingWidgets[i];
             fw.ForceInstantFadeIn();
         }
+
+        FinishFadingIn();
     }
 
     public virtual void ForceInstantFadeOut()

@@ -332,4 +332,27 @@ public class MenuTests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
+
+	// A screen faded in at once (ForceInstantFadeIn) ends its fade-in as a finished fade does: its buttons take the
+	// mouse again, the first entry has focus and the arrows move it.
+	[Fact]
+	public void AScreenFadedInAtOnceTakesFocusAndTheArrows()
+	{
+		using (GameScope game = new GameScope())
+		{
+			MenuManager menu = StartMenu(true);
+			WaitForScreen(game, menu, ScreenType.Invalid);
+			menu.ChangeScreen(ScreenType.OptionsScreen);
+			OptionsScreen screen = (OptionsScreen)menu.CurrScreen;
+			screen.ForceInstantFadeIn();
+			Assert.True(screen.resolutionButton.isEnabled);
+			Assert.Equal(1.0f, screen.labels[0].color.r, 3);
+
+			EngineHost.Frames(20);
+			GameScope.Tap(KeyCode.DownArrow, 3);
+			Assert.Equal(1.0f, screen.labels[1].color.r, 3);
+			Assert.Equal(0.5f, screen.labels[0].color.r, 3);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
 }
