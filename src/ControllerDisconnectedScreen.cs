@@ -46,6 +46,7 @@ public class ControllerDisconnectedScreen : InGameUIScreen
 		    {
 		        if(source.controllerType == ControllerType.Keyboard) // It's the mouse/keyboard, so assign everything
 		        {
+		            user.controllers.hasKeyboard = true;
 		            user.controllers.hasMouse = true;
 
                     // Redo the map loading

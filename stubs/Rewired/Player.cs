@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace Rewired
 {
 	/// <summary>
-	/// Every player reads the keyboard (DefaultKeyboardLayout) plus the joysticks assigned to it.
+	/// Every player reads the keyboard (DefaultKeyboardLayout) while it has it (hasKeyboard, on
+	/// from the start) plus the joysticks assigned to it.
 	/// Map enabling does not filter input: the game asks for the same action names whichever
 	/// map is on.
 	/// </summary>
@@ -35,7 +36,7 @@ namespace Rewired
 		/// </summary>
 		public bool GetButton(string actionName)
 		{
-			if (DefaultKeyboardLayout.GetButton(actionName))
+			if (mControllers.hasKeyboard && DefaultKeyboardLayout.GetButton(actionName))
 			{
 				return true;
 			}
@@ -55,7 +56,7 @@ namespace Rewired
 		/// </summary>
 		public float GetAxis(string actionName)
 		{
-			float value = DefaultKeyboardLayout.GetAxis(actionName);
+			float value = mControllers.hasKeyboard ? DefaultKeyboardLayout.GetAxis(actionName) : 0.0f;
 			foreach (Joystick joystick in mControllers.joystickList)
 			{
 				float joystickValue = joystick.GetActionAxis(actionName);
@@ -74,7 +75,7 @@ namespace Rewired
 		public IList<InputActionSourceData> GetCurrentInputSources(string actionName)
 		{
 			List<InputActionSourceData> sources = new List<InputActionSourceData>();
-			if (DefaultKeyboardLayout.IsActionActive(actionName))
+			if (mControllers.hasKeyboard && DefaultKeyboardLayout.IsActionActive(actionName))
 			{
 				sources.Add(new InputActionSourceData(ReInput.controllers.keyboard));
 			}
@@ -99,6 +100,8 @@ namespace Rewired
 				mPlayer = player;
 			}
 
+			public bool hasKeyboard { get; set; } = true;
+
 			public bool hasMouse { get; set; }
 
 			public bool excludeFromControllerAutoAssignment { get; set; }
@@ -114,8 +117,8 @@ namespace Rewired
 			}
 
 			/// <summary>
-			/// Assigns a joystick (the keyboard always belongs to every player, so adding it changes
-			/// nothing). removeFromOtherPlayers takes it from the other players except the system
+			/// Assigns a joystick (adding the keyboard changes nothing; hasKeyboard assigns it).
+			/// removeFromOtherPlayers takes it from the other players except the system
 			/// player, which shares every controller it was given.
 			/// </summary>
 			public void AddController(Controller controller, bool removeFromOtherPlayers)
@@ -153,11 +156,13 @@ namespace Rewired
 			}
 
 			/// <summary>
-			/// Unassigns every joystick; the keyboard stays.
+			/// Unassigns every joystick, the keyboard and the mouse.
 			/// </summary>
 			public void ClearAllControllers()
 			{
 				mJoysticks.Clear();
+				hasKeyboard = false;
+				hasMouse = false;
 			}
 
 			/// <summary>

@@ -911,4 +911,29 @@ public class LevelTests
 			AssertClean(game);
 		}
 	}
+
+	// A lost controller taken back with Return (Join Game) on the keyboard leaves the keyboard with the player: A
+	// resumes from the pause screen and the arrows move the player again.
+	[Fact]
+	public void JoiningOnTheKeyboardAfterALostControllerKeepsTheKeyboard()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameManager gameMgr = GameScope.StartLevel("1-3");
+			InputScript.Parse(new[] { "1 controller-lost" }).Apply(1);
+			EngineHost.Frames(2);
+			GameScope.Tap(KeyCode.Return, 2);
+			Assert.True(gameMgr.Paused);
+
+			GameScope.Tap(KeyCode.LeftControl, 1);
+			EngineHost.Frame();
+			Assert.False(gameMgr.Paused);
+			float x = LevelScene.Player.transform.position.x;
+			Input.SetKey(KeyCode.RightArrow, true);
+			EngineHost.Frames(20);
+			Input.SetKey(KeyCode.RightArrow, false);
+			Assert.True(LevelScene.Player.transform.position.x > x + 1.0f);
+			AssertClean(game);
+		}
+	}
 }
