@@ -35,9 +35,8 @@ public class SelectLevelScreen : BaseScreen {
 
 		StoryModeInfo storyModeInfo = GameSetupInfo.Instance.userInfo.storyModeInfo;
 		for(int i = 0; i < levelImages.Length; ++i) {
-			// Uses <=, so with UnlockedChapters 2 the slots 0, 1 and 2 show white and the rest
-			// gray.
-			bool unlocked = (i <= storyModeInfo.UnlockedChapters);
+			// UnlockedChapters is a count, so with 2 the slots 0 and 1 show white and the rest gray.
+			bool unlocked = (i < storyModeInfo.UnlockedChapters);
 			Color chapterColor = unlocked ? Color.white : Color.gray;
 			levelImages[i].color = chapterColor;
 		}
@@ -101,8 +100,8 @@ public class SelectLevelScreen : BaseScreen {
 		GameSetupInfo gameSetupInfo = GameSetupInfo.Instance;
 		StoryModeInfo storyModeInfo = gameSetupInfo.userInfo.storyModeInfo;
 
-		// Same rule as the tint: index equal to UnlockedChapters still starts.
-		if(storyModeInfo.UnlockedChapters < selectedChapterIndex) {
+		// Same rule as the tint and the browsing: an index from UnlockedChapters on does not start.
+		if(storyModeInfo.UnlockedChapters <= selectedChapterIndex) {
 			return;
 		}
 

@@ -139,8 +139,8 @@ public class MenuTests
 		}
 	}
 
-	// J5: with two chapters unlocked, Select Chapter browses chapters 1 and 2 only (wrapping round) and
-	// starts the chosen one's first level as a single level.
+	// J5: with two chapters unlocked, Select Chapter shows chapters 1 and 2 as unlocked (3 gray), browses them only
+	// (wrapping round) and starts the chosen one's first level as a single level.
 	[Fact]
 	public void SelectChapterBrowsesUnlockedChaptersAndStartsOne()
 	{
@@ -160,6 +160,8 @@ public class MenuTests
 
 			SelectLevelScreen screen = (SelectLevelScreen)menu.CurrScreen;
 			Assert.Equal("Chapter 1: The Park", screen.selectedChapterLabel.text);
+			Assert.Equal(1.0f, screen.levelImages[1].color.r, 3);
+			Assert.Equal(0.5f, screen.levelImages[2].color.r, 3);
 			GameScope.Tap(KeyCode.RightArrow, 3);
 			Assert.Equal("Chapter 2: The Docks", screen.selectedChapterLabel.text);
 			Assert.True(screen.levelImages[1].gameObject.activeSelf);
