@@ -261,9 +261,12 @@ public class GameManager : MonoBehaviour {
 			}
 		}
 
-		// Progress is saved with the next level before loading it, so quitting during the load
-		// resumes there.
-		setupInfo.userInfo.storyModeInfo.UpdateLastPlayedLevel(nextLevel);
+		// In story mode progress is saved with the next level before loading it, so quitting during
+		// the load resumes there.
+		if (setupInfo.gameType == GameType.StoryMode)
+		{
+			setupInfo.userInfo.storyModeInfo.UpdateLastPlayedLevel(nextLevel);
+		}
 		UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType, null);
 
 		// The next level always starts with at least one life.

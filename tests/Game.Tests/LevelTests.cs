@@ -936,4 +936,30 @@ public class LevelTests
 			AssertClean(game);
 		}
 	}
+
+	// Finishing a level played from Select Chapter (not story mode) saves the profile but leaves the story's last
+	// played level as it was.
+	[Fact]
+	public void FinishingALevelOutsideTheStoryKeepsTheStoryProgress()
+	{
+		using (GameScope game = new GameScope())
+		{
+			GameSetupInfo setup = GameSetupInfo.Instance;
+			setup.userInfo.storyModeInfo.UpdateLastPlayedLevel("1-1");
+			setup.levelName = "1-1";
+			setup.gameType = GameType.PlayLevel;
+			Assert.True(EngineHost.LoadFirstScene("1-1"));
+			EngineHost.Frame();
+			Input.SetKey(KeyCode.LeftControl, true);
+			Input.SetKey(KeyCode.LeftShift, true);
+			GameScope.Tap(KeyCode.F3, 1);
+			Input.SetKey(KeyCode.LeftControl, false);
+			Input.SetKey(KeyCode.LeftShift, false);
+			EngineHost.Frames(2);
+
+			Assert.Equal("1-2", setup.levelName);
+			Assert.Equal("1-1", LoadSavedProfile().storyModeInfo.LastPlayedLevelName);
+			AssertClean(game);
+		}
+	}
 }
