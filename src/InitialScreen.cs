@@ -149,6 +149,7 @@ public class InitialScreen : BaseScreen
             }
             else
             {
+                waitingToSignInUser = true;
                 OnFinishedSigningIn(false, null);
             }
         }
@@ -174,8 +175,8 @@ public class InitialScreen : BaseScreen
         }
         loadingUserLabel.text = Localization.Get("LOADING_USER") + dots;
 
-        // On timeout the flow continues as a failed load, so the profile is reset and saved. A
-        // late load callback could still arrive afterwards.
+        // On timeout the flow continues as a failed load, so the profile is reset and saved. That
+        // clears the wait flags, so a late sign-in or load callback is then ignored.
         if(waitingTimer >= maxTimeToWaitForUserLoad)
         {
             Logger.LogWarning(LogChannels.IO, "Error loading user from file: timeout reached (" + waitingTimer + ")!");
@@ -199,6 +200,11 @@ public class InitialScreen : BaseScreen
 
     public void OnFinishedSigningIn(bool success, GenericUserManager userMgr)
     {
+        if(!waitingToSignInUser)
+        {
+            return;
+        }
+
         waitingToSignInUser = false;
         waitingToLoadUser = true;
         waitingTimer = 0;
@@ -216,6 +222,13 @@ public class InitialScreen : BaseScreen
 
     public void OnFinishedLoadingUser(UserInfo user, SaveResult result)
     {
+        if(!waitingToLoadUser && !waitingToSignInUser)
+        {
+            return;
+        }
+
+        waitingToLoadUser = false;
+        waitingToSignInUser = false;
         bool loaded = result == SaveResult.Ok;
         // Any result other than Ok replaces the profile with defaults and saves it. The volumes
         // below then use those defaults.
