@@ -26,9 +26,9 @@ public class UserSignedOutScreen : BaseScreen {
 			return;
 		}
 
-		// Escape is read with GetKey, so holding it keeps requesting the change each frame once
-		// the cooldown passes.
-		if(inputs.bJustReleased || Input.GetKey(KeyCode.Escape)) {
+		// Escape is read with GetKeyDown, so only a fresh press requests the change; one held from
+		// the previous screen does not.
+		if(inputs.bJustReleased || Input.GetKeyDown(KeyCode.Escape)) {
 			OnGoToInitialScreen();
 		}
 	}
