@@ -186,8 +186,8 @@ public class InitialScreen : BaseScreen
 
     public void PrepareRewireInput()
     {
-        // Adds a new handler each time the screen is activated, so the handler can be registered
-        // more than once.
+        // Removed first, so activating the screen again does not register the handler twice.
+        ReInput.ControllerConnectedEvent -= OnControllerConnected;
         ReInput.ControllerConnectedEvent += OnControllerConnected;
 
         // Many joysticks are already connected, assign them to the system player
