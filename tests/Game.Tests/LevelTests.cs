@@ -638,8 +638,9 @@ public class LevelTests
 	}
 
 	// A lost controller (the platform's event, raised by the host's input script) brings up its screen, the game
-	// stopped; Return (Join Game) takes the keyboard back and leaves the game on the pause screen. A sign-out (the
-	// other event) goes back to the menu through the loading screen, without saving.
+	// stopped; Return (Join Game) takes the keyboard back and leaves the game on the pause screen, where A resumes and
+	// the arrows move the player again. A sign-out (the other event) goes back to the menu through the loading screen,
+	// without saving.
 	[Fact]
 	public void ControllerLostWaitsForAJoinAndSignOutGoesToTheJoinScreen()
 	{
@@ -661,6 +662,15 @@ public class LevelTests
 			Assert.Same(Rewired.ReInput.players.GetPlayer(0), setup.userInfo.RewiredPlayer);
 			Assert.Equal(InputType.Keyboard, setup.DefaultInputType);
 			Assert.True(gameMgr.Paused);
+			// A resumes, and the keyboard that joined moves the player again.
+			GameScope.Tap(KeyCode.LeftControl, 1);
+			EngineHost.Frame();
+			Assert.False(gameMgr.Paused);
+			float x = LevelScene.Player.transform.position.x;
+			Input.SetKey(KeyCode.RightArrow, true);
+			EngineHost.Frames(20);
+			Input.SetKey(KeyCode.RightArrow, false);
+			Assert.True(LevelScene.Player.transform.position.x > x + 1.0f);
 
 			System.IO.File.Delete(game.ProfilePath);
 			InputScript.Parse(new[] { "1 signout" }).Apply(1);
@@ -908,31 +918,6 @@ public class LevelTests
 			Assert.True(gameMgr.Hud.gameObject.activeSelf);
 			Input.SetKey(KeyCode.LeftControl, false);
 			Input.SetKey(KeyCode.LeftShift, false);
-			AssertClean(game);
-		}
-	}
-
-	// A lost controller taken back with Return (Join Game) on the keyboard leaves the keyboard with the player: A
-	// resumes from the pause screen and the arrows move the player again.
-	[Fact]
-	public void JoiningOnTheKeyboardAfterALostControllerKeepsTheKeyboard()
-	{
-		using (GameScope game = new GameScope())
-		{
-			GameManager gameMgr = GameScope.StartLevel("1-3");
-			InputScript.Parse(new[] { "1 controller-lost" }).Apply(1);
-			EngineHost.Frames(2);
-			GameScope.Tap(KeyCode.Return, 2);
-			Assert.True(gameMgr.Paused);
-
-			GameScope.Tap(KeyCode.LeftControl, 1);
-			EngineHost.Frame();
-			Assert.False(gameMgr.Paused);
-			float x = LevelScene.Player.transform.position.x;
-			Input.SetKey(KeyCode.RightArrow, true);
-			EngineHost.Frames(20);
-			Input.SetKey(KeyCode.RightArrow, false);
-			Assert.True(LevelScene.Player.transform.position.x > x + 1.0f);
 			AssertClean(game);
 		}
 	}
