@@ -89,6 +89,17 @@ public class LevelTests
 		return null;
 	}
 
+	/// <summary>Ctrl+Shift+F3, the cheat that finishes the level, then two frames.</summary>
+	static void FinishLevelWithTheCheat()
+	{
+		Input.SetKey(KeyCode.LeftControl, true);
+		Input.SetKey(KeyCode.LeftShift, true);
+		GameScope.Tap(KeyCode.F3, 1);
+		Input.SetKey(KeyCode.LeftControl, false);
+		Input.SetKey(KeyCode.LeftShift, false);
+		EngineHost.Frames(2);
+	}
+
 	static void AssertClean(GameScope game)
 	{
 		Assert.Empty(EngineHost.Exceptions);
@@ -693,12 +704,7 @@ public class LevelTests
 		using (GameScope game = new GameScope())
 		{
 			GameScope.StartLevel("1-4");
-			Input.SetKey(KeyCode.LeftControl, true);
-			Input.SetKey(KeyCode.LeftShift, true);
-			GameScope.Tap(KeyCode.F3, 1);
-			Input.SetKey(KeyCode.LeftControl, false);
-			Input.SetKey(KeyCode.LeftShift, false);
-			EngineHost.Frames(2);
+			FinishLevelWithTheCheat();
 
 			GameSetupInfo setup = GameSetupInfo.Instance;
 			Assert.Equal("2-1", setup.levelName);
@@ -935,12 +941,7 @@ public class LevelTests
 			setup.gameType = GameType.PlayLevel;
 			Assert.True(EngineHost.LoadFirstScene("1-1"));
 			EngineHost.Frame();
-			Input.SetKey(KeyCode.LeftControl, true);
-			Input.SetKey(KeyCode.LeftShift, true);
-			GameScope.Tap(KeyCode.F3, 1);
-			Input.SetKey(KeyCode.LeftControl, false);
-			Input.SetKey(KeyCode.LeftShift, false);
-			EngineHost.Frames(2);
+			FinishLevelWithTheCheat();
 
 			Assert.Equal("1-2", setup.levelName);
 			Assert.Equal("1-1", LoadSavedProfile().storyModeInfo.LastPlayedLevelName);
