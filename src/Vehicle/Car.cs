@@ -436,12 +436,12 @@ namespace Vehicle
 			float border = 0.1f*w;
 			float borderY = 0.1f*h;
 			Vector2 frontLeft = new Vector2(left+border, top+borderY);
-			Vector2 frontRigth = new Vector2(right-border, top+borderY);
+			Vector2 frontRight = new Vector2(right-border, top+borderY);
 			Vector2 rearLeft = new Vector2(left+border, bottom-borderY);
 			Vector2 rearRight = new Vector2(right-border, bottom-borderY);
 
 			DrawWheelFrictionEllipse(wheels[0].collider, frontLeft);
-			DrawWheelFrictionEllipse(wheels[1].collider, frontRigth);
+			DrawWheelFrictionEllipse(wheels[1].collider, frontRight);
 			DrawWheelFrictionEllipse(wheels[2].collider, rearLeft);
 			DrawWheelFrictionEllipse(wheels[3].collider, rearRight);
 
