@@ -707,14 +707,14 @@ namespace Vehicle
 			// The spring constant comes from each axle's share of the weight split between two
 			// wheels. Example: 350 kg front, g ≈ 9.81 and maxPos 0.1 give 175·(4.905/0.05) ≈
 			// 17168.
-			float frontCompressDist = ( frontWheelsMass / 2 ) * ( 0.5f * gravity / ( 0.5f * maxPos ) );
-			float rearCompressDist = ( rearWheelsMass / 2 ) * ( 0.5f * gravity / ( 0.5f * maxPos ) );;
+			float frontSpring = ( frontWheelsMass / 2 ) * ( 0.5f * gravity / ( 0.5f * maxPos ) );
+			float rearSpring = ( rearWheelsMass / 2 ) * ( 0.5f * gravity / ( 0.5f * maxPos ) );
 			// Update suspension spring
 			SuspensionDesc suspension = wheelCollider.suspensionSpring;
 			if (isFrontWheel) {
-				suspension.spring = frontCompressDist;
+				suspension.spring = frontSpring;
 			} else {
-				suspension.spring = rearCompressDist;
+				suspension.spring = rearSpring;
 			}
 			suspension.damper = suspensionDamper;
 			wheelCollider.suspensionSpring = suspension;
