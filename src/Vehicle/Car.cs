@@ -983,7 +983,7 @@ namespace Vehicle
 			                            -relativeVelocity.y*Mathf.Abs(relativeVelocity.y),
 			                            -relativeVelocity.z*Mathf.Abs(relativeVelocity.z));
 			
-			Vector3 gluedDragFactor = !glued ? dragMultiplier : gluedDrag;
+			Vector3 dragFactor = !glued ? dragMultiplier : gluedDrag;
 			
 			// check if the car is not in the air
 			bool grounded = false;
@@ -994,10 +994,10 @@ namespace Vehicle
 			
 			if(!grounded)
 			{
-				gluedDragFactor *= dragMultiplierWhenInAir;
+				dragFactor *= dragMultiplierWhenInAir;
 			}
 			
-			Vector3 newDrag = Vector3.Scale(gluedDragFactor, drag);
+			Vector3 newDrag = Vector3.Scale(dragFactor, drag);
 			
 			if(drifting)
 			{
