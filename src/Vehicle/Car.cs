@@ -1153,12 +1153,12 @@ namespace Vehicle
 
 			foreach(Wheel wheel in wheels)
 			{
-				// Check if HandBraking on wheel
-				bool handBrakingOnWheel = !driftingCond && (!handBrake || wheel.steerWheel);
+				// Check if the wheel keeps its normal grip (no handbrake curve)
+				bool normalGripOnWheel = !driftingCond && (!handBrake || wheel.steerWheel);
 				
-				handBrakingOnWheel |= Brake != 0.0f && relativeVelocity.z > 0.0f;
+				normalGripOnWheel |= Brake != 0.0f && relativeVelocity.z > 0.0f;
 				
-				if(handBrakingOnWheel)
+				if(normalGripOnWheel)
 				{
 					if(wheel.steerWheel)
 					{
