@@ -1312,9 +1312,8 @@ namespace Vehicle
 				// Slippery wheels smoothly change the angular velocity
 				if(slipperyWheels)
 				{
-					float dt = Mathf.Min(1.0f, Time.deltaTime * SlipperyAnglePropConst);
-					float finalAngVelY = angularVel.y;
-					angularVel.y = Mathf.Lerp(rb.angularVelocity.y, finalAngVelY, dt);
+					float blend = Mathf.Min(1.0f, Time.deltaTime * SlipperyAnglePropConst);
+					angularVel.y = Mathf.Lerp(rb.angularVelocity.y, angularVel.y, blend);
 				}
 				// While the crash timer runs, the steered yaw is not written, so the crash spin is
 				// kept.
