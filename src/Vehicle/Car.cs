@@ -1328,22 +1328,22 @@ namespace Vehicle
 				float reduceAnglesValue = velAngle > 0.0f ? velAngle - minAngleToConsiderDrifting : velAngle + minAngleToConsiderDrifting;
 				float addedLateralForce = -reduceAnglesValue * Mathf.Abs(reduceAnglesValue) * driftingLateralForceFactor * mass * Time.fixedDeltaTime;
 				
-				float forwardRelativeVelocity = driftingForwardForceRatio * Mathf.Abs(addedLateralForce);
+				float addedForwardForce = driftingForwardForceRatio * Mathf.Abs(addedLateralForce);
 				
 				// Scale the extra force
-				forwardRelativeVelocity *= Throttle;
+				addedForwardForce *= Throttle;
 				
 				// A crash-started drift gets no forward push and a fixed yaw of crashAngularVel,
 				// which overrides the steering.
 				if(driftInitiatedByCrash)
 				{
-					forwardRelativeVelocity = 0.0f;
+					addedForwardForce = 0.0f;
 					rb.angularVelocity = new Vector3(0.0f, crashAngularVel, 0.0f);
 				}
 				
-				Vector3 addedLocalVelToGetMoreDrifting = new Vector3(addedLateralForce, 0.0f, forwardRelativeVelocity);
+				Vector3 addedLocalForceToGetMoreDrifting = new Vector3(addedLateralForce, 0.0f, addedForwardForce);
 
-				driftLateralForce = transform.TransformDirection (addedLocalVelToGetMoreDrifting);
+				driftLateralForce = transform.TransformDirection (addedLocalForceToGetMoreDrifting);
 				if(slipperyWheels)
 				{
 					driftLateralForce *= slipperyCoef;
