@@ -1630,13 +1630,13 @@ namespace Vehicle
 			float mag = mass * Mathf.Abs(velY);
 			// The forward impulse is proportional to mass times fall speed. Example: 1000 kg at 10
 			// m/s gives 0.2·10000 = 2000 per step before the fade.
-			float floatingForce = TimeToApplyLandingBoost * mag;
+			float landingBoostMag = TimeToApplyLandingBoost * mag;
 			
 			Vector3 forwardZero = transform.forward;
 			forwardZero.y = 0.0f;
 			forwardZero.Normalize();
 			// Apply all boost force forward
-			landingBoostForce = floatingForce * forwardZero;
+			landingBoostForce = landingBoostMag * forwardZero;
 			
 			lastColToEnvPos = colPoint;
 			lastColToEnvForce = landingBoostForce;
