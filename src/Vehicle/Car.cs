@@ -1532,7 +1532,7 @@ namespace Vehicle
 			Vector3 addedForce = addedForceMag * colNormal;
 			
 			// Just to avoid pulling back into the car
-			float colSign = Vector3.Dot((Vector3)(colPoint - transform.position), transform.right);
+			float colSign = Vector3.Dot(colPoint - transform.position, transform.right);
 			float addForceSign = Vector3.Dot(addedForce, transform.right);
 			if( colSign * addForceSign > 0.0f )
 			{
@@ -1584,7 +1584,7 @@ namespace Vehicle
 				Vector3 addedForce = vel * mass *  colNormal;
 
 				// Just to avoid pulling back into the car
-				float colSign = Vector3.Dot((Vector3)(colPoint - transform.position), transform.right);
+				float colSign = Vector3.Dot(colPoint - transform.position, transform.right);
 				float addForceSign = Vector3.Dot(addedForce, transform.right);
 				if( colSign * addForceSign > 0.0f )
 				{

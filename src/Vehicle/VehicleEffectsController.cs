@@ -38,7 +38,7 @@ public class VehicleEffectsController : MonoBehaviour
 		// instantiate the exhaust effects
 		if (exhaustEffectTranforms != null && exhaustEffectPrefab != null) {
 			for (int i = 0; i < exhaustEffectTranforms.Length; ++i) {
-				GameObject go = Instantiate(exhaustEffectPrefab) as GameObject;
+				GameObject go = Instantiate(exhaustEffectPrefab);
 				// offset and scale for each exhaust transform
 				go.transform.parent = exhaustEffectTranforms[i];
 				go.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
@@ -76,7 +76,7 @@ public class VehicleEffectsController : MonoBehaviour
 				float radius = (car.wheels[i].steerWheel) ? car.frontWheelRadius : car.rearWheelRadius;
 				// Placed just under the wheel contact point: 0.02 above the bottom of the wheel.
 				Vector3 origPos = car.wheels[i].wheelGraphic.position - new Vector3(0.0f, (radius - 0.02f), 0.0f);
-				GameObject go = Instantiate(fireTrailFX, origPos, car.wheels[i].wheelGraphic.rotation) as GameObject;
+				GameObject go = Instantiate(fireTrailFX, origPos, car.wheels[i].wheelGraphic.rotation);
 				go.transform.parent = transform;
 				fireTrailEffects[i] = go.GetComponentInChildren<ParticleSystem>();
 				fireTrailEffects[i].Stop();
