@@ -1381,9 +1381,7 @@ namespace Vehicle
 			// The force is still applied on the step where the timer runs out.
 			applyExplosionForces = explosionTimer > 0.0f;
 			
-			Vector3 extraForce = explosionForce;
-			
-			rb.AddForce(extraForce);
+			rb.AddForce(explosionForce);
 			rb.angularVelocity = rb.angularVelocity + explosionAngularVel;
 		}
 
@@ -1393,9 +1391,7 @@ namespace Vehicle
 			// at the high speed. With the defaults, 115 km/h gives 6.5.
 			float t = (groundSpeed - speedForMaximumTurn) / (speedForMinimumTurn - speedForMaximumTurn);
 			t = Mathf.Clamp01 (t);
-			float maxSteerAngle = Mathf.Lerp (maximumTurn, minimumTurn, t);
-
-			return maxSteerAngle;
+			return Mathf.Lerp (maximumTurn, minimumTurn, t);
 		}
 		
 		private void ApplyExternalForces(float dt)
@@ -1675,9 +1671,7 @@ namespace Vehicle
 			// mid-strength crashes drift longer than a linear map would give.
 			strengthProp = 0.5f*strengthProp*(3.0f - strengthProp*strengthProp);
 			
-			float timeDriftingProp = strengthProp * maxTimeDriftingAfterCrash;
-			
-			return timeDriftingProp;
+			return strengthProp * maxTimeDriftingAfterCrash;
 		}
 	}
 }

@@ -120,9 +120,7 @@ public class Suspension
 			finalForce = Math.Max(finalForce, 0.0f);
 		}
 
-		Vector3 upForce = finalForce * wheel.transform.up;
-
-		return upForce;
+		return finalForce * wheel.transform.up;
 	}
 }
 } // namespace Vehicle

@@ -187,8 +187,7 @@ public class VehicleEffectsController : MonoBehaviour
 
 	private void UpdateEnabled(float dt)
 	{
-		float horzSpeed = car.groundSpeed;
-		bool showFireTrails = horzSpeed > minSpeedToShowFireSkidmarks;
+		bool showFireTrails = car.groundSpeed > minSpeedToShowFireSkidmarks;
 		for (int i = 0; i < fireTrailEffects.Length; ++i) {
 			// Trails run per wheel only while the car is above the speed threshold and that wheel
 			// is on the ground.
