@@ -191,11 +191,11 @@ public class VehicleEffectsController : MonoBehaviour
 		for (int i = 0; i < fireTrailEffects.Length; ++i) {
 			// Trails run per wheel only while the car is above the speed threshold and that wheel
 			// is on the ground.
-			bool aboveMinimumSpeed = showFireTrails && car.wheels[i].collider.IsGrounded;
-			if (fireTrailEffects[i].isPlaying == false && aboveMinimumSpeed == true) {
+			bool showWheelTrail = showFireTrails && car.wheels[i].collider.IsGrounded;
+			if (fireTrailEffects[i].isPlaying == false && showWheelTrail == true) {
 				fireTrailEffects[i].Play();
 			}
-			else if (fireTrailEffects[i].isPlaying == true && aboveMinimumSpeed == false) {
+			else if (fireTrailEffects[i].isPlaying == true && showWheelTrail == false) {
 				fireTrailEffects[i].Stop();
 			}
 		}
