@@ -146,10 +146,10 @@ public class SkidmarkManager : MonoBehaviour
 			SkidmarkNode prevNode = skidmarks[prevNodeIndex % maxSkidmarkNodes];
 
 			// proceed only if current node position is a specific distance away from previous node
-			float dist = (prevNode.pos - node.pos).sqrMagnitude;
+			float sqrDist = (prevNode.pos - node.pos).sqrMagnitude;
 			// Squared distance against the squared threshold avoids a square root; with the
 			// default 0.25 the node stays movable until it is 0.0625 squared units away.
-			node.finalPos = dist >= minDistanceBetweenNodesSq;
+			node.finalPos = sqrDist >= minDistanceBetweenNodesSq;
 
 			Vector3 dir = node.pos - prevNode.pos;
 			// The cross product of the travel direction and the surface normal gives the sideways
