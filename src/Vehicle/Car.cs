@@ -380,7 +380,7 @@ namespace Vehicle
 		
 		private void DebugRenderVelocity()
 		{
-			Vector3 startPos = rb.worldCenterOfMass + new Vector3(0.0f, 0.0f, 0.0f);
+			Vector3 startPos = rb.worldCenterOfMass;
 			DrawHelper.DrawArrow(startPos, startPos + rb.velocity, Color.green);
 
 			Vector3 extraAccel = dragForce * (1.0f / mass);
@@ -521,7 +521,7 @@ namespace Vehicle
 		{
 			Vector2 pos = topLeft;
 			
-			string str = string.Format("Acceleration Times");
+			string str = "Acceleration Times";
 			DrawHelper.DrawText(str, pos);
 			pos.y -= 0.025f;
 			
