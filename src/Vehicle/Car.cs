@@ -454,8 +454,8 @@ namespace Vehicle
 		{
 			if(collider.IsGrounded)
 			{
-				float fwdFriction = collider.forwardFriction.asymptoteValue*SidewaysRepelForceConstant;
-				float sideFriction = collider.sidewaysFriction.asymptoteValue*SidewaysRepelForceConstant;
+				float fwdFriction = collider.forwardFriction.asymptoteValue*0.01f;
+				float sideFriction = collider.sidewaysFriction.asymptoteValue*0.01f;
 				DrawHelper.DrawEllipse2D(pos, sideFriction, fwdFriction, Color.white);
 
 				Vector2 force = pos + new Vector2(0.00001f*collider.sideForceMagnitude, 0.00001f*collider.fwdForceMagnitude);
@@ -466,7 +466,7 @@ namespace Vehicle
 			}
 			else
 			{
-				DrawHelper.DrawCircle2D(pos, Car.SidewaysRepelForceConstant, Color.black);
+				DrawHelper.DrawCircle2D(pos, 0.01f, Color.black);
 			}
 		}
 
@@ -1186,7 +1186,7 @@ namespace Vehicle
 			velAngle = 0.0f;
 			// Below this squared speed (0.01, i.e. 0.1 m/s) the angle is left at zero, so a car at
 			// rest never reads as sliding sideways.
-			if(relativeVelocity.sqrMagnitude > SidewaysRepelForceConstant)
+			if(relativeVelocity.sqrMagnitude > 0.01f)
 			{
 				velAngle = Mathf.Atan2(relativeVelocity.x, relativeVelocity.z);
 			}
