@@ -209,8 +209,8 @@ public class Ball : DestructibleObject
 		stateTimer += dt;
 		
 		// Animate the growth
-		float tatio = Mathf.Clamp01((stateTimer - showDelay) / creationDuration);
-		float scalingAmount = BasicInterpolation.Interpolate(ballCreationInterpType, tatio);
+		float ratio = Mathf.Clamp01((stateTimer - showDelay) / creationDuration);
+		float scalingAmount = BasicInterpolation.Interpolate(ballCreationInterpType, ratio);
 		Vector3 newScale = scalingAmount * defaultScale;
 		
 		transform.localScale = newScale;
