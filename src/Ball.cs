@@ -372,8 +372,8 @@ public class Ball : DestructibleObject
 		
 		// Depth window for the casts: 25 units either side of the ball's z, so colliders on other
 		// depth planes far from it are ignored.
-		float zMax = transform.position.z - 25.0f;
-		float zMin = zMax + 50.0f;
+		float zMin = transform.position.z - 25.0f;
+		float zMax = zMin + 50.0f;
 		
 		Vector2 horizDir = new Vector2(Mathf.Sign(vel.x), 0.0f);
 
@@ -381,7 +381,7 @@ public class Ball : DestructibleObject
 
 		// Circlecast and check for horizontal ground hits
 		int numHits = Physics2D.CircleCastNonAlloc(position, radius, horizDir, hits, horizMovement, colMask,
-			 zMax, zMin);
+			 zMin, zMax);
 		
 		// Horizontal movement
 		if (numHits > 0)
@@ -401,7 +401,7 @@ public class Ball : DestructibleObject
 			float extraSafeDist = horizMovement - initialHitTime;
 			// Check if we have enough distance space to apply the extra distance correction
 			numHits = Physics2D.CircleCastNonAlloc(position - extraSafeDist*horizDir, radius, horizDir, hits, 0.0f, colMask,
-			 zMax, zMin);
+			 zMin, zMax);
 		
 			if (numHits == 0)
 			{
@@ -429,7 +429,7 @@ public class Ball : DestructibleObject
 		float verticalMovement = Mathf.Abs(vel.y * dt);
 		
 		numHits = Physics2D.CircleCastNonAlloc(position, radius, verticalDir, hits, verticalMovement, colMask,
-			 zMax, zMin);
+			 zMin, zMax);
 		
 		if (numHits > 0)
 		{
@@ -444,7 +444,7 @@ public class Ball : DestructibleObject
 		
 			float extraSafeDist = (verticalMovement - initialHitTime);
 			numHits = Physics2D.CircleCastNonAlloc(position - extraSafeDist*verticalDir, radius, verticalDir, hits, 0.0f,
-				 colMask, zMax, zMin);
+				 colMask, zMin, zMax);
 		
 			if (numHits == 0)
 			{
