@@ -709,16 +709,16 @@ public class Ball : DestructibleObject
 		
 		Vector2 offset = pos - centerOffset;
 		
-		float extraDist = offset.magnitude;
+		float dist = offset.magnitude;
 		float safeDist = scaledRadius  + radius + MinExtraSafeDist;
 		
 		// If it's inside the safe area, move it away from the safe area limit
-		if (extraDist < safeDist)
+		if (dist < safeDist)
 		{
-			float heightMove = safeDist - extraDist;
+			float moveDist = safeDist - dist;
 
 			offset.Normalize();
-			pos += (heightMove * offset);
+			pos += (moveDist * offset);
 		}
 		
 		return pos;
