@@ -39,7 +39,7 @@ public class Button : DestructibleObject
 			state = ButtonState.Pressed;
 			spriteRenderer.sprite = pressedSprite;
 			
-			for(int i=0; i<(int)connectedObjs.Length; ++i)
+			for(int i=0; i<connectedObjs.Length; ++i)
 			{
 				if(connectedObjs[i] != null)
 				{
@@ -57,7 +57,7 @@ public class Button : DestructibleObject
 			spriteRenderer.sprite = notPressedSprite;
 		
 			// Null slots in connectedObjs are skipped, but the array itself must not be null.
-			for(int i=0; i<(int)connectedObjs.Length; ++i)
+			for(int i=0; i<connectedObjs.Length; ++i)
 			{
 				if(connectedObjs[i] != null)
 				{
