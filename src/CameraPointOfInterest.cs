@@ -134,11 +134,11 @@ public class CameraPointOfInterest : MonoBehaviour {
     {
         if (player != null) {
             Vector2 playerPos = player.Pos;
-            Vector2 camPos = Pos;
-            Vector2 distVector = playerPos - camPos;
+            Vector2 pointPos = Pos;
+            Vector2 distVector = playerPos - pointPos;
             // Offsets are measured from this point, and the clamp keeps the target within a
             // limited distance of it.
-            Vector2 correctedTarget = targetPos - camPos;
+            Vector2 correctedTarget = targetPos - pointPos;
 
             // 1.- Determine deltaX... based on maxAttractionDist... and noAttractionDist... + maxAttractionIntensity... - 0 = no delta, 1 = full delta
             float currDeltaX = Mathf.Abs(distVector.x);
@@ -158,7 +158,7 @@ public class CameraPointOfInterest : MonoBehaviour {
             float distHeightToProcess = (1.0f - finalIntensity)*currDeltaY;
             correctedTarget.y = Mathf.Clamp(correctedTarget.y, -distHeightToProcess, distHeightToProcess);
 
-            targetPos = camPos + correctedTarget;
+            targetPos = pointPos + correctedTarget;
 
             // 3.- Finally, determine field of view (IF enabled)
             if (modifyFieldOfView) {
