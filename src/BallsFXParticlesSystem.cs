@@ -189,14 +189,14 @@ public class BallsFXParticlesSystem : MonoBehaviour
         {
             float angle = Random.Range(startAngle, startAngle + increment);
 
-            Vector3 hor = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0.0f);
-            Vector3 partPos = pos + radius * hor;
+            Vector3 dir = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0.0f);
+            Vector3 partPos = pos + radius * dir;
 
             var particle = new ParticleSystem.Particle();
             particle.position = partPos;
             particle.lifetime = system.startLifetime;
             particle.startLifetime = system.startLifetime;
-            particle.velocity = initialSpeed * hor;
+            particle.velocity = initialSpeed * dir;
             particle.startSize = system.startSize;
             particle.startColor = col;
             
