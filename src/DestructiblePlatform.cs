@@ -54,7 +54,7 @@ public class DestructiblePlatform : DestructibleObject
 		
 			for(int i=0 ; i<pieces.Length ; ++i)
 			{
-				Vector2 oldPositionPiece = (Vector2)pieces[i].position;
+				Vector2 oldPositionPiece = pieces[i].position;
 				pieces[i].localPosition += deltaTime * pieceVels[i];
 				pieces[i].localEulerAngles = new Vector3(0.0f, 0.0f, pieces[i].localEulerAngles.z + deltaTime * pieceAngVels[i]);
 				// Gravity is turned into the platform's local space because piece velocities are
@@ -71,7 +71,7 @@ public class DestructiblePlatform : DestructibleObject
 				// geometry at nearby z is tested.
 				float minZ = transform.position.z - kMarginToHitLevelGeometry;
 				float maxZ = minZ + 2.0f * kMarginToHitLevelGeometry;
-				Vector2 newPositionPiece = (Vector2)pieces[i].position;
+				Vector2 newPositionPiece = pieces[i].position;
 				
 				Vector2 movement = newPositionPiece - oldPositionPiece;
 				float distToMove = movement.magnitude;
@@ -92,7 +92,7 @@ public class DestructiblePlatform : DestructibleObject
 					movement = Vector2.Reflect(movement, hit.normal);
 					// Each bounce keeps piecesBounceCoef of the speed, so with 0.5 a piece at 10
 					// leaves at 5.
-					pieceVels[i] = piecesBounceCoef * Vector2.Reflect((Vector2)pieceVels[i], hit.normal);
+					pieceVels[i] = piecesBounceCoef * Vector2.Reflect(pieceVels[i], hit.normal);
 					distToHit = (1.0f - hit.fraction) * distToMove;
 					pieces[i].position += new Vector3(distToHit*movement.x, distToHit*movement.y, 0.0f);
 					// The spin direction flips on every bounce.
