@@ -274,13 +274,13 @@ public class EnemiesManager : MonoBehaviour
                 break;
         }
 
-        GameObject ballGO = null;
+        GameObject deathFXGO = null;
         if (pool != null)
         {
-            ballGO = pool.Pop();
+            deathFXGO = pool.Pop();
         }
 
-        return ballGO;
+        return deathFXGO;
     }
 
     public void RegisterBall(Ball ball)
