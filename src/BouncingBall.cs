@@ -214,10 +214,10 @@ public class BouncingBall : Ball
                 float newVelY = Mathf.Sqrt(Mathf.Abs(2 * height * gravity));
                 vel.y = Mathf.Max(newVelY, minBounceSpeed);
 
-                float numSpeedLevels = Mathf.Clamp01(vel.y / speedForMaxScale);
+                float speedRatio = Mathf.Clamp01(vel.y / speedForMaxScale);
                 // Faster bounces start further into the animation, so they show less squash. At
                 // speedForMaxScale or above, the squash is skipped entirely.
-                timeSinceBounce = (1f - numSpeedLevels) * maxTimeBounceAnim;
+                timeSinceBounce = (1f - speedRatio) * maxTimeBounceAnim;
 
                 CheckCameraShake();
 
