@@ -103,8 +103,7 @@ public class BouncingBall : Ball
         bool hitWithX = hit > 1;
         if (hit > 0)
         {
-            const float lengthAdjust = 0.1f;
-            float newRadius = radius - lengthAdjust;
+            float newRadius = radius - HorizMovementRadiusDec;
             hit = Physics2D.CircleCastNonAlloc(origin, newRadius, dir, hits,
                     dist, colMask, minZ, maxZ);
             hitWithX = hit > 0;
