@@ -181,7 +181,7 @@ public class BouncingBall : Ball
                 
                 // Keeps at least 0.1 units of clearance from the floor or ceiling. Example: a hit
                 // at 3 stops 0.3 short, while a hit at 0.5 stops 0.1 short.
-                float lengthAdjust = Mathf.Max(toMove * (1f - 0.9f), 0.1f);
+                float lengthAdjust = Mathf.Max(toMove * (1f - 0.9f), MinExtraSafeDist);
                 toMove -= lengthAdjust;
 
                 pos += toMove * dir;
@@ -192,15 +192,15 @@ public class BouncingBall : Ball
                 stuck = true;
             }
 
-            // Extra push away from a moving platform by one frame of its vertical travel plus 0.1,
-            // so the ball is not caught by it next frame.
+            // Extra push away from a moving platform by one frame of its vertical travel plus
+            // MinExtraSafeDist, so the ball is not caught by it next frame.
             for (int i = 0; i < hit; ++i)
             {
                 MovingPlatform mp = hits[i].collider.GetComponentInChildren<MovingPlatform>();
                 if (mp != null)
                 {
                     float sign = Mathf.Sign(pos.y - mp.transform.position.y);
-                    pos.y += (Mathf.Abs(mp.Velocity.y * dt) + 0.1f) * sign;
+                    pos.y += (Mathf.Abs(mp.Velocity.y * dt) + MinExtraSafeDist) * sign;
                 }
             }
 
