@@ -325,11 +325,11 @@ public class BouncingBall : Ball
 
         for (int i = 0; i < 4; ++i)
         {
-            float y = -1f + 2*((float)i/3f);
+            float y = -1f + 2*(i/3f);
             for (int j = 0; j < 4; ++j)
             {
                 int idx = 4*i + j;
-                float x = -1f + 2 * ((float)j / 3f);
+                float x = -1f + 2 * (j / 3f);
                 verts[idx] = new Vector3(x, y, 0);
                 uvs[idx] = new Vector2(0.5f * (x + 1f), 0.5f * (y + 1f));
             }
