@@ -395,9 +395,7 @@ public class BouncingBall : Ball
         camWidth *= VisualsSafetyMarginFactor;
 
         float distFromCam = Mathf.Abs(pos.x - camPos.x);
-        bool visible = distFromCam < camWidth;
-
-        return visible;
+        return distFromCam < camWidth;
     }
 
     protected float GetScaleFactor(float velY)
@@ -427,7 +425,6 @@ public class BouncingBall : Ball
         float newXScale = Mathf.Lerp(bounceMaxXScale, bounceMinXScale, bFactor);
         float newX = v.x * newXScale;
 
-        Vector3 newVert = new Vector3(newX, newY, 0);
-        return newVert;
+        return new Vector3(newX, newY, 0);
     }
 }
