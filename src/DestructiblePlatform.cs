@@ -118,7 +118,7 @@ public class DestructiblePlatform : DestructibleObject
 			spriteRenderer = GetComponent<SpriteRenderer>();
 		}
 	
-		string[] mask = {"IgnoreRaycast", "Players", "Ladders", "Zones", "Triggers", "DontCollidePlayers", "Switches", "RespawningPlayers", "FX"};
+		string[] mask = {"Ignore Raycast", "Players", "Ladders", "Zones", "Triggers", "DontCollidePlayers", "Switches", "RespawningPlayers", "FX"};
 		// Raycasts hit every layer except players, triggers, zones and other non-solid layers
 		// listed here.
 		layerMask = ~LayerMask.GetMask(mask);

@@ -4,8 +4,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		// Index = layer number. Unity's built-ins keep their slots; the game's layers follow from 8.
-		// "IgnoreRaycast" (DestructiblePlatform) is not a layer here: as in a Unity project without
-		// it, GetMask skips the unknown name.
 		static readonly string[] layerNames =
 		{
 			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
