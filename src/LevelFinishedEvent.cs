@@ -11,10 +11,10 @@ public class LevelFinishedEvent : Porting.BaseGameEvent
     {
         this.levelName = levelName;
         // Expects a name such as "3-4"; with no '-', IndexOf returns -1 and Substring throws.
-        int indexOfSlash = levelName.IndexOf('-');
+        int indexOfDash = levelName.IndexOf('-');
 
-        string chapterStr = levelName.Substring(0, indexOfSlash);
-        string sublevelStr = levelName.Substring(indexOfSlash + 1);
+        string chapterStr = levelName.Substring(0, indexOfDash);
+        string sublevelStr = levelName.Substring(indexOfDash + 1);
 
         // Parts that fail to parse leave chapter or sublevel at 0.
         int.TryParse(chapterStr, out chapter);
