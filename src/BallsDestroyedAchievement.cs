@@ -60,8 +60,6 @@ public class BallsDestroyedAchievement : Porting.BaseAchievement
 
         // Relies on the stats being a UserStats; any other type makes the cast null.
         UserStats stats = userStats as UserStats;
-        bool bResult = stats.TotalBallsDestroyed >= ballsToDestroy;
-
-        return bResult;
+        return stats.TotalBallsDestroyed >= ballsToDestroy;
     }
 }

@@ -60,9 +60,7 @@ public class ChapterFinishedAchievement : Porting.BaseAchievement
         UserStats stats = userStats as UserStats;
 		// A later chapter counts as this one being done; within the same chapter, sublevel 4 marks
 		// completion.
-		bool bResult = stats.HighestChapterFinished > chapterIndex 
+		return stats.HighestChapterFinished > chapterIndex 
 		                || (stats.highestChapterFinished == chapterIndex && stats.highestSublevelFinished == 4);
-
-		return bResult;
 	}
 }

@@ -57,7 +57,6 @@ public class CoinsCollectedAchievement : Porting.BaseAchievement
 
         UserStats stats = userStats as UserStats;
         // Coins spent in the store do not lower this count.
-        bool bResult = stats.CoinsCollected >= coinsToCollect;
-		return bResult;
+        return stats.CoinsCollected >= coinsToCollect;
 	}
 }

@@ -53,7 +53,6 @@ public class GoneShoppingAchievement : Porting.BaseAchievement
 
         UserStats stats = userStats as UserStats;
         // Any purchase, whatever the price, counts.
-        bool bResult = stats.TotalItemsPurchased > 0;
-        return bResult;
+        return stats.TotalItemsPurchased > 0;
     }
 }
