@@ -61,6 +61,6 @@ public class ChapterFinishedAchievement : Porting.BaseAchievement
 		// A later chapter counts as this one being done; within the same chapter, sublevel 4 marks
 		// completion.
 		return stats.HighestChapterFinished > chapterIndex 
-		                || (stats.highestChapterFinished == chapterIndex && stats.highestSublevelFinished == 4);
+		                || (stats.highestChapterFinished == chapterIndex && stats.highestSublevelFinished == GameConstants.NumLevelsPerChapter);
 	}
 }
