@@ -104,7 +104,7 @@ public class HUD : InGameUIScreen
 
         // Ten hearts are made up front; OnHealthChanged indexes this array by MaxLives, so
         // MaxLives must not exceed 10.
-        int maxLives = 10;
+        int maxLives = GameConstants.MaxHealthCapacityFullyUpgraded;
         livesImages = new UISprite[maxLives];
         // The scene heart is slot 0 and keeps its own active state; the copies are placed from it.
         livesImages[0] = heartImage;
