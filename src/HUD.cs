@@ -111,7 +111,7 @@ public class HUD : InGameUIScreen
         int initialLives = health.InitialLives;
         for (int i=1; i<maxLives; ++i)
         {
-            GameObject newObj = Instantiate(heartImage.gameObject, heartImage.transform.position, heartImage.transform.rotation) as GameObject;
+            GameObject newObj = Instantiate(heartImage.gameObject, heartImage.transform.position, heartImage.transform.rotation);
             livesImages[i] = newObj.GetComponent<UISprite>();
 
             // Set up the transform
