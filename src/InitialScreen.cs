@@ -212,7 +212,7 @@ public class InitialScreen : BaseScreen
         // userMgr is used only when sign-in succeeded, because the fallback path passes null.
         if(success)
         {
-            userMgr.SetRichPresenceString("SPHEROIDS_MENU");
+            userMgr.SetRichPresenceString(GameConstants.RichPresenceStringMenus);
         }
 
         // Run operation

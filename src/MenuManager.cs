@@ -150,7 +150,7 @@ public class MenuManager : MonoBehaviour
 			// No screen, just go back to the menu scene to choose the action we want to do!
 			ChangeScreen( ScreenType.Invalid );
 			GenericUserManager userManager = GenericUserManager.Instance;
-			userManager.SetRichPresenceString("SPHEROIDS_MENU");
+			userManager.SetRichPresenceString(GameConstants.RichPresenceStringMenus);
 		}
 		
 		// Reset flags.
