@@ -287,7 +287,7 @@ public class IntroController : MonoBehaviour
 		
 		// Additive, so this intro scene and object stay alive while the menu loads underneath
 		// them.
-		loadingOp = SceneManager.LoadSceneAsync( "menu", LoadSceneMode.Additive );
+		loadingOp = SceneManager.LoadSceneAsync( GameConstants.MenusScene, LoadSceneMode.Additive );
 		menusLoaded = true;
 	}
 	

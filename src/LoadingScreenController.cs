@@ -42,7 +42,7 @@ public class LoadingScreenController : MonoBehaviour
 		// Loaded additively, so this screen stays on top until it destroys itself.
 		loadingOperationInfo = SceneManager.LoadSceneAsync( levelToLoad, LoadSceneMode.Additive );
 		// The menu scene closes the screen at once; any other level waits for a confirming input.
-		loadingMenu = levelToLoad == "menu";
+		loadingMenu = levelToLoad == GameConstants.MenusScene;
 		finishedLoading = false;
 		
 		// Get the input type.
