@@ -133,23 +133,23 @@ public class IntroController : MonoBehaviour
 		float alpha = Mathf.Clamp01( timer / fadeTime );
 		// Colour stays white and only alpha ramps; with fadeTime 0.5 and timer 0.25 the alpha is
 		// 0.5.
-		Color here = new Color( 1, 1, 1, alpha );
+		Color fadeColor = new Color( 1, 1, 1, alpha );
 		
 		switch ( state )
 		{
 			case State.Logo:
-				logoTexture.color = here;
+				logoTexture.color = fadeColor;
 				break;
 				
 			case State.Warning:
-				loadWarningTexture.color = here;
-				loadWarningLabel.color = here;
+				loadWarningTexture.color = fadeColor;
+				loadWarningLabel.color = fadeColor;
 				break;
 			
 			case State.Loading:
-				loadingGameTexture.color = here;
-				loadingProgressBar.backgroundWidget.color = here;
-				loadingProgressBar.foregroundWidget.color = here;
+				loadingGameTexture.color = fadeColor;
+				loadingProgressBar.backgroundWidget.color = fadeColor;
+				loadingProgressBar.foregroundWidget.color = fadeColor;
 				break;
 			
 			default:
@@ -174,23 +174,23 @@ public class IntroController : MonoBehaviour
 		float alpha = 1-Mathf.Clamp01( timer / fadeTime );
 		// RGB fades together with alpha, so the widget darkens to black as well as becoming
 		// transparent.
-		Color here = new Color( alpha, alpha, alpha, alpha );
+		Color fadeColor = new Color( alpha, alpha, alpha, alpha );
 		
 		switch ( state )
 		{
 			case State.Logo:
-				logoTexture.color = here;
+				logoTexture.color = fadeColor;
 				break;
 				
 			case State.Warning:
-				loadWarningTexture.color = here;
-				loadWarningLabel.color = here;
+				loadWarningTexture.color = fadeColor;
+				loadWarningLabel.color = fadeColor;
 				break;
 			
 			case State.Loading:
-				loadingGameTexture.color = here;
-				loadingProgressBar.backgroundWidget.color = here;
-				loadingProgressBar.foregroundWidget.color = here;
+				loadingGameTexture.color = fadeColor;
+				loadingProgressBar.backgroundWidget.color = fadeColor;
+				loadingProgressBar.foregroundWidget.color = fadeColor;
 				break;
 			
 			default:
