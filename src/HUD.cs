@@ -127,7 +127,7 @@ public class HUD : InGameUIScreen
             livesImages[i].gameObject.SetActive(i < initialLives);
         }
 
-        // Subscribed here and not removed in the shown code.
+        // Subscribed here and never removed.
         health.HealthChanged += OnHealthChanged;
 
 		// Deactivate the signpost panel
