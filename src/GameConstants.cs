@@ -25,10 +25,6 @@ public static class GameConstants
     // (e.g. when loading a new level, pausing, etc.)
     public const float MaximumDeltaTime = 0.06f; // 60 milliseconds
 
-    /// <summary>
-    /// Used to avoid physics issues when the framerate drops so much that the deltaTime suddenly
-    /// increases, for example when loading a new level or pausing.
-    /// </summary>
     public const int MaxPlayersPerRace = 1;
 
     //------------------------------------------------
