@@ -147,7 +147,7 @@ public void PlayGameTheme(string levelName)
     paused = false;
     
     // Get the chapter number
-    bool createNoise = false;
+    bool chapterChanged = false;
     // Only a leading digit 1-9 is read, giving chapters 0-8. A non-digit or empty name keeps the
     // current music, and chapter 9 would index past the eight default slots.
     if (levelName.Length > 0) {
@@ -155,14 +155,14 @@ public void PlayGameTheme(string levelName)
         if (int.TryParse(levelName.Substring(0, 1), out chapter)) {
             --chapter;
             if (currChapter != chapter) {
-                createNoise = true;
+                chapterChanged = true;
                 currChapter = chapter;
             }
         }
     }
 
     // Start the song
-    if (createNoise && chapterClips[currChapter] != null) {
+    if (chapterChanged && chapterClips[currChapter] != null) {
         audioSources[mainAudioSource].Stop();
         audioSources[mainAudioSource].volume = (musicMasterVolume * volume);
         audioSources[mainAudioSource].clip = chapterClips[currChapter];
