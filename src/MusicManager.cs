@@ -91,12 +91,12 @@ void Start()
     if (info != null && info.optionsInfo != null)
         volume = info.optionsInfo.MusicVolume;
 
-    GameObject tmp = new GameObject("Music Source 1");
-    tmp.transform.parent = transform;
-    GameObject tmp2 = new GameObject("Music Source 2");
-    tmp2.transform.parent = transform;
-    audioSources[0] = tmp.AddComponent<UnityEngine.AudioSource>();
-    audioSources[1] = tmp2.AddComponent<UnityEngine.AudioSource>();
+    GameObject sourceObj1 = new GameObject("Music Source 1");
+    sourceObj1.transform.parent = transform;
+    GameObject sourceObj2 = new GameObject("Music Source 2");
+    sourceObj2.transform.parent = transform;
+    audioSources[0] = sourceObj1.AddComponent<UnityEngine.AudioSource>();
+    audioSources[1] = sourceObj2.AddComponent<UnityEngine.AudioSource>();
 
     // Music is fully 2D: spatialBlend 0 and huge distances keep the listener's position from
     // changing its loudness.
