@@ -62,9 +62,9 @@ public class SFXManager : MonoBehaviour
         activeItems = new List<SFXItem>(poolSize);
 
         for (int i = 0; i < poolSize; ++i) {
-            GameObject tmp = new GameObject("sfxAudio" + i.ToString());
-            tmp.transform.parent = transform;
-            AudioSource source = tmp.AddComponent<AudioSource>();
+            GameObject itemObj = new GameObject("sfxAudio" + i.ToString());
+            itemObj.transform.parent = transform;
+            AudioSource source = itemObj.AddComponent<AudioSource>();
             source.clip = null;
             source.playOnAwake = false;
             source.volume = 1.0f;
@@ -73,11 +73,11 @@ public class SFXManager : MonoBehaviour
             source.rolloffMode = AudioRolloffMode.Linear;
             source.dopplerLevel = 0.0f;
 
-            SFXItem item = tmp.AddComponent<SFXItem>();
+            SFXItem item = itemObj.AddComponent<SFXItem>();
             item.Manager = this;
             inactiveItems.Add(item);
 
-            tmp.SetActive(false);
+            itemObj.SetActive(false);
         }
     }
 
