@@ -22,20 +22,20 @@ public class PlayGameScreen : BaseScreen
         UserInfo ui = GameSetupInfo.Instance.userInfo;
         // A negative LastPlayedLevel means story mode has never been played, so Continue and
         // Select Chapter are turned off.
-        bool isCompleted = ui.storyModeInfo.LastPlayedLevel >= 0;
-        continueStoryButton.isEnabled = isCompleted;
-        selectChapterButton.isEnabled = isCompleted;
+        bool storyStarted = ui.storyModeInfo.LastPlayedLevel >= 0;
+        continueStoryButton.isEnabled = storyStarted;
+        selectChapterButton.isEnabled = storyStarted;
 
         // The focus list is rebuilt to match the enabled buttons, checked by length, so focus
         // cannot land on a disabled button.
-        if (!isCompleted && iterativeWidgets.Length > 1)
+        if (!storyStarted && iterativeWidgets.Length > 1)
         {
             iterativeWidgets = new GameObject[]
             {
                 newGameStoryButton.gameObject,
             };
         }
-        else if(isCompleted && iterativeWidgets.Length < 3)
+        else if(storyStarted && iterativeWidgets.Length < 3)
         {
             iterativeWidgets = new GameObject[]
             {
