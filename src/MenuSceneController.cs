@@ -51,7 +51,7 @@ public class MenuSceneController : MonoBehaviour
 		PlayerSetupInfo setupInfo = new PlayerSetupInfo();
 		setupInfo.inputType = GameSetupInfo.Instance.DefaultInputType;
 	
-		GameObject playerObj = Instantiate( playerPrefab, spawnPoint.position, spawnPoint.rotation ) as GameObject;
+		GameObject playerObj = Instantiate( playerPrefab, spawnPoint.position, spawnPoint.rotation );
 		playerObj.name = "Player";
 		
 		player = playerObj.GetComponent<LogicPlayer>();
