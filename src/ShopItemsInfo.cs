@@ -240,7 +240,7 @@ public class ShopItemsInfo : MonoBehaviour {
       gameMgr.Hud.Money = history.Money;
       
       // Save user info
-      UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType, (UserIOOperationDelegate)null);
+      UserInfo.Save(setupInfo.userInfo, setupInfo.DefaultInputType, null);
     }
     
     // For upgrades this is the result of PerformUpgrade; the event, HUD update and save run even
