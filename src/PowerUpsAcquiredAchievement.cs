@@ -62,8 +62,6 @@ public class PowerUpsAcquiredAchievement : Porting.BaseAchievement
         UserStats stats = userStats as UserStats;
         // The enum value is used as an array index, so powerUpsAcquired must have an entry for
         // every PowerUpType.
-        bool bResult = stats.powerUpsAcquired[(int)powerUpType] >= powerUpsToAcquire;
-
-        return bResult;
+        return stats.powerUpsAcquired[(int)powerUpType] >= powerUpsToAcquire;
     }
 }
