@@ -166,8 +166,7 @@ public class SFXManager : MonoBehaviour
         int maxSounds = 0;
         float time = defaultTimeForMaxSounds;
         GetTimeRestrictionParams(sound, out maxSounds, out time);
-        bool canPlay = historic.CanPlaySound(sound, maxSounds, time);
-        return canPlay;
+        return historic.CanPlaySound(sound, maxSounds, time);
     }
 
     private void GetTimeRestrictionParams(AudioClip sound, out int maxSounds, out float time)
