@@ -38,8 +38,7 @@ public class StoryModeInfo : ISerializable
         {
             // Builds the same "chapter-level" name the levels use, one-based. Index 5 gives "2-2".
             // With the -1 default, both divide and modulo give 0, so the result is "1-1".
-            string levelName = (LastChapterPlayed + 1).ToString() + "-" + (LastLevelInChapterPlayed + 1).ToString();
-            return levelName;
+            return (LastChapterPlayed + 1).ToString() + "-" + (LastLevelInChapterPlayed + 1).ToString();
         }
     }
 
