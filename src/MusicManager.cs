@@ -12,7 +12,7 @@ public class MusicManager : MonoBehaviour
 /// Indexed by chapter number minus one, so the first character of a level name picks the clip. A
 /// null slot means that chapter has no theme and is left out of the shuffle pool.
 /// </summary>
-public UnityEngine.AudioClip[] chapterClips = new UnityEngine.AudioClip[8];
+public UnityEngine.AudioClip[] chapterClips = new UnityEngine.AudioClip[GameConstants.NumChapters];
     public float musicMasterVolume = 1.0f;
 
     // Menu clips
@@ -26,7 +26,7 @@ public UnityEngine.AudioClip[] chapterClips = new UnityEngine.AudioClip[8];
     /// configured but never selected here.
     /// </summary>
     private int mainAudioSource = 0;
-    private List<UnityEngine.AudioClip> allSongs = new List<UnityEngine.AudioClip>(8);
+    private List<UnityEngine.AudioClip> allSongs = new List<UnityEngine.AudioClip>(GameConstants.NumChapters);
     /// <summary>
     /// -1 means no chapter yet. The first chapter level always counts as a change and starts its
     /// theme.

@@ -8,7 +8,7 @@ public class SelectLevelScreen : BaseScreen {
 	public UIButton backButton;
 	public UILabel selectedChapterLabel;
 
-	public UITexture[] levelImages = new UITexture[8];
+	public UITexture[] levelImages = new UITexture[GameConstants.NumChapters];
 	#endregion
 
 	#region Private Members
@@ -77,8 +77,8 @@ public class SelectLevelScreen : BaseScreen {
 	}
 
 	private void SelectChapter(int index) {
-		// The bound 8 matches the levelImages size and the CHAPTER_1..CHAPTER_8 keys.
-		DebugUtils.Assert(index >= 0 && index < 8, "Error! The chapter index is not valid");
+		// The NumChapters bound matches the levelImages size and the CHAPTER_1..CHAPTER_8 keys.
+		DebugUtils.Assert(index >= 0 && index < GameConstants.NumChapters, "Error! The chapter index is not valid");
 		selectedChapterIndex = index;
 		// Keys are 1-based: index 0 reads CHAPTER_1.
 		string key = string.Format("CHAPTER_{0}", index + 1);

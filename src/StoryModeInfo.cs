@@ -243,7 +243,7 @@ public class StoryModeInfo : ISerializable
 
 	private void UnlockAllLevels()
 	{
-        unlockedChapters = 8;
+        unlockedChapters = GameConstants.NumChapters;
 	}
 
     //--------------------------------------

@@ -5,7 +5,7 @@ public class WorldMapController : MonoBehaviour {
 	/// <summary>
 	/// One marker per chapter; their directions from the cube's centre decide its turn.
 	/// </summary>
-	public Transform[] chapterMarkers = new Transform[8];
+	public Transform[] chapterMarkers = new Transform[GameConstants.NumChapters];
 	public Transform cubeWorld;
 	public float transitionDuration = 0.5f;
 	public InterpolationType transitionInterpType;
