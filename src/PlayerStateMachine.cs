@@ -24,7 +24,7 @@ public class PlayerStateMachine : BaseStateMachine
 	/// </summary>
 	public override int NumStates
 	{
-		get { return 7; }
+		get { return (int)LogicPlayer.PlayerState.Count; }
 	}
 
 	/// <summary>
