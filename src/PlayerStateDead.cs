@@ -15,8 +15,8 @@ public class PlayerStateDead : PlayerState
 	public override void EnterState ()
 	{
 		base.EnterState ();
-		GameObject obj = player.CreateDeathSpriteObject();
-		DeathSprite sprite = obj != null ? obj.GetComponent<DeathSprite>() : null;
+		GameObject deathSpriteObject = player.CreateDeathSpriteObject();
+		DeathSprite sprite = deathSpriteObject != null ? deathSpriteObject.GetComponent<DeathSprite>() : null;
 		if(sprite != null)
 		{
 			sprite.PlaceSprite(player.transform.position, player.transform.localScale);
