@@ -40,12 +40,12 @@ public class SpeechManager : MonoBehaviour
     //-----------------------------------------------------------
     public void StartNewSpeech(string text, Transform attachedTo, SpeechBalloonType balloonType, SpeechFinishedDelegate finishCallback)
     {
-        GameObject obj = speechWidgetPool.Pop();
+        GameObject widgetObject = speechWidgetPool.Pop();
 
-        obj.transform.parent = transform;
-        obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+        widgetObject.transform.parent = transform;
+        widgetObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-        SpeechWidget widget = obj.GetComponent<SpeechWidget>();
+        SpeechWidget widget = widgetObject.GetComponent<SpeechWidget>();
 
         bool invertedX = SpeechWidget.IsInvertedInXAxis(balloonType);
         // Inverted balloons mirror the horizontal offset, so with the default (3, 12) they sit at
