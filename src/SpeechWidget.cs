@@ -80,8 +80,8 @@ public class SpeechWidget : PooledObject
     {
         // Text is a localization key; the shown string is the translation, and the duration below
         // uses its length.
-        string str = Localization.Get(text);
-        this.text = str;
+        string localizedText = Localization.Get(text);
+        this.text = localizedText;
         this.attachedTo = attachedTo;
         this.finishCallback = finishCallback;
 
@@ -90,7 +90,7 @@ public class SpeechWidget : PooledObject
         textAppearing = true;
         timer = 0.0f;
         // With the defaults, a 10-character text types for 0.25 + 10 * 0.1 = 1.25 s.
-        textAppearDuration = constTimePerSpeech + str.Length * timePerLetter;
+        textAppearDuration = constTimePerSpeech + localizedText.Length * timePerLetter;
 
         // Set the position immediately
         transform.position = attachedTo.position + this.offset;
