@@ -250,7 +250,6 @@ public class SpeechWidget : PooledObject
     {
         // Depends on the enum order: every value declared from NormalInverted onward counts as
         // mirrored.
-        bool invertedX = type >= SpeechBalloonType.NormalInverted;
-        return invertedX;
+        return type >= SpeechBalloonType.NormalInverted;
     }
 }
