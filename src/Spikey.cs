@@ -226,8 +226,7 @@ public class Spikey : TouchInteractiveObject
         float y = 2 * bounceYScale * vuc - 1;
         float xScale = Mathf.Lerp(bounceMaxXScale, bounceMinXScale, vuc);
         float x = v.x * xScale;
-        Vector3 ret = new Vector3(x, y, 0);
-        return ret;
+        return new Vector3(x, y, 0);
     }
 
     /// <summary>
