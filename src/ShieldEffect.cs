@@ -20,8 +20,7 @@ public class ShieldEffect: MonoBehaviour
 		shieldRenderer = GetComponent<SpriteRenderer>();
 		mat = shieldRenderer.material;
 
-		Transform t = transform.parent;
-		parentRenderer = t.GetComponent<SpriteRenderer>();
+		parentRenderer = transform.parent.GetComponent<SpriteRenderer>();
 	}
 
 	void Update ()
