@@ -20,8 +20,7 @@ public class TimeBendingManager : MonoBehaviour
 	{
 		if(instance == null)
 		{
-			GameObject o = new GameObject("Time Bending Manager");
-			instance = o.AddComponent<TimeBendingManager>();
+			instance = new GameObject("Time Bending Manager").AddComponent<TimeBendingManager>();
 		}
 	}
 
