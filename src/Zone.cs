@@ -175,8 +175,7 @@ public class Zone : MonoBehaviour {
     if((index < 0) && !(b is ShieldedBall)) {
       balls.Add(b);
       
-      BallDelegate handler = OnBallDestroyed;
-      b.BallDestroyedEvent += handler;
+      b.BallDestroyedEvent += OnBallDestroyed;
     }
   }
   
