@@ -27,27 +27,24 @@ public class PowerUp : PooledObject {
 	public static float SlowDownTimeDuration {
 		get {
 			bool useLongVal = GameSetupInfo.Instance.userInfo.storyModeInfo.LongSlowDownPowerUps;
-			float val = useLongVal ? LongSlowDownTimeDuration :
+			return useLongVal ? LongSlowDownTimeDuration :
 						DefaultSlowDownTimeDuration;
-			return val;
 		}
 	}
 	
 	public static float SlowDownTimeMultiplier {
 		get {
 			bool useLongVal = GameSetupInfo.Instance.userInfo.storyModeInfo.LongSlowDownPowerUps;
-			float val = useLongVal ? LongSlowDownTimeMultiplier :
+			return useLongVal ? LongSlowDownTimeMultiplier :
 						DefaultSlowDownTimeMultiplier;
-			return val;
 		}
 	}
 	
 	public static float StopTimeDuration {
 		get {
 			bool useLongVal = GameSetupInfo.Instance.userInfo.storyModeInfo.LongStopTimePowerUps;
-			float val = useLongVal ? LongStopTimeDuration : 
+			return useLongVal ? LongStopTimeDuration : 
 						DefaultStopTimeDuration;
-			return val;
 		}
 	}
 	
