@@ -43,7 +43,7 @@ public class ParticleSystemsController : MonoBehaviour
 		// more and set playing again.
 		if (timeScale != 1f || timeScale != lastTimeScale)
 		{
-			float fixedDeltaTime = timeScale * Time.deltaTime;
+			float scaledDeltaTime = timeScale * Time.deltaTime;
 
 			if (timeScale != 1f)
 			{
@@ -51,14 +51,14 @@ public class ParticleSystemsController : MonoBehaviour
 				{
 					// Simulate with restart false advances from the current state by the scaled
 					// delta.
-					system.Simulate(fixedDeltaTime, false, false);
+					system.Simulate(scaledDeltaTime, false, false);
 				}
 			}
 			else
 			{
 				foreach (ParticleSystem system in systems)
 				{
-					system.Simulate(fixedDeltaTime, false, false);
+					system.Simulate(scaledDeltaTime, false, false);
 					system.Play();
 				}
 			}
