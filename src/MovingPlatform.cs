@@ -131,9 +131,9 @@ public class MovingPlatform : MovingPlatformBase
 			// Reported velocity is always full speed toward the end point, even on the frame that
 			// lands exactly.
 			vel = (speed / distToMove) * movement;
-			Vector2 movementNormalized = (moveAmount / distToMove) * movement;
+			Vector2 stepMovement = (moveAmount / distToMove) * movement;
 			
-			rb.MovePosition(new Vector2(currPosition.x, currPosition.y) + movementNormalized);
+			rb.MovePosition(new Vector2(currPosition.x, currPosition.y) + stepMovement);
 			
 			// Arrival is checked against the clamped step, so the last step stops exactly on the
 			// point.
