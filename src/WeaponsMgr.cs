@@ -33,7 +33,7 @@ public class WeaponsMgr : MonoBehaviour {
   }
   
   private void Start() {
-    // Each pool uses the prefab, 8 and 4; the pool's meaning for these numbers is not shown.
+    // Each pool holds at most 8 hooks and starts with 4.
     simpleHookPool = new GameObjectPool(simpleHookPrefab, 8, 4);
     grapplingHookPool = new GameObjectPool(grapplingHookPrefab, 8, 4);
     electricHookPool = new GameObjectPool(electricHookPrefab, 8, 4);
