@@ -10,7 +10,7 @@ public abstract class TouchInteractiveObject : Surface {
 	#endregion
   
   #region unity
-  // Un-Reallys
+  // Unity
   void Start() {
     Init();
   }
