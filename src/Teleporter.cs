@@ -176,7 +176,7 @@ public class Teleporter : MonoBehaviour {
 	private void UpdateIdle(float dt) {
 		// check if sending out
 		bool playerInTrigger = player != null && timeSinceLastPlayerInTrigger < TimeSinceLastPlayerInTriggerToHide;
-		// Teleports only when the player is Idle and pushes up harder than 0.8.
+		// Teleports only when the player is in Normal and pushes up harder than 0.8.
 		if (playerInTrigger && player.State == LogicPlayer.PlayerState.Normal) {
 		
 			if (player.Inputs.Movement.y > MinMovYInputToTeleport) {
