@@ -38,7 +38,7 @@ public class ShopItemsInfo : MonoBehaviour {
     get { return instance; }
   }
   
-  // Un-Reallys
+  // Unity
   
   private void Start() {
     // A later copy, for example one loaded with a new scene, destroys itself so the persistent
