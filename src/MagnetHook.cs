@@ -301,8 +301,7 @@ public partial class MagnetHook : Hook, IGrapplingHook {
     player.GrapplingHookFixed(this);
     
     // Check if a ball/magnet and alert
-    BaseMagnet ballMag = target.GetComponent<BaseMagnet>();
-    magnet = ballMag;
+    magnet = target.GetComponent<BaseMagnet>();
     if(magnet != null) {
       magnet.HookAttached(this);
     }
