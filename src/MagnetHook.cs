@@ -154,9 +154,9 @@ public partial class MagnetHook : Hook, IGrapplingHook {
       head.transform.position = headPosVec;
       
       // Calc the char vel
-      Vector2 vec2 = new Vector2(transform.position.x, transform.position.y);
+      Vector2 currPos = new Vector2(transform.position.x, transform.position.y);
       // Velocity from displacement over the tick; lastPos is only stored at the end of DoUpdate.
-      charVel = (1.0f/dt)*(vec2 - lastPos);
+      charVel = (1.0f/dt)*(currPos - lastPos);
     }
     else if(state == HookState.Rewinding) {
       sizeChangingVel = -rewindSpeed;
