@@ -20,7 +20,7 @@ public partial class MagnetHook : Hook, IGrapplingHook {
   // Consts
   public const int MaxHooks = 1;
   /// <summary>
-  /// Unused in this class; the Pulling check below uses a length of 1.
+  /// A pulling hook dies once its length drops below this.
   /// </summary>
   public const float SizeToDie = 1.0f;
   /// <summary>
@@ -123,7 +123,7 @@ public partial class MagnetHook : Hook, IGrapplingHook {
     else if(state == HookState.Pulling) {
       const float width = 0;
       // With width 0 the hook dies once the head is within one unit of the player.
-      if(size < (width + 1)) {
+      if(size < (width + SizeToDie)) {
         state = HookState.Dead;
         
         // Callback
