@@ -137,8 +137,7 @@ public class JoinableBall : BouncingBall
     {
         timer += dt;
 
-        var scale = creationScaleInterpolator.Update(dt);
-        transform.localScale = scale;
+        transform.localScale = creationScaleInterpolator.Update(dt);
 
         if(timer >= joiningTime)
         {
