@@ -346,8 +346,7 @@ public class FallingLeavesPartSystem : MonoBehaviour
 									 p.balanceRadius * cosAngle,
 									 0f);
 
-		Vector3 pos = p.pos - circle;
-		return pos;
+		return p.pos - circle;
 	}
 
 	private void CalculateNewForce()
