@@ -514,11 +514,11 @@ public class GameCamera : DebugRenderObj
         float distTravelledSqr = distTravelled * distTravelled;
 
         Vector2 deltaPos  = newPos - lastPos;
-        float   deltaDist = deltaPos.sqrMagnitude;
+        float   deltaDistSqr = deltaPos.sqrMagnitude;
 
-        if(deltaDist > distTravelledSqr)
+        if(deltaDistSqr > distTravelledSqr)
         {
-            float realTravelled = Mathf.Sqrt(deltaDist);
+            float realTravelled = Mathf.Sqrt(deltaDistSqr);
             deltaPos           *= distTravelled / realTravelled;
             newPos              = lastPos + deltaPos;
         }
