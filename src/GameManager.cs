@@ -190,9 +190,9 @@ public class GameManager : MonoBehaviour {
 	    {
 	        // Uses real time since Init, so pauses and time scaling do not shorten it. The result
 	        // is rounded to whole seconds.
-	        float aux = Time.realtimeSinceStartup - timeStartPlayingLevel;
-	        int iAux = Mathf.RoundToInt(aux);
-	        geSystem.TriggerLevelExitEvent(iAux, coinsCollected);
+	        float timePlaying = Time.realtimeSinceStartup - timeStartPlayingLevel;
+	        int timePlayingInSecs = Mathf.RoundToInt(timePlaying);
+	        geSystem.TriggerLevelExitEvent(timePlayingInSecs, coinsCollected);
 	    }
 
 		//Save progress
@@ -206,9 +206,9 @@ public class GameManager : MonoBehaviour {
 		GameEventsSystem geSystem = GameEventsSystem.Instance;
 		if (geSystem != null) {
 
-			float aux = Time.realtimeSinceStartup - timeStartPlayingLevel;
-			int iAux = Mathf.RoundToInt(aux);
-			geSystem.TriggerLevelExitEvent (iAux, coinsCollected);
+			float timePlaying = Time.realtimeSinceStartup - timeStartPlayingLevel;
+			int timePlayingInSecs = Mathf.RoundToInt(timePlaying);
+			geSystem.TriggerLevelExitEvent (timePlayingInSecs, coinsCollected);
 		}
 		GameSetupInfo setupInfo = GameSetupInfo.Instance;
 		setupInfo.GoToInitialScreen();
@@ -243,9 +243,9 @@ public class GameManager : MonoBehaviour {
 		GameEventsSystem geSystem = GameEventsSystem.Instance;
 		if (geSystem != null)
 		{
-            float aux = Time.realtimeSinceStartup - timeStartPlayingLevel;
-            int iAux = Mathf.RoundToInt(aux);
-            geSystem.TriggerLevelExitEvent(iAux, coinsCollected);
+            float timePlaying = Time.realtimeSinceStartup - timeStartPlayingLevel;
+            int timePlayingInSecs = Mathf.RoundToInt(timePlaying);
+            geSystem.TriggerLevelExitEvent(timePlayingInSecs, coinsCollected);
 			geSystem.TriggerLevelFinishedEvent(levelName);
 
 			//Only story mode counts to game progress
