@@ -117,7 +117,7 @@ public class GameManager : MonoBehaviour {
 		}
 		// Caps a single frame's step at 0.06 s, so a long hitch cannot move timers and physics far
 		// in one jump.
-		Time.maximumDeltaTime = 0.06f;
+		Time.maximumDeltaTime = GameConstants.MaximumDeltaTime;
 		initialized = true;
 		health = GetComponent<Health>();
 		if (health == null) {
