@@ -509,7 +509,7 @@ public class GameManager : MonoBehaviour {
 		// Simulate dynamite destroying balls in nearby zone
 
 		bool dynamiteUpgraded = GameSetupInfo.Instance.userInfo.storyModeInfo.BiggerDynamiteArea;
-		float dynamiteArea = dynamiteUpgraded ? 45f : 35f;
+		float dynamiteArea = dynamiteUpgraded ? PowerUp.BigDestroyBallsRadius : PowerUp.DefaultDestroyBallsRadius;
 
 		EnemiesManager  enemiesManager = ObjectTracker.GetObject<EnemiesManager>();
 		List<Ball> balls = enemiesManager.ActiveBalls;
