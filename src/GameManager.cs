@@ -454,7 +454,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		if (slowDownPowerUpActive) {
-			ballTimeScale = 0.5f;
+			ballTimeScale = PowerUp.DefaultSlowDownTimeMultiplier;
 			hud.SetPowerUpType(PowerUpType.SlowDownTime);
 		} else {
 			ballTimeScale = 1f;
