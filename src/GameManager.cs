@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour {
 		// Only one player is created, so Player2 returns null.
 		players = new LogicPlayer[1];
 		// Instantiate players
-		GameObject instance = Instantiate(playerPrefab, spawnPoint.position, spawnPoint.rotation) as GameObject;
+		GameObject instance = Instantiate(playerPrefab, spawnPoint.position, spawnPoint.rotation);
 		instance.name = "Player 1";
 		players[0] = instance.GetComponent<LogicPlayer>();
 		
