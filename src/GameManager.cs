@@ -422,10 +422,9 @@ public class GameManager : MonoBehaviour {
 			case PowerUpType.SlowDownTime:
 				slowDownPowerUpTimer = PowerUp.SlowDownTimeDuration;
 				slowDownPowerUpActive = true;
-				float slowDownTimeMultiplier = PowerUp.SlowDownTimeMultiplier;
 				// Min keeps a running stop-time at scale 0 instead of raising it to the slow-down
 				// multiplier.
-				ballTimeScale = Mathf.Min(slowDownTimeMultiplier, ballTimeScale);
+				ballTimeScale = Mathf.Min(PowerUp.SlowDownTimeMultiplier, ballTimeScale);
 				// While stop-time runs, the HUD keeps showing the stop-time icon.
 				if (!stopTimePowerUpActive) {
 					hud.SetPowerUpType(type);
