@@ -385,8 +385,7 @@ public class LogicPlayer : MonoBehaviour
 	
 	// Called from the dead sprite to remove itself.
 	public GameObject CreateDeathSpriteObject() {
-		GameObject newObj = this.deathSpritesPool.Pop();
-		return newObj;
+		return this.deathSpritesPool.Pop();
 	}
 
 	// Called when the player enters a cutscene that will completely control the character
