@@ -521,13 +521,13 @@ public class LogicPlayer : MonoBehaviour
 	// Called to play the jump/land sound
 	public void TriggerLandFX() {
 		if (this.landFXPool != null && charController.Grounded) {
-			GameObject stepFXObj = this.landFXPool.Pop();
-			if (stepFXObj == null) return;
-			stepFXObj.transform.parent = null;
-			stepFXObj.transform.position = this.transform.position;
-			stepFXObj.transform.rotation = Quaternion.identity;
-			stepFXObj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-			PooledParticleFX particleFX = stepFXObj.GetComponent<PooledParticleFX>();
+			GameObject landFXObj = this.landFXPool.Pop();
+			if (landFXObj == null) return;
+			landFXObj.transform.parent = null;
+			landFXObj.transform.position = this.transform.position;
+			landFXObj.transform.rotation = Quaternion.identity;
+			landFXObj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			PooledParticleFX particleFX = landFXObj.GetComponent<PooledParticleFX>();
 			particleFX.PlayFX(charController.CurrSurface);
 		}
 	}
