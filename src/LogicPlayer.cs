@@ -1153,7 +1153,7 @@ public class LogicPlayer : MonoBehaviour
 		this.shieldActive = true;
 		// With the more effective shield it lasts 3600 seconds, so in practice only a hit removes
 		// it.
-		this.shieldTimer = (moreEffectiveShield ? 3600.0f : 30.0f); // Adjust time if more effective: total shield
+		this.shieldTimer = (moreEffectiveShield ? PowerUp.LongMaxShieldDuration : PowerUp.DefaultMaxShieldDuration); // Adjust time if more effective: total shield
 		this.shield.gameObject.SetActive(true);
 	}
 
