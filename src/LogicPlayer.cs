@@ -1190,7 +1190,7 @@ public class LogicPlayer : MonoBehaviour
         bool tripleHook = GameSetupInfo.Instance.userInfo.storyModeInfo.TripleHook;
 		this.doubleHookActive = true;
 		// The power-up lasts 3600 seconds, so in practice it ends on respawn.
-		this.doubleHookTimer = 3600.0f;
+		this.doubleHookTimer = PowerUp.DoubleHookDuration;
         if (!tripleHook)
         {
             this.maxHooksActive = 2;
