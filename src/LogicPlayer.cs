@@ -149,7 +149,7 @@ public class LogicPlayer : MonoBehaviour
 	}
 
 	public Vector2 Pos {
-		get { return (Vector2) transform.position; }
+		get { return transform.position; }
 	}
 
 	public Vector3 Center {
