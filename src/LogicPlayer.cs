@@ -1036,8 +1036,8 @@ public class LogicPlayer : MonoBehaviour
 		if (this.timeRecoveringAfterHit - timer < 1.0f) {
 			flashingSpeed = 8.0f;
 		}
-		int val = (int)(flashingSpeed * timer);
-		if (val % 2 == 0) {
+		int flashStep = (int)(flashingSpeed * timer);
+		if (flashStep % 2 == 0) {
 			spriteColor = new Color(1.0f, 1.0f, 1.0f, alphaWhenRecovering);
 		}
 		else {
