@@ -1171,8 +1171,8 @@ public class LogicPlayer : MonoBehaviour
 			if(this.shieldTimer < this.timeToStartFlashingShield)
 			{
 				// Blinks four times a second during the last timeToStartFlashingShield seconds.
-				int deactivationTime = (int) (4.0f * this.shieldTimer);
-				bool active = (deactivationTime % 2 == 0);
+				int blinkStep = (int) (4.0f * this.shieldTimer);
+				bool active = (blinkStep % 2 == 0);
 				this.shield.gameObject.SetActive(active);
 			}
 			this.shieldTimer -= dt;
