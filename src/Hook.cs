@@ -1,8 +1,5 @@
 using UnityEngine;
 
-#if DEBUG
-#endif
-
 public partial class Hook : PooledObject {
   
   #region members
