@@ -86,7 +86,7 @@ public class CutsceneManager : MonoBehaviour
     {
         // Caps the frame delta at 0.06 s so a long frame (for example a scene load hitch) cannot
         // jump the fade or the action timers far forward in one step.
-        Time.maximumDeltaTime = 0.06f;
+        Time.maximumDeltaTime = GameConstants.MaximumDeltaTime;
         Init();
     }
 
