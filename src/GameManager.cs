@@ -174,7 +174,7 @@ public class GameManager : MonoBehaviour {
 		GenericUserManager gum = GenericUserManager.Instance;
 		if (gum != null)
 		{
-			gum.SetRichPresenceString("SPHEROIDS_GAME");
+			gum.SetRichPresenceString(GameConstants.RichPresenceStringGame);
 		}
 
 		MusicManager musicManager = MusicManager.Instance;
