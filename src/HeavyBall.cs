@@ -100,7 +100,7 @@ public class HeavyBall : BouncingBall
             {
                 float toMove = hits[0].distance;
                 
-                float lengthAdjust = Mathf.Max(toMove * (1f - 0.9f), 0.1f);
+                float lengthAdjust = Mathf.Max(toMove * (1f - 0.9f), MinExtraSafeDist);
                 toMove -= lengthAdjust;
 
                 pos += toMove * dir;
@@ -119,8 +119,8 @@ public class HeavyBall : BouncingBall
                 float newVelY = Mathf.Sqrt(Mathf.Abs(2 * height * gravity));
                 vel.y = Mathf.Max(newVelY, minBounceSpeed);
 
-                float numSpeedLevels = Mathf.Clamp01(vel.y / speedForMaxScale);
-                timeSinceBounce = (1f - numSpeedLevels) * maxTimeBounceAnim;
+                float speedRatio = Mathf.Clamp01(vel.y / speedForMaxScale);
+                timeSinceBounce = (1f - speedRatio) * maxTimeBounceAnim;
 
                 CheckCameraShake();
 
